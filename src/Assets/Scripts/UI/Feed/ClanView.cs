@@ -1,0 +1,6 @@
+namespace MELROREN.UI
+{
+	public class ClanView : FeedListView
+	{
+	}
+}

@@ -1,0 +1,8 @@
+using IXBERO.AlertSystem;
+
+namespace MELROREN.UI
+{
+    public class EnduranceUnlockedAlert : Alert
+    {
+    }
+}

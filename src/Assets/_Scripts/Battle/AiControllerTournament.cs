@@ -1,0 +1,6 @@
+namespace MELROREN.Battle
+{
+	public class AiControllerTournament : AiControllerRegular
+    {
+	}
+}

@@ -1,0 +1,14 @@
+namespace GameSparks
+{
+	public enum GSError
+	{
+		None,
+		NoConnection,
+		NotLoggedIn,
+		UsernameTaken,
+		InvalidUserOrPassword,
+		NoLeaderboardEntry,
+		InvalidFriendCode,
+		Other
+	}
+}

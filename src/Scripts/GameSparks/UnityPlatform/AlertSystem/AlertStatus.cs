@@ -1,0 +1,10 @@
+namespace IXBERO.AlertSystem
+{
+	public enum AlertStatus
+	{
+		Hidden,
+		Hiding,
+		Shown,
+		Showing
+	}
+}

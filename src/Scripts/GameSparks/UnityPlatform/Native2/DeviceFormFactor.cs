@@ -1,0 +1,9 @@
+namespace IXBERO.Native2
+{
+	public enum DeviceFormFactor
+	{
+		Desktop,
+		Tablet,
+		Phone
+	}
+}

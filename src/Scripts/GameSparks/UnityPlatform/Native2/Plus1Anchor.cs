@@ -1,0 +1,7 @@
+namespace IXBERO.Native2
+{
+	public enum Plus1Anchor
+	{
+		ANCHOR_TOP_LEFT, ANCHOR_TOP_RIGHT, ANCHOR_BOTTOM_LEFT, ANCHOR_BOTTOM_RIGHT
+	}
+}

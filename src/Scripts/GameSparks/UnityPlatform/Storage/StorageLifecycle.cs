@@ -1,0 +1,10 @@
+namespace IXBERO.Storage
+{
+	public enum StorageLifecycle {
+		Forever,
+		Player,
+		Game,
+		Session,
+		Purchases
+	}
+}

@@ -1,0 +1,9 @@
+namespace IXBERO.Storage
+{
+	public enum StorageWarning
+	{
+		None,
+		DiskFull,
+		CreateDirectoryUnauthorizedException
+	}
+}

@@ -1,0 +1,8 @@
+namespace MELROREN.Controller
+{
+	public interface IController {
+
+		void Delete();
+
+	}
+}

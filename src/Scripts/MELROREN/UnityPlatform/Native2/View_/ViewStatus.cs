@@ -1,0 +1,10 @@
+namespace MELROREN.UI
+{
+	public enum ViewStatus
+	{
+		Hidden,
+		Hiding,
+		Shown,
+		Showing 
+	}
+}

@@ -1,0 +1,8 @@
+namespace MELROREN.Interpreter.Internal
+{
+	public enum OperatorAssociativity
+	{
+		Left = 0,
+		Right,
+	};
+}

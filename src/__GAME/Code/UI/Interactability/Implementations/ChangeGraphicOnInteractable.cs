@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace MELROREN.UI
+{
+    public abstract class ChangeGraphicOnInteractable : OnInteractableChangedListener
+    {
+        [SerializeField] protected Graphic target;
+    }
+}
