@@ -11,7 +11,7 @@ using UnityEngine;
 
 using Debug = UnityEngine.Debug;
 using StorageDict = System.Collections.Generic.Dictionary<string, object>;
-using StorageField = MELROREN.StorageHelpers.DictionaryField;
+using StorageField = global::StorageHelpers.DictionaryField;
 
 namespace MELROREN.Controller
 {

@@ -9,7 +9,7 @@ using GameSparks.Core;
 using TimeSpan = System.TimeSpan;
 using Debug = UnityEngine.Debug;
 
-using StorageField = MELROREN.StorageHelpers.DictionaryField;
+using StorageField = global::StorageHelpers.DictionaryField;
 using StorageDict = System.Collections.Generic.Dictionary<string, object>;
 
 namespace MELROREN.GameSparks

@@ -1,11 +1,11 @@
 using System.Collections.Generic;
 using MELROREN.Controller;
-using MELROREN.Invoker;
+using Invoker;
 using GameSparks;
 using GameSparks.Core;
 using UnityEngine;
 
-using StorageField = MELROREN.StorageHelpers.DictionaryField;
+using StorageField = global::StorageHelpers.DictionaryField;
 using StorageDict = System.Collections.Generic.Dictionary<string, object>;
 
 namespace MELROREN.GameSparks
