@@ -18,7 +18,7 @@ namespace MELROREN.Properties
         [BalanceProperty("timedHours", ParseType = typeof(float))]
         public TimeSpan FreePackUnlockTime
         {
-            get { return TimeSpan.FromHours(GetProperty(TimedHoursKey, 0)); }
+            get { return TimeSpan.FromHours(GetProperty(TimedHoursKey, 0f)); }
         }
     }
 }
