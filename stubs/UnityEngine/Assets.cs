@@ -29,9 +29,25 @@ namespace UnityEngine
 		public Texture2D(int width, int height)
 		{
 		}
+
+		public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
+		{
+		}
+
+		public void ReadPixels(Rect source, int destX, int destY)
+		{
+		}
+
+		public byte[] EncodeToPNG()
+		{
+			return new byte[0];
+		}
 	}
 
 	public class Sprite : Object
 	{
+		public Rect rect { get; internal set; }
+
+		public Bounds bounds { get; internal set; }
 	}
 }

@@ -43,11 +43,6 @@ namespace UnityEngine
 		{
 			return m_GameObject.GetComponentsInChildren<T>(includeInactive);
 		}
-
-		public T GetComponentInParent<T>()
-		{
-			return m_GameObject.GetComponentInParent<T>();
-		}
 	}
 
 	public class Behaviour : Component

@@ -138,21 +138,5 @@ namespace UnityEngine
 				Collect(child.gameObject, found, includeInactive);
 			}
 		}
-
-		public T GetComponentInParent<T>()
-		{
-			for (Transform t = transform; t != null; t = t.parent)
-			{
-				if (t.gameObject.activeInHierarchy)
-				{
-					T found = t.gameObject.GetComponent<T>();
-					if (found != null)
-					{
-						return found;
-					}
-				}
-			}
-			return default(T);
-		}
 	}
 }

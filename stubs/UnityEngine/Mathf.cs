@@ -125,6 +125,16 @@ namespace UnityEngine
 			return a < b ? a : b;
 		}
 
+		public static float Min(params float[] values)
+		{
+			float min = values[0];
+			foreach (float v in values)
+			{
+				min = v < min ? v : min;
+			}
+			return min;
+		}
+
 		public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
 		{
 			smoothTime = Max(0.0001f, smoothTime);

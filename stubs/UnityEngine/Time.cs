@@ -1,7 +1,7 @@
 // Stands in for Unity's UnityEngine.Time: advanced by EngineHost.Frame.
 namespace UnityEngine
 {
-	public static class Time
+	public class Time
 	{
 		public static float time { get; internal set; }
 

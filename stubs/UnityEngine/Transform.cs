@@ -135,6 +135,11 @@ namespace UnityEngine
 			localRotation = localRotation * Quaternion.Euler(eulers);
 		}
 
+		public void Rotate(Vector3 axis, float angle)
+		{
+			localRotation = localRotation * Quaternion.AngleAxis(angle, axis);
+		}
+
 		internal void Become(Transform replacement)
 		{
 			replacement.m_GameObject = m_GameObject;
@@ -208,6 +213,29 @@ namespace UnityEngine
 			Vector2 delta = sizeDelta;
 			delta[i] = size - parentRect.size[i] * (anchorMax[i] - anchorMin[i]);
 			sizeDelta = delta;
+		}
+	}
+
+	[System.Flags]
+	public enum DrivenTransformProperties
+	{
+		None = 0,
+		AnchoredPosition = 6,
+		AnchorMin = 0x300,
+		AnchorMax = 0xC00,
+		Anchors = AnchorMin | AnchorMax,
+		SizeDelta = 0x3000,
+		Pivot = 0xC000
+	}
+
+	public struct DrivenRectTransformTracker
+	{
+		public void Add(Object driver, RectTransform rectTransform, DrivenTransformProperties drivenProperties)
+		{
+		}
+
+		public void Clear()
+		{
 		}
 	}
 }

@@ -6,7 +6,6 @@ using MELROREN.Settings;
 using MELROREN.Utilities;
 using UnityEngine;
 using UnityEngine.Audio;
-using UnityEngine.Assertions;
 using Invoker;
 
 namespace MELROREN.Audio

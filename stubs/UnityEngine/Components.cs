@@ -1,0 +1,246 @@
+// Stands in for Unity's built-in components (animation, audio, particles, cameras, canvases, renderers, colliders): they keep what is set on them and do nothing else.
+using System.Collections.Generic;
+using UnityEngine.Audio;
+
+namespace UnityEngine
+{
+	public class Animator : Behaviour
+	{
+		readonly HashSet<int> m_Triggers = new HashSet<int>();
+		readonly Dictionary<int, bool> m_Bools = new Dictionary<int, bool>();
+
+		public static int StringToHash(string name)
+		{
+			int hash = 0;
+			foreach (char c in name)
+			{
+				hash = hash * 31 + c;
+			}
+			return hash;
+		}
+
+		public void SetTrigger(string name)
+		{
+			SetTrigger(StringToHash(name));
+		}
+
+		public void SetTrigger(int id)
+		{
+			m_Triggers.Add(id);
+		}
+
+		public void ResetTrigger(string name)
+		{
+			ResetTrigger(StringToHash(name));
+		}
+
+		public void ResetTrigger(int id)
+		{
+			m_Triggers.Remove(id);
+		}
+
+		public void SetBool(string name, bool value)
+		{
+			SetBool(StringToHash(name), value);
+		}
+
+		public void SetBool(int id, bool value)
+		{
+			m_Bools[id] = value;
+		}
+
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+		{
+			return new AnimatorStateInfo();
+		}
+
+		public bool IsInTransition(int layerIndex)
+		{
+			return false;
+		}
+	}
+
+	public struct AnimatorStateInfo
+	{
+		public int shortNameHash { get; internal set; }
+
+		public float normalizedTime { get; internal set; }
+	}
+
+	public class Animation : Behaviour
+	{
+		public AnimationClip clip { get; set; }
+
+		public bool Play()
+		{
+			return clip != null;
+		}
+	}
+
+	public class AnimationClip : Object
+	{
+		public float length { get; internal set; }
+	}
+
+	public class AudioClip : Object
+	{
+		public float length { get; internal set; }
+	}
+
+	public class AudioSource : Behaviour
+	{
+		public AudioClip clip { get; set; }
+
+		public bool loop { get; set; }
+
+		public float volume { get; set; } = 1f;
+
+		public AudioMixerGroup outputAudioMixerGroup { get; set; }
+
+		public void Play()
+		{
+		}
+
+		public void PlayOneShot(AudioClip clip)
+		{
+		}
+	}
+
+	public class ParticleSystem : Component
+	{
+		public struct MainModule
+		{
+			readonly ParticleSystem m_System;
+
+			internal MainModule(ParticleSystem system)
+			{
+				m_System = system;
+			}
+
+			public bool loop
+			{
+				get { return m_System.m_Loop; }
+				set { m_System.m_Loop = value; }
+			}
+		}
+
+		bool m_Loop = true;
+
+		public MainModule main
+		{
+			get { return new MainModule(this); }
+		}
+
+		public bool isPlaying { get; private set; }
+
+		public bool isStopped
+		{
+			get { return !isPlaying; }
+		}
+
+		public void Play(bool withChildren = true)
+		{
+			isPlaying = true;
+		}
+	}
+
+	public class Camera : Behaviour
+	{
+		public float aspect { get; set; } = 16f / 9f;
+
+		public float orthographicSize { get; set; } = 5f;
+
+		public RenderTexture targetTexture { get; set; }
+
+		public void Render()
+		{
+		}
+
+		public Vector3 ScreenToViewportPoint(Vector3 position)
+		{
+			return new Vector3(position.x / Screen.width, position.y / Screen.height, position.z);
+		}
+
+		public Vector3 ViewportToWorldPoint(Vector3 position)
+		{
+			Vector3 origin = transform.position;
+			return new Vector3(origin.x + (position.x - 0.5f) * 2f * orthographicSize * aspect, origin.y + (position.y - 0.5f) * 2f * orthographicSize, origin.z + position.z);
+		}
+
+		public Vector3 ScreenToWorldPoint(Vector3 position)
+		{
+			return ViewportToWorldPoint(ScreenToViewportPoint(position));
+		}
+	}
+
+	public class Canvas : Behaviour
+	{
+		public int sortingOrder { get; set; }
+
+		public Camera worldCamera { get; set; }
+	}
+
+	public class CanvasGroup : Component
+	{
+		public float alpha { get; set; } = 1f;
+
+		public bool interactable { get; set; } = true;
+
+		public bool blocksRaycasts { get; set; } = true;
+	}
+
+	public class Renderer : Component
+	{
+		public bool enabled { get; set; } = true;
+
+		public Material material { get; set; }
+
+		public Material sharedMaterial { get; set; }
+
+		public Material[] materials { get; set; } = new Material[0];
+	}
+
+	public class MeshRenderer : Renderer
+	{
+	}
+
+	public class SpriteRenderer : Renderer
+	{
+		public Color color { get; set; } = Color.white;
+	}
+
+	public class TrailRenderer : Renderer
+	{
+		public float startWidth { get; set; }
+
+		public float endWidth { get; set; }
+	}
+
+	public class TextMesh : Component
+	{
+		public string text { get; set; }
+
+		public TextAlignment alignment { get; set; }
+	}
+
+	public class Collider : Component
+	{
+	}
+
+	public class Collider2D : Behaviour
+	{
+	}
+
+	public class PolygonCollider2D : Collider2D
+	{
+		public Bounds bounds { get; internal set; }
+	}
+
+	public static class Physics
+	{
+		public static int OverlapBoxNonAlloc(Vector3 center, Vector3 halfExtents, Collider[] results, Quaternion orientation, int mask)
+		{
+			return 0;
+		}
+	}
+}
