@@ -8,6 +8,10 @@ namespace UnityEngine
 
 	public class Material : Object
 	{
+		internal Material()
+		{
+		}
+
 		public Material(Material source)
 		{
 			name = source.name;

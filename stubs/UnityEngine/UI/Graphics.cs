@@ -13,9 +13,16 @@ namespace UnityEngine.UI
 	[RequireComponent(typeof(RectTransform))]
 	public abstract class Graphic : UIBehaviour
 	{
+		static readonly Material s_DefaultMaterial = new Material();
+		Material m_Material;
+
 		public virtual Color color { get; set; } = Color.white;
 
-		public virtual Material material { get; set; }
+		public virtual Material material
+		{
+			get { return m_Material != null ? m_Material : s_DefaultMaterial; }
+			set { m_Material = value; }
+		}
 
 		public bool raycastTarget { get; set; } = true;
 

@@ -1,0 +1,62 @@
+using System;
+using System.IO;
+using MELROREN;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Melroren.Tests
+{
+	[Collection("Engine")]
+	public class SplashSparklingTests : IDisposable
+	{
+		readonly string _dataPath = Path.Combine(Path.GetTempPath(), "melroren-test-" + Guid.NewGuid());
+
+		public SplashSparklingTests()
+		{
+			Environment.SetEnvironmentVariable("MELROREN_DATA_PATH", _dataPath);
+			EngineHost.Reset();
+		}
+
+		public void Dispose()
+		{
+			Environment.SetEnvironmentVariable("MELROREN_DATA_PATH", null);
+			if (Directory.Exists(_dataPath))
+			{
+				Directory.Delete(_dataPath, true);
+			}
+		}
+
+		[Fact]
+		public void SplashHoldsTheIntroSceneUntilItsAnimationHasPlayed()
+		{
+			SplashSparkling splash = new GameObject("splash").AddComponent<SplashSparkling>();
+			EngineHost.Frame(0.1f);
+			EngineHost.Frame(5f);
+			Assert.True(splash != null);
+
+			splash.FinishedPlaying();
+			EngineHost.Frame(0.1f);
+
+			Assert.Equal("IntroVideo", SceneManager.GetActiveScene().name);
+			Assert.True(splash == null);
+		}
+
+		[Fact]
+		public void SplashSoundPlaysUnlessTheSoundPreferenceIsOff()
+		{
+			var go = new GameObject("splash");
+			SplashSparkling splash = go.AddComponent<SplashSparkling>();
+			AudioSource source = go.AddComponent<AudioSource>();
+			source.enabled = false;
+			EngineHost.SetField(splash, "audioSource", source);
+
+			PlayerPrefs.SetInt("SoundOn", 0);
+			splash.StartPlayingSound();
+			Assert.False(source.enabled);
+			PlayerPrefs.SetInt("SoundOn", 1);
+			splash.StartPlayingSound();
+			Assert.True(source.enabled);
+		}
+	}
+}
