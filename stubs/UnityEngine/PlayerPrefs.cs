@@ -1,4 +1,4 @@
-// Stands in for Unity's UnityEngine.PlayerPrefs: kept in a file under Application.persistentDataPath, nothing in memory.
+// Stands in for Unity's UnityEngine.PlayerPrefs: kept in a file under Application.persistentDataPath.
 using System.Collections.Generic;
 using System.IO;
 using System.Text.Json;
@@ -33,6 +33,11 @@ namespace UnityEngine
 		public static bool HasKey(string key)
 		{
 			return Read().ContainsKey(key);
+		}
+
+		internal static void DeleteAll()
+		{
+			File.Delete(FilePath);
 		}
 	}
 }

@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using MELROREN;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -8,23 +6,11 @@ using Xunit;
 namespace Melroren.Tests
 {
 	[Collection("Engine")]
-	public class SplashSparklingTests : IDisposable
+	public class SplashSparklingTests
 	{
-		readonly string _dataPath = Path.Combine(Path.GetTempPath(), "melroren-test-" + Guid.NewGuid());
-
 		public SplashSparklingTests()
 		{
-			Environment.SetEnvironmentVariable("MELROREN_DATA_PATH", _dataPath);
 			EngineHost.Reset();
-		}
-
-		public void Dispose()
-		{
-			Environment.SetEnvironmentVariable("MELROREN_DATA_PATH", null);
-			if (Directory.Exists(_dataPath))
-			{
-				Directory.Delete(_dataPath, true);
-			}
 		}
 
 		[Fact]
