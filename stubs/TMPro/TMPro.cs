@@ -34,11 +34,9 @@ namespace TMPro
 
 	public struct TMP_LinkInfo
 	{
-		internal string linkId;
-
 		public string GetLinkID()
 		{
-			return linkId;
+			return null;
 		}
 	}
 
