@@ -40,9 +40,7 @@ namespace MELROREN
 
 		protected virtual void Awake()
 		{
-			if (_instance == null) {
-				_instance = this as T;
-			}
+			Register(this as T);
 		}
 
 		protected virtual void Start()
@@ -51,7 +49,20 @@ namespace MELROREN
 
 		protected virtual void OnDestroy()
 		{
-			if (_instance == this) {
+			Unregister(this as T);
+		}
+
+		/// <summary>Makes <paramref name="instance"/> the instance, unless there is one already.</summary>
+		internal static void Register(T instance)
+		{
+			if (_instance == null) {
+				_instance = instance;
+			}
+		}
+
+		internal static void Unregister(T instance)
+		{
+			if (_instance == instance) {
 				_instance = null;
 			}
 		}

@@ -67,7 +67,8 @@ namespace MELROREN.Properties
 		public void Deserialize(Dictionary<string, object> storage)
 		{
 			foreach (var name in storage.Keys) {
-				GetOverriddenProperties(name).Deserialize(StorageHelpers.SubDictionary.GetOrCreate(storage, name));
+				var layerStorage = StorageHelpers.DictionaryField.Get(storage, new Dictionary<string, object>(), name);
+				GetOverriddenProperties(name).Deserialize(layerStorage);
 			}
 		}
 
