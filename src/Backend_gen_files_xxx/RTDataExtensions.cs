@@ -1,7 +1,6 @@
 using UnityEngine;
 using GameSparks.Api.Requests;
 using GameSparks.Api.Responses;
-using GameSparks.Api.Messages;
 using GameSparks.Core;
 using GameSparks.RT;
 

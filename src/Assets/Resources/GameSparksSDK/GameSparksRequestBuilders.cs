@@ -785,4 +785,51 @@ namespace GameSparks.Api.Requests{
 			return this;
 		}
 	}
+	public class LogEventRequest_UpdateGameVersion : GSTypedRequest<LogEventRequest_UpdateGameVersion,LogEventResponse>
+	{
+		public LogEventRequest_UpdateGameVersion() : base("LogEventRequest"){
+			request.AddString("eventKey", "UpdateGameVersion");
+		}
+		
+		override protected GSTypedResponse BuildResponse(GSObject response)
+		{
+			return new LogEventResponse((GSData)response);
+		}
+		
+		public LogEventRequest_UpdateGameVersion Set_Version( string value )
+		{
+			request.AddString("Version", value);
+			return this;
+		}
+	}
+}
+
+namespace GameSparks.Api.Responses{
+	using GameSparks.Core;
+	
+	public class _LeaderboardEntry_GlobalScoreLB
+	{
+		private GSData response;
+		
+		public _LeaderboardEntry_GlobalScoreLB(GSData data)
+		{
+			response = data;
+		}
+		
+		public string UserName{
+			get{return response.GetString("userName");}
+		}
+		public string UserId{
+			get{return response.GetString("userId");}
+		}
+		public long? Rank{
+			get{return response.GetLong("rank");}
+		}
+		public long? Points{
+			get{return response.GetLong("Points");}
+		}
+		public string Deck{
+			get{return response.GetString("Deck");}
+		}
+	}
 }

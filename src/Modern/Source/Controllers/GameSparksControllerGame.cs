@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using MELROREN.GameSparks;
 using MELROREN.Model;
 using GameSparks;
-using GameSparks.Api.Messages;
 using GameSparks.Api.Requests;
 using GameSparks.Api.Responses;
 using GameSparks.Core;

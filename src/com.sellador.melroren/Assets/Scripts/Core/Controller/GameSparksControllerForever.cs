@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using GameSparks;
-using GameSparks.Api.Messages;
 using MELROREN.GameSparks;
 
 namespace MELROREN.Controller

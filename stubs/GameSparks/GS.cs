@@ -1,0 +1,57 @@
+// Stand-in for the GameSparks SDK's connection (GS): it is available once a DefaultPlatform has started and the stand-in
+// server (GSServer) is online, sends each request to that server and answers at once, and keeps the signed-in player.
+using System;
+
+namespace GameSparks.Core
+{
+	public class GSPlatform
+	{
+		public string UserId { get; set; }
+		public string DeviceId { get; set; }
+		public string DeviceOS { get; set; }
+	}
+
+	public static class GS
+	{
+		public static event Action<bool> GameSparksAvailable;
+		public static event Action<string> GameSparksAuthenticated;
+
+		public static bool Available { get; private set; }
+
+		public static bool Authenticated { get; private set; }
+
+		public static GSPlatform GSPlatform { get; } = new GSPlatform();
+
+		/// <summary>Signs out and disconnects; the running DefaultPlatform connects again on its next frame.</summary>
+		public static void Reset()
+		{
+			Available = false;
+			Authenticated = false;
+			GSPlatform.UserId = null;
+		}
+
+		internal static void Connect()
+		{
+			if (Available || !GSServer.Instance.Online)
+				return;
+			Available = true;
+			if (GameSparksAvailable != null)
+				GameSparksAvailable(true);
+		}
+
+		internal static GSObject Send(GSRequestData request)
+		{
+			string reply = Available ? GSServer.Instance.Receive(request.JSON, Authenticated ? GSPlatform.UserId : null) : GSServer.Timeout;
+			GSObject response = new GSObject((System.Collections.Generic.IDictionary<string, object>)GSJson.From(reply));
+			string responseClass = response.GetString("@class");
+			if (!response.ContainsKey("error") && (responseClass == ".AuthenticationResponse" || responseClass == ".RegistrationResponse"))
+			{
+				GSPlatform.UserId = response.GetString("userId");
+				Authenticated = true;
+				if (GameSparksAuthenticated != null)
+					GameSparksAuthenticated(GSPlatform.UserId);
+			}
+			return response;
+		}
+	}
+}
