@@ -8,7 +8,6 @@ namespace GameSparks.Core
 	{
 		public string UserId { get; set; }
 		public string DeviceId { get; set; }
-		public string DeviceOS { get; set; }
 	}
 
 	public static class GS

@@ -67,7 +67,6 @@ namespace GameSparks.Api.Requests
 		public DeviceAuthenticationRequest() : base("DeviceAuthenticationRequest")
 		{
 			request.AddString("deviceId", GS.GSPlatform.DeviceId);
-			request.AddString("deviceOS", GS.GSPlatform.DeviceOS);
 		}
 
 		protected override GSTypedResponse BuildResponse(GSObject response) { return new AuthenticationResponse(response); }
