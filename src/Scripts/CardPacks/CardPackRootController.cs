@@ -1,15 +1,12 @@
 using MathCore;
-using SparkleConversationSystem;
 using IXBERO.AlertSystem;
 using System;
 using System.Collections.Generic;
-using MELROREN.BattleScene.Outcome;
 using MELROREN.Controller;
 using MELROREN.Model;
 using MELROREN.Properties;
 using MELROREN.Track;
 using MELROREN.Utilities;
-using UnityCodeEssentials.Extensions;
 using UnityEngine;
 using StorageHelpers;
 

@@ -1,4 +1,3 @@
-using MELROREN.BattleScene.Outcome;
 using MELROREN.Controller;
 using MELROREN.Utilities;
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using IXBERO.Core.Storage;
 using UnityEngine;
 
 namespace MELROREN.Model

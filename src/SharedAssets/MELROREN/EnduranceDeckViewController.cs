@@ -7,7 +7,6 @@ using MELROREN.Controller;
 using MELROREN.GameSparks;
 using MELROREN.Model;
 using MELROREN.SceneLoading;
-using MELROREN.Utils;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

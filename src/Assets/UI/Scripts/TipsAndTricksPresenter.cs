@@ -1,4 +1,3 @@
-using MELROREN.Story;
 using IXBERO.Core;
 using IXBERO.Core.Utilities;
 using IXBERO.Localization;

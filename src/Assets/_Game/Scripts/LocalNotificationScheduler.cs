@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using IXBERO.Assertions;
 using IXBERO.Localization;
 using IXBERO.Native2;
 using MELROREN.CardPacks;

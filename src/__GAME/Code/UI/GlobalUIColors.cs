@@ -1,4 +1,3 @@
-using MELROREN.Skirmish.Minigame.Magic;
 using UnityEngine;
 using static MELROREN.Properties.CardProperties;
 

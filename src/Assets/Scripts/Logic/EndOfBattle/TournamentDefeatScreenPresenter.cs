@@ -1,4 +1,3 @@
-using MELROREN.Active;
 using MELROREN.Audio;
 using MELROREN.Battle;
 using MELROREN.Effects;

@@ -5,8 +5,6 @@ using IXBERO.Localization;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using IXBERO.ArenaSystem;
-using MELROREN.Arenas;
 using MELROREN.Battle;
 using MELROREN.Controller;
 using MELROREN.UI;

@@ -5,7 +5,6 @@ using MELROREN.SceneLoading;
 using MELROREN.Tutorial;
 using MELROREN.UI;
 using IXBERO.Localization;
-using MELROREN.Calrofen;
 using MELROREN.Controller;
 using TMPro;
 

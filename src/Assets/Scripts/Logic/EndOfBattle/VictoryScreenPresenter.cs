@@ -1,4 +1,3 @@
-using MELROREN.Active;
 using MELROREN.Audio;
 using MELROREN.Battle;
 using MELROREN.CardPacks;
@@ -11,8 +10,6 @@ using IXBERO.Localization;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using IXBERO.ArenaSystem;
-using MELROREN.Arenas;
 using IXBERO.AlertSystem;
 
 namespace MELROREN.EndOfBattle {

@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using IXBERO.AlertSystem;
 using MELROREN.GameSparks;
 using IXBERO.Localization;
-using IXBERO.ViewSystem;
 namespace MELROREN.UI
 {
 	public class CommunityView : TabSystem.TabContentView

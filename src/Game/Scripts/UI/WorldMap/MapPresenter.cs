@@ -6,7 +6,6 @@ using MELROREN.ExtensionMethods;
 using MELROREN.Model;
 using MELROREN.MultiTouch;
 using MELROREN.Properties;
-using MELROREN.Utils;
 using UnityEngine;
 using UnityEngine.EventSystems;
 

@@ -6,15 +6,10 @@ using System.Collections.Generic;
 using IXBERO.UI;
 
 using MELROREN.Audio;
-using MELROREN.Utils;
 using MELROREN.UI.Shop;
-using MELROREN.Cards;
 using MELROREN.Properties;
-using MELROREN.Routine;
-using MELROREN.Logging;
 using MELROREN.IAP;
 using MELROREN.Controller;
-using MELROREN.Decks;
 
 namespace MELROREN.UI
 {

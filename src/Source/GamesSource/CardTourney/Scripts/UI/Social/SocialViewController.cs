@@ -1,14 +1,8 @@
 using System;
 using UnityEngine;
 
-using InteractableGalaxy.EventDispatcherPro;
-
 using IXBERO.UI;
 
-using MELROREN.Config;
-using MELROREN.UI.ListView;
-using MELROREN.UI.AdListView;
-using MELROREN.Clans;
 using MELROREN.UI.TabSystem;
 using MELROREN.Properties;
 

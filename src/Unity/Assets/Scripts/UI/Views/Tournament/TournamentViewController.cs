@@ -1,6 +1,5 @@
 using GameSparks;
 using GameSparks.Core;
-using IXBERO.Animations;
 using IXBERO.AlertSystem;
 using IXBERO.Localization;
 using IXBERO.UI;
