@@ -56,6 +56,20 @@ namespace UnityEngine
 		{
 			get { return Environment.MachineName; }
 		}
+
+		// One data folder stands for one device: its id is made once and kept there.
+		public static string deviceUniqueIdentifier
+		{
+			get
+			{
+				string file = System.IO.Path.Combine(Application.persistentDataPath, "deviceUniqueIdentifier");
+				if (!System.IO.File.Exists(file))
+				{
+					System.IO.File.WriteAllText(file, Guid.NewGuid().ToString("N"));
+				}
+				return System.IO.File.ReadAllText(file);
+			}
+		}
 	}
 
 	public static class Handheld
