@@ -23,12 +23,12 @@ namespace MELROREN.IAP
 
 			GoogleIABManager.purchaseSucceededEvent += GoogleIABManager_purchaseSucceededEvent;
 
-			IAP.init(androidPublicKey);
+			Prime31.IAP.init(androidPublicKey);
 		}
 
 		public void requestProductData(string[] iosProductIdentifiers, string[] androidSkus, Action<List<IAPProduct>> completionHandler)
 		{
-			IAP.requestProductData(iosProductIdentifiers, androidSkus, completionHandler);
+			Prime31.IAP.requestProductData(iosProductIdentifiers, androidSkus, completionHandler);
 		}
 
 		public void purchaseConsumableProduct(string productId, Action<bool, string, string> completionHandler)
@@ -71,7 +71,7 @@ namespace MELROREN.IAP
 			GoogleIABManager.consumePurchaseSucceededEvent += OnPurchaseSuccess;
 			GoogleIABManager.consumePurchaseFailedEvent += OnConsumeFailed;
 			GoogleIABManager.purchaseFailedEvent += OnPurchaseFailed;
-			IAP.purchaseConsumableProduct(productId, null);
+			Prime31.IAP.purchaseConsumableProduct(productId, null);
 		}
 
 		public void GetBillingSupported(Action<bool> callback)
