@@ -24,7 +24,8 @@
 // - DeckPower, answered to every event that carries a deck: the sum of the levels in that deck.
 // - CampaignBattleWon (and each win of CampaignBattlesWon) adds the battleground's PointsArena, or PointsBoss when the arena is the
 //   battleground's last, to the player's GlobalScoreLB score; winning the last arena adds a BossBattleWon entry {Territory}. Points
-//   and arena counts come from Properties["BattlegroundScoreSettings"].List[battleground - 1] = {PointsArena, PointsBoss, Arenas}.
+//   and arena counts come from Properties["BattlegroundScoreSettings"].List[battleground - 1] = {PointsArena, PointsBoss, Arenas}
+//   (by default two battlegrounds of three arenas, as in the shipped balance file).
 // - Tournament: entering starts at 0 trophies; a won match adds its TrophiesGainedOnWin, a lost one takes its TrophiesLostOnLoss
 //   (not below 0); League = index, in MinTrophies order, of the highest league whose MinTrophies <= trophies; a win that raises
 //   it adds a TournamentLeague entry {LeagueDisplayNumber = league count - index}. The opponent is the other entrant closest in
@@ -49,8 +50,8 @@ namespace GameSparks.Core
 		{
 			{ "BattlegroundScoreSettings", new Dictionary<string, object> { { "List", new List<object>
 			{
-				new Dictionary<string, object> { { "PointsArena", 10L }, { "PointsBoss", 30L }, { "Arenas", 5L } },
-				new Dictionary<string, object> { { "PointsArena", 20L }, { "PointsBoss", 60L }, { "Arenas", 5L } },
+				new Dictionary<string, object> { { "PointsArena", 10L }, { "PointsBoss", 30L }, { "Arenas", 3L } },
+				new Dictionary<string, object> { { "PointsArena", 20L }, { "PointsBoss", 60L }, { "Arenas", 3L } },
 			} } } },
 		};
 		public long PropertiesTimeToLiveSeconds = 3600;
