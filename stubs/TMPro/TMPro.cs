@@ -55,6 +55,10 @@ namespace TMPro
 		public Material fontMaterial { get; set; }
 
 		public TMP_TextInfo textInfo { get; } = new TMP_TextInfo();
+
+		public void ForceMeshUpdate()
+		{
+		}
 	}
 
 	public class TextMeshProUGUI : TMP_Text

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using MELROREN.Controller;
 using MELROREN.Model;
-using MELROREN.UI.Tweening;
+using MELROREN.Tweening;
 using MELROREN.Utilities;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -1,4 +1,4 @@
-using Tweening;
+using MELROREN.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
 

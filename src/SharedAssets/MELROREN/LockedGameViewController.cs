@@ -2,7 +2,6 @@ using MELROREN.GameSparks;
 using MELROREN.SceneLoading;
 using UnityEngine;
 using TMPro;
-using MELROREN.Utils;
 using IXBERO.Localization;
 
 namespace MELROREN.UI

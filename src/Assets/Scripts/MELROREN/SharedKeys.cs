@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Assets.Scripts.MELROREN.AppData;
+using static Assets.Scripts.MELROREN.AppData;
 using IXBERO.Localization;
 using MELROREN.Controller;
 using MELROREN.Properties;

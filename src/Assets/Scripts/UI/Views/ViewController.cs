@@ -159,10 +159,10 @@ namespace MELROREN.UI
                 handler = (anim) =>
                 {
                     if (onCompletionEventHandler != null) onCompletionEventHandler(anim);
-                    animation.AnimationCompletedHandler -= handler;
+                    animation.AnimationCompletedEvent -= handler;
                 };
 
-                animation.AnimationCompletedHandler += handler;
+                animation.AnimationCompletedEvent += handler;
             }
             else if (onCompletionEventHandler != null)
             {

@@ -1,7 +1,7 @@
 using System;
 
 using MELROREN.Utilities;
-using Tweening;
+using MELROREN.Tweening;
 
 using UnityEngine;
 using UnityEngine.UI;

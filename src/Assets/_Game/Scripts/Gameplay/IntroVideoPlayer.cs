@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using IXBERO.Localization;
-using IXBERO.Localization.LanguageSelector;
 using UnityEngine.SceneManagement;
 using TMPro;
 

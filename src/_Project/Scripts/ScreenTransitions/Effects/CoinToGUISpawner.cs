@@ -1,5 +1,5 @@
 using UnityEngine;
-using Tweening;
+using MELROREN.Tweening;
 
 namespace MELROREN.Effects
 {
