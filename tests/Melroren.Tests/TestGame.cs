@@ -14,15 +14,14 @@ namespace Melroren.Tests
 			get { return Resources.Load<TextAsset>("Balancing/properties").text; }
 		}
 
-		/// <summary>Resets the engine and points the data folder at a new empty folder (the one of the previous device is deleted).</summary>
+		// Inside the Engine collection's data folder, which is deleted after the tests.
+		private static readonly string Devices = Path.Combine(Application.persistentDataPath, "devices");
+
+		/// <summary>Resets the engine and points the data folder at a new empty folder.</summary>
 		public static void NewDevice()
 		{
 			EngineHost.Reset();
-			string devices = Path.Combine(Path.GetTempPath(), "melroren-test-devices");
-			if (Directory.Exists(devices)) {
-				Directory.Delete(devices, true);
-			}
-			Environment.SetEnvironmentVariable("MELROREN_DATA_PATH", Path.Combine(devices, Guid.NewGuid().ToString("N")));
+			Environment.SetEnvironmentVariable("MELROREN_DATA_PATH", Path.Combine(Devices, Guid.NewGuid().ToString("N")));
 		}
 
 		public static void Start(Dictionary<string, object> gameStorageOverride = null)
