@@ -1,0 +1,119 @@
+using IXBERO.AlertSystem;
+using IXBERO.AlertSystem.Animation;
+using IXBERO.Localization;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Melroren.Tests
+{
+	[Collection("Engine")]
+	public class AlertTests
+	{
+		public AlertTests()
+		{
+			EngineHost.Reset();
+		}
+
+		static GameObject Child(string name, Transform parent)
+		{
+			var child = new GameObject(name, typeof(RectTransform));
+			child.transform.SetParent(parent, false);
+			return child;
+		}
+
+		static void AddAnimation(GameObject gameObject, string key, CanvasGroup target)
+		{
+			var animation = gameObject.AddComponent<UIAnimation>();
+			EngineHost.SetField(animation, "key", key);
+			EngineHost.SetField(animation, "duration", 0.2f);
+			EngineHost.SetField(animation, "target", target);
+		}
+
+		// The generic alert prefab as the scene holds it: a canvas with a message, a button template, a close button and
+		// its show and hide animations.
+		static GenericAlert GenericAlertPrefab()
+		{
+			var root = new GameObject("GenericAlert", typeof(RectTransform));
+			root.SetActive(false);
+			var alert = root.AddComponent<GenericAlert>();
+			var canvasGroup = root.AddComponent<CanvasGroup>();
+			var button = Child("Button", root.transform).AddComponent<Button>();
+			Child("Label", button.transform).AddComponent<TextMeshProUGUI>();
+			var animations = Child("Animations", root.transform);
+			AddAnimation(animations, "Alert.Show", canvasGroup);
+			AddAnimation(animations, "Alert.Hide", canvasGroup);
+
+			EngineHost.SetField(alert, "canvas", root.AddComponent<Canvas>());
+			EngineHost.SetField(alert, "canvasGroup", canvasGroup);
+			EngineHost.SetField(alert, "windowRect", root.transform);
+			EngineHost.SetField(alert, "animationsObject", animations);
+			EngineHost.SetField(alert, "message", Child("Message", root.transform).AddComponent<TextMeshProUGUI>());
+			EngineHost.SetField(alert, "buttonPrefab", button);
+			EngineHost.SetField(alert, "buttonContainer", Child("Buttons", root.transform).transform);
+			EngineHost.SetField(alert, "closeButton", Child("Close", root.transform).AddComponent<Button>());
+			return alert;
+		}
+
+		static AlertController AlertControllerWith(Alert prefab, out GameObject overlay)
+		{
+			var gameObject = new GameObject("Alerts");
+			gameObject.SetActive(false);
+			var controller = gameObject.AddComponent<AlertController>();
+			overlay = Child("Overlay", gameObject.transform);
+			overlay.SetActive(false);
+			overlay.AddComponent<Canvas>();
+			AddAnimation(overlay, "Fade", overlay.AddComponent<CanvasGroup>());
+
+			EngineHost.SetField(controller, "overlay", overlay);
+			EngineHost.SetField(controller, "alertCamera", new GameObject("AlertCamera").AddComponent<Camera>());
+			EngineHost.SetField(controller, "alertPrefabs", new[] { prefab });
+			gameObject.SetActive(true);
+			return controller;
+		}
+
+		static void Frames(int count)
+		{
+			for (int i = 0; i < count; i++)
+			{
+				EngineHost.Frame(0.1f);
+			}
+		}
+
+		static Button ShownButton(Alert alert)
+		{
+			return alert.transform.Find("Buttons").GetComponentInChildren<Button>();
+		}
+
+		[Fact]
+		public void SecondAlertWaitsForTheFirstAndBothHideInTurn()
+		{
+			AlertController controller = AlertControllerWith(GenericAlertPrefab(), out GameObject overlay);
+			var alert = (GenericAlert)controller.GetAlert<GenericAlert>();
+			var message = alert.transform.Find("Message").GetComponent<TextMeshProUGUI>();
+
+			controller.Show<GenericAlert>(a => a.LookLikeOkAlert("you_need_more_coins".Key()));
+			controller.Show<GenericAlert>(a => a.LookLikeOkAlert("you_need_more_diamonds".Key()));
+			Frames(3);
+
+			Assert.Equal(AlertStatus.Shown, alert.Status);
+			Assert.Equal("You need more coins.", message.text);
+			Assert.Equal("OK", ShownButton(alert).GetComponentInChildren<TextMeshProUGUI>().text);
+
+			ShownButton(alert).onClick.Invoke();
+			Frames(5);
+
+			Assert.Equal(AlertStatus.Shown, alert.Status);
+			Assert.Equal("You need more diamonds.", message.text);
+			Assert.Single(alert.transform.Find("Buttons").GetComponentsInChildren<Button>());
+
+			ShownButton(alert).onClick.Invoke();
+			Frames(5);
+
+			Assert.False(controller.IsAlertShowing());
+			Assert.False(alert.gameObject.activeSelf);
+			Assert.False(overlay.activeSelf);
+		}
+	}
+}
