@@ -17,7 +17,8 @@ namespace MELROREN.UI
 
         private void Awake()
         {
-            SetReason(LockReason.NewVersionAvailable);
+            var sceneData = Loader.CurrentSceneData as LockedGameSceneData;
+            SetReason(sceneData != null ? sceneData.Reason : LockReason.NewVersionAvailable);
         }
 
         public void SetReason(LockReason reason)
