@@ -1,0 +1,105 @@
+using System.Collections.Generic;
+using MELROREN.Controller;
+
+namespace MELROREN.Tutorial
+{
+    /// <summary>
+    /// Keeps which tutorials the player has finished (by name: the tutorial's class name), the one that is running, and the
+    /// tutorial rewards and badges already given. The tutorials report to it when they start and end.
+    /// </summary>
+    public class TutorialController : IController
+    {
+        private const string FinishedTutorialsKey = "FinishedTutorials";
+        private const string TutorialCardPack2GivenKey = "TutorialCardPack2Given";
+        private const string StoreBadgeShownKey = "StoreBadgeShown";
+        private const string CardCollectionBadgeShownKey = "CardCollectionBadgeShown";
+
+        /// <summary>The battle tutorials a new player plays first, in order.</summary>
+        private static readonly string[] BattleTutorials = { "BattleTutorial_03" };
+
+        private List<string> _finishedTutorials;
+
+        public TutorialController(Dictionary<string, object> storage)
+        {
+            Deserialize(storage);
+        }
+
+        /// <summary>The name of the tutorial that is running, or null.</summary>
+        public string CurrentTutorial { get; private set; }
+
+        public bool IsTutorialCardPack2Given { get; set; }
+
+        public bool StoreBadgeShown { get; private set; }
+
+        public bool CardCollectionBadgeShown { get; private set; }
+
+        public bool ShouldStartBattleTutorial()
+        {
+            foreach (string tutorial in BattleTutorials)
+            {
+                if (!HasFinishedTutorial(tutorial))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        public bool HasFinishedTutorial(string tutorialName)
+        {
+            return _finishedTutorials.Contains(tutorialName);
+        }
+
+        public void StartTutorial(string tutorialName)
+        {
+            CurrentTutorial = tutorialName;
+        }
+
+        public void EndCurrentTutorial(bool markAsFinished)
+        {
+            if (markAsFinished)
+            {
+                MarkCurrentTutorialAsFinished();
+            }
+            CurrentTutorial = null;
+        }
+
+        public void MarkCurrentTutorialAsFinished()
+        {
+            if (CurrentTutorial != null && !_finishedTutorials.Contains(CurrentTutorial))
+            {
+                _finishedTutorials.Add(CurrentTutorial);
+            }
+        }
+
+        public void SetStoreBadgeShown()
+        {
+            StoreBadgeShown = true;
+        }
+
+        public void SetCardCollectionBadgeShown()
+        {
+            CardCollectionBadgeShown = true;
+        }
+
+        public void Delete() { }
+
+        private void Deserialize(Dictionary<string, object> storage)
+        {
+            _finishedTutorials = StorageHelpers.SubList<string>.DeserializeOrCreateList(storage, FinishedTutorialsKey);
+            IsTutorialCardPack2Given = StorageHelpers.DictionaryField.Get(storage, false, TutorialCardPack2GivenKey);
+            StoreBadgeShown = StorageHelpers.DictionaryField.Get(storage, false, StoreBadgeShownKey);
+            CardCollectionBadgeShown = StorageHelpers.DictionaryField.Get(storage, false, CardCollectionBadgeShownKey);
+        }
+
+        public Dictionary<string, object> Serialize()
+        {
+            var storage = new Dictionary<string, object>();
+            StorageHelpers.DictionaryField.Set(storage, FinishedTutorialsKey, StorageHelpers.SubList<string>.ToStorage(_finishedTutorials));
+            StorageHelpers.DictionaryField.Set(storage, TutorialCardPack2GivenKey, IsTutorialCardPack2Given);
+            StorageHelpers.DictionaryField.Set(storage, StoreBadgeShownKey, StoreBadgeShown);
+            StorageHelpers.DictionaryField.Set(storage, CardCollectionBadgeShownKey, CardCollectionBadgeShown);
+            return storage;
+        }
+    }
+}
