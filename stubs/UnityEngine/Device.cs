@@ -30,6 +30,14 @@ namespace UnityEngine
 		{
 			get { return 1920; }
 		}
+
+		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+	}
+
+	public static class SleepTimeout
+	{
+		public const int NeverSleep = -1;
+		public const int SystemSetting = -2;
 	}
 
 	public class Gyroscope

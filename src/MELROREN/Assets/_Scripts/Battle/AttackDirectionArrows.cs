@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using MELROREN.Model;
 using MELROREN.ExtensionMethods;
+using MELROREN.Properties;
 
 namespace MELROREN.Battle
 {

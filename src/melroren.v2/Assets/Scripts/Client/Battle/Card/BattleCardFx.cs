@@ -1,4 +1,3 @@
-using Assets.Scripts.Common.Util;
 using MELROREN.Effects;
 using MELROREN.Properties;
 using UnityEngine;

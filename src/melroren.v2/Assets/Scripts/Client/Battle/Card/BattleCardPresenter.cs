@@ -14,7 +14,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using Constants = MELROREN.Properties.Constants;
+using Constants = MELROREN.Constants;
 
 namespace MELROREN.Battle.Card {
 	public class BattleCardPresenter : MonoBehaviour, IPointerClickHandler {
