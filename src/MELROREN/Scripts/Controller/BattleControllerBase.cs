@@ -488,9 +488,9 @@ namespace MELROREN.Controller
 							var isNewCard = !(defendingCard == attack.DefendingCard);
 							if( attack.DamageOverTime.TargetSpecific() && isNewCard )
 								continue;
-							if( attack.DamageOverTime.DealDamage(CurrentTime) )
+							if( attack.DamageOverTime.DealDamage(CurrentTime - attack.StartTime) )
 								AddRecurringAttack( attack, attack.DamageOverTime );
-							if( attack.DamageOverTime.IsFinished(CurrentTime) )
+							if( attack.DamageOverTime.IsFinished(CurrentTime - attack.StartTime) )
 								BattlePresenter.ReceiveRecurringEffect( attack.Defender, attack.ToIndex, attack.DamageOverTime.Trait );
 						}
 						
