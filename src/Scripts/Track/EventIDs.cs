@@ -28,6 +28,8 @@ namespace MELROREN.Track
         public static readonly EventIDs EnduranceBattleLost = new EventIDs("endurance", "lost_{0}_{1}");
         public static readonly EventIDs EnduranceRewardRerolled = new EventIDs("endurance", "reward_rerolled_{0}_{1}");
 
+        public static readonly EventIDs GameSparksEvent = new EventIDs("gamesparks", "{0}", "{0}");
+
         public static readonly EventIDs FeedCardRequested = new EventIDs("feed", "card_requested_{0}", "{0}");
         public static readonly EventIDs FeedCardDonated = new EventIDs("feed", "card_donated_{0}", "{0}");
 

@@ -72,7 +72,7 @@ namespace MELROREN.GameSparks {
 			}
 		}
 
-		private static System.Collections.Generic.List<MELROREN.Model.Reward> GSDataToRewards(GSData rewardData)
+		internal static System.Collections.Generic.List<MELROREN.Model.Reward> GSDataToRewards(GSData rewardData)
 		{
 			var result = new List<Reward>();
 

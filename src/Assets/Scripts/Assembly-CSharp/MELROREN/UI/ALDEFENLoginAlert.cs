@@ -92,7 +92,7 @@ namespace MELROREN.UI
 			_auth.SwitchUser (usernameField.text, passwordField.text, LoginCallback);
 		}
 
-		private void LoginCallback(GameSparks.GameSparksControllerBase.Result result)
+		private void LoginCallback(GameSparksControllerBase.Result result)
 		{
 			if (this == null)
 			{

@@ -1,3 +1,4 @@
+using GameSparks;
 using IXBERO.AlertSystem;
 using IXBERO.Localization;
 using MELROREN.Controller;

@@ -1,3 +1,4 @@
+using GameSparks;
 using IXBERO.AlertSystem;
 using IXBERO.Localization;
 using MELROREN.Controller;
@@ -88,20 +89,20 @@ namespace MELROREN.UI
 			toggleTermsOfService.interactable = false;
 		}
 
-		private void ShowErrorPopup(GameSparks.GSError error)
+		private void ShowErrorPopup(GSError error)
 		{
 			switch (error)
 			{
-				case GameSparks.GSError.NoConnection:
-				case GameSparks.GSError.Other:
+				case GSError.NoConnection:
+				case GSError.Other:
 					AlertController.Instance.Show<GenericAlert> (
 						alert => alert.LookLikeOkAlert(Localization.Key("quanotro.general_error")));
 					break;
-				case GameSparks.GSError.UsernameTaken:
+				case GSError.UsernameTaken:
 					AlertController.Instance.Show<GenericAlert> (
 						alert => alert.LookLikeOkAlert(Localization.Key("quanotro.create.duplicate_playername")));
 					break;
-				case GameSparks.GSError.InvalidUserOrPassword:
+				case GSError.InvalidUserOrPassword:
 					AlertController.Instance.Show<GenericAlert> (
 						alert =>alert.LookLikeOkAlert(Localization.Key("ALDEFEN_INVALID_USERNAME_OR_PASSWORD")));
 					break;
