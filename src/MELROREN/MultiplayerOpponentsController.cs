@@ -92,6 +92,10 @@ namespace MELROREN.Controller
                             {
                                 Debug.LogErrorFormat("Error downloading user props: {0}", result.Response);
                             }
+                            else
+                            {
+                                ReadOpponents(props);
+                            }
                             
                             if (callback != null)
                             {
@@ -126,6 +130,28 @@ namespace MELROREN.Controller
         public void ClearOpponentCache()
         {
             _availableOpponents.Clear();
+        }
+
+        private void ReadOpponents(Dictionary<string, string> props)
+        {
+            _availableOpponents.Clear();
+            int total;
+            string totalText;
+            props.TryGetValue(TotalOpponentsKey, out totalText);
+            int.TryParse(totalText, out total);
+            for (int i = 0; i < total; ++i)
+            {
+                string opponentKey = string.Format(OpponentKeyFormat, i);
+                List<PlayerCard> deck;
+                CreateDeckFromProps(props[string.Format(DeckKeyFormat, opponentKey)], out deck);
+                _availableOpponents.Add(OnlinePlayer.Create(deck,
+                    int.Parse(props[string.Format(LevelKeyFormat, opponentKey)]),
+                    props[string.Format(NameKeyFormat, opponentKey)],
+                    int.Parse(props[string.Format(TrophiesKeyFormat, opponentKey)]),
+                    int.Parse(props[string.Format(TrophiesDeltaWinKeyFormat, opponentKey)]),
+                    int.Parse(props[string.Format(TrophiesDeltaLoseKeyFormat, opponentKey)]),
+                    null));
+            }
         }
 
         private bool CreateDeckFromProps(string props, out List<PlayerCard> deck)
