@@ -233,7 +233,32 @@ namespace UnityEngine
 
 	public class PolygonCollider2D : Collider2D
 	{
-		public Bounds bounds { get; internal set; }
+		Vector2[] m_Path = new Vector2[0];
+
+		// The world-space box around the path's points.
+		public Bounds bounds
+		{
+			get
+			{
+				if (m_Path.Length == 0)
+				{
+					return new Bounds { center = transform.position };
+				}
+				Vector3 min = transform.TransformPoint(m_Path[0]), max = min;
+				foreach (Vector2 point in m_Path)
+				{
+					Vector3 p = transform.TransformPoint(point);
+					min = new Vector3(Mathf.Min(min.x, p.x), Mathf.Min(min.y, p.y), Mathf.Min(min.z, p.z));
+					max = new Vector3(Mathf.Max(max.x, p.x), Mathf.Max(max.y, p.y), Mathf.Max(max.z, p.z));
+				}
+				return new Bounds { center = (min + max) / 2f, size = max - min };
+			}
+		}
+
+		public void SetPath(int index, Vector2[] points)
+		{
+			m_Path = points;
+		}
 	}
 
 	public static class Physics
