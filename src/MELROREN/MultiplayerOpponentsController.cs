@@ -94,6 +94,7 @@ namespace MELROREN.Controller
                             }
                             else
                             {
+                                RootController.Instance.WebController.LastUserPropsResponse = props;
                                 ReadOpponents(props);
                             }
                             

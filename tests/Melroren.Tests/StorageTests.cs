@@ -33,7 +33,7 @@ namespace Melroren.Tests
 		[Fact]
 		public void GameSaveIsWrittenEveryTenSecondsAndReadBackAfterTheStorageIsLoadedAgain()
 		{
-			var player = SubDictionary.GetOrCreate(Storage.Get(StorageLifecycle.Game).Root, "PlayerData");
+			var player = SubDictionary.GetOrCreate(Storage.Get(StorageLifecycle.Game).Root, "Stored");
 			DictionaryField.Set(player, "Level", 3);
 			DictionaryField.Set(player, "Health", 12.5f);
 			DictionaryField.Set(player, "Rarity", CardProperties.CardRarity.Epic);
@@ -50,7 +50,7 @@ namespace Melroren.Tests
 			EngineHost.Frame(1f);
 			Storage.Get(StorageLifecycle.Session).Load();
 
-			player = SubDictionary.GetOrCreate(SavedGame(), "PlayerData");
+			player = SubDictionary.GetOrCreate(SavedGame(), "Stored");
 			Assert.Equal(3, DictionaryField.Get(player, 0, "Level"));
 			Assert.Equal(12.5f, DictionaryField.Get(player, 0f, "Health"));
 			Assert.Equal(CardProperties.CardRarity.Epic, DictionaryField.Get(player, CardProperties.CardRarity.Common, "Rarity"));

@@ -6,7 +6,6 @@ namespace MELROREN.CardPacks
     using System.Collections.Generic;
     using Controller;
     using Model;
-    using Model.Player;
     using Properties;
     using IXBERO.Core.Utilities;
     using static ExtensionMethods.ExtensionMethods;
@@ -135,7 +134,7 @@ namespace MELROREN.CardPacks
 
         public void Apply()
         {
-            var batch = new ResourceBatch();
+            var batch = new Player.ResourceBatch();
             foreach (var effect in Effects)
             {
                 if (effect != null)
@@ -237,7 +236,7 @@ namespace MELROREN.CardPacks
             }
 
             HighestUnlockedBattlegroundNumber = Math.Min(number, RootController.Instance.CampaignController
-                .HighestTerritoryIndex());
+                .HighestTerritoryIndex() + 1);
         }
 
         private void CreateEffectsTutorial()

@@ -8,6 +8,7 @@ using IXBERO.Storage;
 using StorageHelpers;
 using MELROREN.CardPacks;
 using MELROREN.ExtensionMethods;
+using MELROREN.Utilities;
 using UnityEngine;
 
 namespace MELROREN.GameSparks {

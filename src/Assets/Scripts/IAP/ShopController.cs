@@ -563,7 +563,7 @@ namespace MELROREN.IAP
 
                 Tracking.Instance.TrackValueEvent(EventIDs.CardpackPurchase, cardPack.DiamondsCost, cardPackProperties.BaseKey);
 
-                RootController.Instance.CardPackController.OpenBoughtCardPack(cardPack.CardPackType, GetIndexForTypeIncludingOffset(cardPackProperties));
+                RootController.Instance.CardPackController.OpenBoughtCardPack(cardPack.CardPackType, GetIndexForTypeIncludingOffset(cardPackProperties) + 1);
 
                 FinishBuyingItem();
             }
@@ -807,7 +807,7 @@ namespace MELROREN.IAP
         private int GetIndexForTypeIncludingOffset(CardPackProperties props)
         {
             int offset = props.ShopBattlegroundOffset;
-            return Math.Min(RootController.Instance.CampaignController.GetHighestUnlockedTerritory().Number + offset,
+            return Math.Min(RootController.Instance.CampaignController.GetHighestUnlockedTerritory().Index + offset,
                 RootController.Instance.CampaignController.HighestTerritoryIndex());
         }
 

@@ -25,6 +25,12 @@ namespace MELROREN
         
         private void OnApplicationPause(bool pauseStatus)
         {
+            var inst = RootController.Instance;
+            if (inst != null)
+            {
+                inst.GameStats.OnApplicationPause(pauseStatus);
+            }
+
             if (pauseStatus)
             {
                 SaveGame();
