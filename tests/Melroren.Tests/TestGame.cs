@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using IXBERO.Storage;
+using MELROREN;
 using MELROREN.Controller;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 namespace Melroren.Tests
 {
@@ -27,6 +30,28 @@ namespace Melroren.Tests
 		public static void Start(Dictionary<string, object> gameStorageOverride = null)
 		{
 			RootController.Create(BalanceText, gameStorageOverride);
+		}
+
+		/// <summary>Starts the app again on the same device: the engine is new and the saves are read from disk.</summary>
+		public static void Restart()
+		{
+			EngineHost.Reset();
+			foreach (StorageLifecycle lifecycle in Enum.GetValues(typeof(StorageLifecycle))) {
+				Storage.Get(lifecycle).Load();
+			}
+		}
+
+		/// <summary>Creates the first scene's First as Unity does, with the balance text, and runs frames until the scene it loads.</summary>
+		public static string StartFirstScene(string balanceText = null)
+		{
+			var initializers = new GameObject("initializers");
+			initializers.SetActive(false);
+			var first = new GameObject("First").AddComponent<First>();
+			EngineHost.SetField(first, "propertiesAsset", new TextAsset(balanceText ?? BalanceText));
+			EngineHost.SetField(first, "initializers", initializers);
+			EngineHost.Frame(0.1f);
+			EngineHost.Frame(0.1f);
+			return SceneManager.GetActiveScene().name;
 		}
 	}
 }
