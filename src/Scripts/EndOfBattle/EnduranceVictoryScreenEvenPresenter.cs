@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using IXBERO.Localization;
 using MELROREN.CardPacks;
 using MELROREN.ExtensionMethods;
 using MELROREN.Properties;

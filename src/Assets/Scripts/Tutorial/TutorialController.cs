@@ -22,7 +22,11 @@ namespace MELROREN.Tutorial
         public TutorialController(Dictionary<string, object> storage)
         {
             Deserialize(storage);
+            AbilitiesTutorial = new AbilitiesTutorial(this);
         }
+
+        /// <summary>Explains the traits of the opponent's cards within the tutorial that is running.</summary>
+        public AbilitiesTutorial AbilitiesTutorial { get; private set; }
 
         /// <summary>The name of the tutorial that is running, or null.</summary>
         public string CurrentTutorial { get; private set; }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using MELROREN.Controller;
 using MELROREN.Properties;
 using UnityEngine;
 
@@ -7,7 +8,7 @@ namespace MELROREN.Model
 	/// <summary>
 	/// A PlayerCard while it is on the table: its health, its deployment and attack timers, and the one-shot powers it has used.
 	/// </summary>
-	public class BattleCard
+	public class BattleCard : ICard
 	{
 		private readonly List<CardProperties.Trait> _claimedPowers = new List<CardProperties.Trait>();
 		private float _stunSecondsLeft;
@@ -77,6 +78,14 @@ namespace MELROREN.Model
 		public bool HasStunLeft { get { return HasPowerLeft(CardProperties.Trait.Stun); } }
 
 		public bool HasPoisonLeft { get { return HasPowerLeft(CardProperties.Trait.Poison); } }
+
+		/// <summary>
+		/// The poison this card inflicts: a new one on each get, since each counts its own ticks.
+		/// </summary>
+		public DamageOverTime PoisonInfliction
+		{
+			get { return new DamageOverTime(CardProperties.Trait.Poison, Properties.GetPoisonDamageAtLevel(Level), Properties.PoisonTicks, Properties.PoisonTickDurationInSeconds); }
+		}
 
 		#endregion
 

@@ -36,6 +36,11 @@ namespace IXBERO.Localization
 			{
 				return rawString == null ? null : rawString.Translate ();
 			}
+
+			public static implicit operator RawString (string text)
+			{
+				return text == null ? null : Literal (text);
+			}
 		}
 
 		/// <summary>
