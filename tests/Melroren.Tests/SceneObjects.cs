@@ -19,6 +19,12 @@ namespace Melroren.Tests
 		private readonly Dictionary<string, GameObject> _builtPrefabs = new Dictionary<string, GameObject>();
 		private readonly Transform _prefabRoot;
 
+		/// <summary>Where prefabs are kept: inactive, so that only their instances run.</summary>
+		public Transform PrefabRoot
+		{
+			get { return _prefabRoot; }
+		}
+
 		public SceneObjects()
 		{
 			var holder = new GameObject("Prefabs");
@@ -49,9 +55,7 @@ namespace Melroren.Tests
 
 		public T Add<T>(string name, Transform parent = null) where T : Component
 		{
-			var gameObject = new GameObject(name);
-			gameObject.transform.SetParent(parent, false);
-			return (T)Fill(gameObject.AddComponent(typeof(T)));
+			return (T)NewComponent(typeof(T), name, parent);
 		}
 
 		public object Fill(object target)
@@ -86,25 +90,26 @@ namespace Melroren.Tests
 				if (!_arrayLengths.TryGetValue(key, out length) && !_arrayLengths.TryGetValue(name, out length))
 					length = 1;
 				var array = Array.CreateInstance(elementType, length);
-				for (int i = 0; i < length; i++)
+				for (int i = 0; i < length && !elementType.IsValueType; i++)
 					array.SetValue(Create(elementType, key, name + i, parent, owner), i);
 				return type.IsArray ? array : Activator.CreateInstance(type, array);
 			}
 			if (type == typeof(AnimationCurve))
 				return AnimationCurve.EaseInOut(0, 0, 1, 1);
+			if (type == typeof(Transform))
+				return Child(name, parent).transform;
 			if (type == typeof(GameObject))
 				return _prefabs.ContainsKey(key) || _prefabs.ContainsKey(name) ? BuildPrefab(key, name) : Child(name, parent);
 			if (typeof(Component).IsAssignableFrom(type))
 			{
 				if (type.IsAbstract || type.IsInstanceOfType(owner))
 					return null;
-				var component = Child(name, parent).AddComponent(type);
-				if (component is Renderer)
-					((Renderer)component).materials = new[] { NewAsset<Material>(), NewAsset<Material>() };
-				return Fill(component);
+				return NewComponent(type, name, parent);
 			}
 			if (type == typeof(Texture2D))
 				return new Texture2D(1, 1);
+			if (type.IsClass && type.IsDefined(typeof(SerializableAttribute), false) && type.Assembly != typeof(object).Assembly && !typeof(Delegate).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null)
+				return Fill(Activator.CreateInstance(type));
 			if (typeof(UnityEngine.Object).IsAssignableFrom(type) && !type.IsAbstract)
 			{
 				var asset = Activator.CreateInstance(type, true);
@@ -119,11 +124,27 @@ namespace Melroren.Tests
 			GameObject prefab;
 			if (!_builtPrefabs.TryGetValue(componentKey, out prefab))
 			{
-				prefab = Child(name, _prefabRoot);
-				Fill(prefab.AddComponent(_prefabs[componentKey]));
+				prefab = NewComponent(_prefabs[componentKey], name, _prefabRoot).gameObject;
 				_builtPrefabs[componentKey] = prefab;
 			}
 			return prefab;
+		}
+
+		// Filled while inactive, so that its Awake and OnEnable find their references, as after a scene load.
+		private Component NewComponent(Type type, string name, Transform parent)
+		{
+			var gameObject = Child(name, parent);
+			gameObject.SetActive(false);
+			var component = gameObject.AddComponent(type);
+			if (component is Renderer)
+			{
+				var renderer = (Renderer)component;
+				renderer.materials = new[] { NewAsset<Material>(), NewAsset<Material>() };
+				renderer.sharedMaterial = renderer.material = renderer.materials[0];
+			}
+			Fill(component);
+			gameObject.SetActive(true);
+			return component;
 		}
 
 		private static GameObject Child(string name, Transform parent)

@@ -1,0 +1,169 @@
+using System;
+using System.Collections.Generic;
+using IXBERO.AlertSystem;
+using IXBERO.AlertSystem.Animation;
+using MELROREN.Battle;
+using MELROREN.Battle.Card;
+using MELROREN.Controller;
+using MELROREN.EndOfBattle;
+using MELROREN.Effects;
+using MELROREN.Properties;
+using MELROREN.UI;
+using UnityEngine;
+
+namespace Melroren.Tests
+{
+	/// <summary>
+	/// The BattleView scene's objects as the scene holds them: the entry point, one inactive controller with its AI and end
+	/// screens per kind of battle, the battle presenter with its table, hand and stack slots under the battle root, the
+	/// alerts and the wake lock. Created inactive, then activated, as a loaded scene is.
+	/// </summary>
+	public class BattleView
+	{
+		public BattleSceneEntryPoint EntryPoint;
+		public BattlePresenter Presenter;
+		public BattleControllerCheckpoint Checkpoint;
+		public BattleControllerEndurance Endurance;
+		public BattleControllerTournament Tournament;
+		public BattleControllerTutorial Tutorial;
+		public BattleCardSlot[] PlayerSlots;
+
+		public static BattleView Create()
+		{
+			var view = new BattleView();
+			var root = new GameObject("BattleView");
+			root.SetActive(false);
+			var objects = new SceneObjects()
+				.Prefab("BattleCardSlot.cardPrefab", typeof(BattleCardPresenter))
+				.Prefab("HandCardSlot.cardPrefab", typeof(HandCardPresenter))
+				.Prefab("StackCardSlot.cardPrefab", typeof(StackCardPresenter))
+				.Prefab("attackEffectPrefab", typeof(AttackEffectPresenter))
+				.Prefab("deathEffectPrefab", typeof(ParticleSystem))
+				.Length("StackPresenter.cardPresenters", 3)
+				.Length("TraitIconList.traitPresenters", 0).Length("segments", 10).Length("damageTakenPresenters", 3)
+				.Length("frameImages2D", 4).Length("backImages2D", 4).Length("frameImages3D", 4).Length("backImages3D", 4);
+
+			objects.Share(TraitIcons(objects));
+
+			var battleRoot = Child("Battle", root.transform);
+			var hand = Child("Hand", battleRoot.transform);
+			var table = Child("TableCards", battleRoot.transform);
+			var opponentTable = Child("OpponentTableCards", battleRoot.transform);
+			var presenter = New<BattlePresenter>("BattlePresenter", root.transform);
+			view.PlayerSlots = Slots<BattleCardSlot>(objects, "PlayerSlot", table.transform, 3);
+			EngineHost.SetField(presenter, "battleRoot", battleRoot);
+			EngineHost.SetField(presenter, "playerTableCardSlots", view.PlayerSlots);
+			EngineHost.SetField(presenter, "opponentTableCardSlots", Slots<BattleCardSlot>(objects, "OpponentSlot", opponentTable.transform, 3));
+			EngineHost.SetField(presenter, "handCardSlots", Slots<HandCardSlot>(objects, "HandSlot", hand.transform, 4));
+			EngineHost.SetField(presenter, "playerDamagePositions", new Vector3[3]);
+			EngineHost.SetField(presenter, "opponentDamagePositions", new Vector3[3]);
+			view.Presenter = (BattlePresenter)objects.Fill(presenter);
+			objects.Share(presenter);
+
+			view.Checkpoint = Controller<BattleControllerCheckpoint, AiControllerRegular, RegularEndOfBattlePresenter>(objects, root);
+			view.Endurance = Controller<BattleControllerEndurance, AiControllerRegular, RegularEndOfBattlePresenter>(objects, root);
+			view.Tournament = Controller<BattleControllerTournament, AiControllerTournament, TournamentEndOfBattlePresenter>(objects, root);
+			view.Tutorial = Controller<BattleControllerTutorial, AiControllerTutorial, TutorialEndOfBattlePresenter>(objects, root);
+
+			view.EntryPoint = New<BattleSceneEntryPoint>("EntryPoint", root.transform);
+			EngineHost.SetField(view.EntryPoint, "checkpointController", view.Checkpoint);
+			EngineHost.SetField(view.EntryPoint, "enduranceController", view.Endurance);
+			EngineHost.SetField(view.EntryPoint, "tournamentController", view.Tournament);
+			EngineHost.SetField(view.EntryPoint, "tutorialController", view.Tutorial);
+			objects.Share(view.EntryPoint).Add<BattleWakeLock>("WakeLock", root.transform);
+
+			var alerts = New<AlertController>("Alerts", root.transform);
+			var overlay = Child("Overlay", alerts.transform);
+			overlay.SetActive(false);
+			overlay.AddComponent<Canvas>();
+			var fade = overlay.AddComponent<UIAnimation>();
+			EngineHost.SetField(fade, "key", "Fade");
+			EngineHost.SetField(fade, "target", overlay.AddComponent<CanvasGroup>());
+			EngineHost.SetField(alerts, "overlay", overlay);
+			EngineHost.SetField(alerts, "alertPrefabs", new Alert[] { AlertPrefab<BattlePauseAlert>(objects), AlertPrefab<CardInfoAlert>(objects), AlertPrefab<TraitExplanationAlert>(objects) });
+			objects.Fill(alerts);
+
+			root.SetActive(true);
+			return view;
+		}
+
+		private static T Controller<T, TAi, TEnd>(SceneObjects objects, GameObject root) where T : BattleControllerBase where TAi : AiControllerBase where TEnd : EndOfBattlePresenter
+		{
+			var gameObject = Child(typeof(T).Name, root.transform);
+			gameObject.SetActive(false);
+			var controller = gameObject.AddComponent<T>();
+			var ai = gameObject.AddComponent<TAi>();
+			EngineHost.SetField(ai, "battleController", controller);
+			EngineHost.SetField(controller, "aiController", ai);
+			var endOfBattle = objects.Share(controller).Add<TEnd>(typeof(TEnd).Name, root.transform);
+			for (int i = 0; i < endOfBattle.transform.childCount; i++)
+				endOfBattle.transform.GetChild(i).gameObject.SetActive(false);
+			EngineHost.SetField(controller, "endOfBattlePresenter", endOfBattle);
+			objects.Fill(controller);
+			return controller;
+		}
+
+		// The icon of each trait, with the attack icon of each set of directions and the heal icon of each side.
+		private static TraitIconList TraitIcons(SceneObjects objects)
+		{
+			var list = objects.Add<TraitIconList>("TraitIcons", objects.PrefabRoot);
+			var icons = new List<TraitIconPresenter>();
+			foreach (CardProperties.Trait trait in Enum.GetValues(typeof(CardProperties.Trait)))
+			{
+				if (trait != CardProperties.Trait.Heal && trait != CardProperties.Trait.MultipleAttackDirections)
+					icons.Add(Icon<TraitIconPresenter>(objects, list, trait));
+			}
+			for (int sides = 1; sides < 8; sides++)
+			{
+				var attack = Icon<AttackIconPresenter>(objects, list, CardProperties.Trait.MultipleAttackDirections);
+				EngineHost.SetField(attack, "left", (sides & 1) != 0);
+				EngineHost.SetField(attack, "middle", (sides & 2) != 0);
+				EngineHost.SetField(attack, "right", (sides & 4) != 0);
+				icons.Add(attack);
+				if (sides < 4)
+				{
+					var heal = Icon<HealIconPresenter>(objects, list, CardProperties.Trait.Heal);
+					EngineHost.SetField(heal, "left", (sides & 1) != 0);
+					EngineHost.SetField(heal, "right", (sides & 2) != 0);
+					icons.Add(heal);
+				}
+			}
+			EngineHost.SetField(list, "traitPresenters", icons);
+			return list;
+		}
+
+		private static T Icon<T>(SceneObjects objects, TraitIconList list, CardProperties.Trait trait) where T : TraitIconPresenter
+		{
+			var icon = objects.Add<T>(trait.ToString(), list.transform);
+			EngineHost.SetField(icon, "trait", trait);
+			return icon;
+		}
+
+		private static T AlertPrefab<T>(SceneObjects objects) where T : Alert
+		{
+			var prefab = New<T>(typeof(T).Name, null);
+			prefab.gameObject.SetActive(false);
+			return (T)objects.Fill(prefab);
+		}
+
+		private static T[] Slots<T>(SceneObjects objects, string name, Transform parent, int count) where T : Component
+		{
+			var slots = new T[count];
+			for (int i = 0; i < count; i++)
+				slots[i] = objects.Add<T>(name + i, parent);
+			return slots;
+		}
+
+		private static T New<T>(string name, Transform parent) where T : Component
+		{
+			return Child(name, parent).AddComponent<T>();
+		}
+
+		private static GameObject Child(string name, Transform parent)
+		{
+			var gameObject = new GameObject(name, typeof(RectTransform));
+			gameObject.transform.SetParent(parent, false);
+			return gameObject;
+		}
+	}
+}
