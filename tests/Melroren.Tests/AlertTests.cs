@@ -33,7 +33,7 @@ namespace Melroren.Tests
 
 		// The generic alert prefab as the scene holds it: a canvas with a message, a button template, a close button and
 		// its show and hide animations.
-		static GenericAlert GenericAlertPrefab()
+		internal static GenericAlert GenericAlertPrefab()
 		{
 			var root = new GameObject("GenericAlert", typeof(RectTransform));
 			root.SetActive(false);
