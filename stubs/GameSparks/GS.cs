@@ -1,6 +1,10 @@
 // Stand-in for the GameSparks SDK's connection (GS): it is available once a DefaultPlatform has started and the stand-in
-// server (GSServer) is online, sends each request to that server and answers at once, and keeps the signed-in player.
+// server (GSServer) is online, sends each request to that server and answers at once, and keeps the signed-in player. As the
+// SDK does, it remembers the signed-in player on the device (in the data folder) and signs them in again when it connects in
+// a new run of the app; Reset forgets them.
 using System;
+using System.IO;
+using UnityEngine;
 
 namespace GameSparks.Core
 {
@@ -21,21 +25,36 @@ namespace GameSparks.Core
 
 		public static GSPlatform GSPlatform { get; } = new GSPlatform();
 
+		static string SessionFile
+		{
+			get { return Path.Combine(Application.persistentDataPath, "gamesparks.authtoken"); }
+		}
+
 		/// <summary>Signs out and disconnects; the running DefaultPlatform connects again on its next frame.</summary>
 		public static void Reset()
 		{
 			Available = false;
 			Authenticated = false;
 			GSPlatform.UserId = null;
+			File.Delete(SessionFile);
 		}
 
 		internal static void Connect()
 		{
 			if (Available || !GSServer.Instance.Online)
 				return;
+			string userId = File.Exists(SessionFile) ? File.ReadAllText(SessionFile) : null;
+			bool resumed = !Authenticated && GSServer.Instance.Players.Exists(p => p.UserId == userId);
+			if (resumed)
+			{
+				GSPlatform.UserId = userId;
+				Authenticated = true;
+			}
 			Available = true;
 			if (GameSparksAvailable != null)
 				GameSparksAvailable(true);
+			if (resumed && GameSparksAuthenticated != null)
+				GameSparksAuthenticated(userId);
 		}
 
 		internal static GSObject Send(GSRequestData request)
@@ -47,6 +66,7 @@ namespace GameSparks.Core
 			{
 				GSPlatform.UserId = response.GetString("userId");
 				Authenticated = true;
+				File.WriteAllText(SessionFile, GSPlatform.UserId);
 				if (GameSparksAuthenticated != null)
 					GameSparksAuthenticated(GSPlatform.UserId);
 			}

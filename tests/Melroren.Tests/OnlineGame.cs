@@ -3,6 +3,7 @@ using System.Reflection;
 using GameSparks.Core;
 using IXBERO.AlertSystem;
 using IXBERO.AlertSystem.Animation;
+using IXBERO.Storage;
 using MELROREN;
 using MELROREN.SceneLoading;
 using MelrorenWebService;
@@ -32,6 +33,26 @@ namespace Melroren.Tests
 		{
 			TestGame.NewDevice();
 			GS.Reset();
+		}
+
+		public static string DataFolder
+		{
+			get { return Environment.GetEnvironmentVariable("MELROREN_DATA_PATH"); }
+		}
+
+		/// <summary>
+		/// The app ends on this device (it is not used again: its GameSparks session goes) and starts again on the device of
+		/// the given data folder, which reads its saves from disk.
+		/// </summary>
+		public static void Resume(string dataFolder)
+		{
+			GS.Reset();
+			EngineHost.Reset();
+			Environment.SetEnvironmentVariable("MELROREN_DATA_PATH", dataFolder);
+			foreach (StorageLifecycle lifecycle in Enum.GetValues(typeof(StorageLifecycle)))
+			{
+				Storage.Get(lifecycle).Load();
+			}
 		}
 
 		/// <summary>Creates the first scene as the host does and runs frames until the game is online and its scene loaded.</summary>

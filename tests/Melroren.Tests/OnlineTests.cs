@@ -2,8 +2,10 @@ using GameSparks;
 using GameSparks.Core;
 using IXBERO.AlertSystem;
 using MELROREN.Controller;
+using MELROREN.Model;
 using MELROREN.UI;
 using TMPro;
+using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
@@ -49,6 +51,30 @@ namespace Melroren.Tests
 			login.OnLoginClicked();
 		}
 
+		static void Register(string username, string password)
+		{
+			var register = OnlineGame.Show<ALDEFENRegisterAlert>();
+			Field<InputField>(register, "usernameField", username);
+			Field<InputField>(register, "passwordField", password);
+			register.transform.Find("toggleTermsOfService").GetComponent<Toggle>().isOn = true;
+			register.OnInputChanged();
+			register.OnRegisterClicked();
+			OnlineGame.Frames(1);
+		}
+
+		static void LoginAndContinue(string username, string password)
+		{
+			Login(username, password);
+			OnlineGame.Alert<ALDEFENLoggedInAlert>().OnContinueClicked();
+			OnlineGame.Frames(1);
+			OnlineGame.Restart();
+		}
+
+		static Player Player
+		{
+			get { return RootController.Instance.Player; }
+		}
+
 		[Fact]
 		public void PlayerRegistersLogsOutAndLogsInAgainButNotWithAWrongPassword()
 		{
@@ -61,13 +87,7 @@ namespace Melroren.Tests
 			Assert.Equal(GSServer.Instance.Players[0].UserId, Authenticator.DeviceUserId);
 			Assert.Equal(UnityEngine.SystemInfo.deviceUniqueIdentifier, GSServer.Instance.Players[0].DeviceId);
 
-			var register = OnlineGame.Show<ALDEFENRegisterAlert>();
-			Field<InputField>(register, "usernameField", "alice");
-			Field<InputField>(register, "passwordField", "secret1");
-			register.transform.Find("toggleTermsOfService").GetComponent<Toggle>().isOn = true;
-			register.OnInputChanged();
-			register.OnRegisterClicked();
-			OnlineGame.Frames(1);
+			Register("alice", "secret1");
 
 			Assert.True(Authenticator.IsLoggedIn);
 			GSServer.Player alice = GSServer.Instance.Players.Find(p => p.UserName == "alice");
@@ -91,13 +111,49 @@ namespace Melroren.Tests
 			Assert.False(Authenticator.IsLoggedIn);
 			OnlineGame.Alert<GenericAlert>().Hide();
 
-			Login("alice", "secret1");
-			OnlineGame.Alert<ALDEFENLoggedInAlert>().OnContinueClicked();
-			OnlineGame.Frames(1);
-			OnlineGame.Restart();
+			LoginAndContinue("alice", "secret1");
 
 			Assert.True(Authenticator.IsLoggedIn);
 			Assert.Equal("alice", Authenticator.DisplayName);
+		}
+
+		[Fact]
+		public void SaveIsPushedAndPulledOnASecondDeviceAndTheConflictAlertKeepsTheRemoteSave()
+		{
+			// Device A: the cloud save routine pushes a registered player's save once the coins change.
+			OnlineGame.Start();
+			AccountAlerts();
+			Register("bob", "secret1");
+			Player.AddCoins(1000);
+			OnlineGame.Frames(12, 1f);
+			long coinsOnA = Player.Coins;
+			RootController.Instance.SaveAll();
+			string deviceA = OnlineGame.DataFolder;
+
+			// Device B: logging in pulls the save and restarts the game with it; then B plays on and pushes.
+			OnlineGame.NewDevice();
+			OnlineGame.Start();
+			AccountAlerts();
+			LoginAndContinue("bob", "secret1");
+
+			Assert.Equal(coinsOnA, Player.Coins);
+			Player.AddCoins(50);
+			OnlineGame.Frames(12, 1f);
+
+			// Back on A, whose save is behind the cloud's: the player keeps the remote save.
+			OnlineGame.Resume(deviceA);
+			OnlineGame.Start();
+			AccountAlerts();
+			Assert.Equal(coinsOnA, Player.Coins);
+			EngineHost.ApplicationPause(false);
+			OnlineGame.Frames(12, 1f);
+
+			Assert.Equal("found_conflicting_savegame", GenericAlertMessage());
+			OnlineGame.Alert<GenericAlert>().transform.Find("Buttons").GetComponentsInChildren<Button>()[0].onClick.Invoke();
+			OnlineGame.Frames(1);
+			OnlineGame.Restart();
+
+			Assert.Equal(coinsOnA + 50, Player.Coins);
 		}
 	}
 }
