@@ -49,5 +49,7 @@ namespace UnityEngine
 		public Rect rect { get; internal set; }
 
 		public Bounds bounds { get; internal set; }
+
+		public Texture2D texture { get; } = new Texture2D(1, 1);
 	}
 }

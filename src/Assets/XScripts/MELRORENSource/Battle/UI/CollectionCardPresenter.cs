@@ -11,7 +11,7 @@ namespace MELROREN.UI
         [SerializeField, Header("CollectionCard properties")]
         UnityEngine.GameObject upgradeButton;
         [SerializeField]
-        Animation newCardAnimation;
+        UnityEngine.Animation newCardAnimation;
         [SerializeField]
         CardRaysPresenter rays;
 
