@@ -1,18 +1,24 @@
-// Stands in for Unity's built-in components (animation, audio, particles, cameras, canvases, renderers, colliders): they keep what is set on them and do nothing else.
+// Stands in for Unity's built-in components (animation, audio, particles, cameras, canvases, renderers, colliders): they keep what is set on them and do nothing else; an Animator goes to the state its trigger names.
 using System.Collections.Generic;
 using UnityEngine.Audio;
 
 namespace UnityEngine
 {
+	/// <summary>
+	/// An Animator without a controller: a trigger moves it at once into the state of the trigger's name, which plays for
+	/// one second (names hash without case: the game names its states after their triggers).
+	/// </summary>
 	public class Animator : Behaviour
 	{
 		readonly HashSet<int> m_Triggers = new HashSet<int>();
 		readonly Dictionary<int, bool> m_Bools = new Dictionary<int, bool>();
+		int m_State;
+		float m_StateStartTime;
 
 		public static int StringToHash(string name)
 		{
 			int hash = 0;
-			foreach (char c in name)
+			foreach (char c in name.ToLowerInvariant())
 			{
 				hash = hash * 31 + c;
 			}
@@ -27,6 +33,8 @@ namespace UnityEngine
 		public void SetTrigger(int id)
 		{
 			m_Triggers.Add(id);
+			m_State = id;
+			m_StateStartTime = Time.time;
 		}
 
 		public void ResetTrigger(string name)
@@ -51,7 +59,7 @@ namespace UnityEngine
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
-			return new AnimatorStateInfo();
+			return new AnimatorStateInfo { shortNameHash = m_State, normalizedTime = m_State == 0 ? 0f : Time.time - m_StateStartTime };
 		}
 
 		public bool IsInTransition(int layerIndex)
