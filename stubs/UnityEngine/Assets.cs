@@ -50,6 +50,6 @@ namespace UnityEngine
 
 		public Bounds bounds { get; internal set; }
 
-		public Texture2D texture { get; } = new Texture2D(1, 1);
+		public Texture2D texture { get; internal set; } = new Texture2D(1, 1);
 	}
 }
