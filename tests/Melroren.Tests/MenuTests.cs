@@ -23,17 +23,9 @@ namespace Melroren.Tests
 		{
 			GamePreferences preferences = RootController.Instance.GamePreferences;
 			preferences.SoundOn = false;
-			var prefab = Screens.AlertPrefab<SettingsAlert>();
-			foreach (string toggle in new[] { "musicToggle", "soundfxToggle", "notificationsToggle" })
-			{
-				EngineHost.SetField(prefab, toggle, Screens.Add<Toggle>(toggle, prefab.transform));
-			}
-			EngineHost.SetField(prefab, "version", Screens.Add<TextMeshProUGUI>("version", prefab.transform));
-			AlertController alerts = Screens.Alerts(prefab);
+			OnlineGame.Alerts(OnlineGame.Prefab<SettingsAlert>());
 
-			alerts.Show<SettingsAlert>();
-			Screens.Frames(1);
-			Transform alert = alerts.GetAlert<SettingsAlert>().transform;
+			Transform alert = OnlineGame.Show<SettingsAlert>().transform;
 			Toggle music = alert.Find("musicToggle").GetComponent<Toggle>();
 			Toggle sound = alert.Find("soundfxToggle").GetComponent<Toggle>();
 			Toggle notifications = alert.Find("notificationsToggle").GetComponent<Toggle>();

@@ -76,6 +76,47 @@ namespace MELROREN.Tutorial
             }
         }
 
+        /// <summary>
+        /// The tutorials of the campaign screen, once the tutorial card pack has been won: the card packs, then the pack
+        /// discounts. Says whether one runs.
+        /// </summary>
+        public bool StartCampaignTutorials()
+        {
+            if (!IsTutorialCardPack2Given)
+            {
+                return false;
+            }
+            if (!HasFinishedTutorial(typeof(CardPacksTutorial).Name))
+            {
+                return StartIfNotFinished(new CardPacksTutorial(this));
+            }
+            return StartIfNotFinished(new CardPackDiscountTutorial(this));
+        }
+
+        /// <summary>
+        /// The tutorial of a new battleground, when the map shows a territory after the first.
+        /// </summary>
+        public void StartTerritoryTutorial(int territoryIndex)
+        {
+            if (territoryIndex > 0)
+            {
+                StartIfNotFinished(new BattlegroundTutorial(this));
+            }
+        }
+
+        /// <summary>
+        /// Starts the tutorial unless one is running or the player has finished it. Says whether it runs.
+        /// </summary>
+        private bool StartIfNotFinished(TutorialBase tutorial)
+        {
+            if (CurrentTutorial != null || HasFinishedTutorial(tutorial.GetType().Name))
+            {
+                return false;
+            }
+            tutorial.StartTutorial();
+            return CurrentTutorial != null;
+        }
+
         public void SetStoreBadgeShown()
         {
             StoreBadgeShown = true;
