@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using GameSparks.Core;
 using MELROREN.Battle;
 using MELROREN.CardPacks;
 using MELROREN.Controller;
@@ -21,7 +22,6 @@ namespace Melroren.Tests
 		public BattleTests()
 		{
 			TestGame.NewDevice();
-			TestGame.Start();
 			Application.logMessageReceived += OnLog;
 		}
 
@@ -36,46 +36,190 @@ namespace Melroren.Tests
 				_exceptions.Add(condition + "\n" + stackTrace);
 		}
 
-		private static void RunUntil(Func<bool> condition, float maxSeconds = 120)
-		{
-			for (float t = 0; !condition(); t += 0.1f)
-			{
-				Assert.True(t < maxSeconds, "timed out");
-				EngineHost.Frame(0.1f);
-			}
-		}
-
 		private static BattlePlayer OpponentWithoutCards(float health)
 		{
 			return BattlePlayer.CreateFromDeck(new List<PlayerCard>(), health, false);
 		}
 
+		// The data CheckpointAlert.StartBattle loads the battle with.
+		private static BattleSceneData CheckpointBattle(CheckpointData checkpoint, BattlePlayer opponent)
+		{
+			return new BattleSceneData(BattlePlayer.CreatePlayerBattlePlayer(RootController.Instance.Player), opponent, checkpoint);
+		}
+
+		private static void LeaveThroughEndScreen<T>(BattleView view, Action<T> clickContinue) where T : Component
+		{
+			var screen = view.Controller.EndOfBattlePresenter.GetComponentInChildren<T>(true);
+			BattleView.RunUntil(() => screen.gameObject.activeInHierarchy);
+			clickContinue(screen);
+			EngineHost.Frame(0.1f);
+		}
+
 		[Fact]
 		public void CheckpointBattleWonByTheDeployedCardCountsTheWinGivesCoinsAndAPackAndGoesToMain()
 		{
+			TestGame.Start();
 			var root = RootController.Instance;
 			var checkpoint = root.CampaignController.GetCheckpoint(0, 0);
 			long coins = root.Player.Coins;
-			// as CheckpointAlert.StartBattle loads it
-			RegularLoader.LoadScene("BattleView", new BattleSceneData(BattlePlayer.CreatePlayerBattlePlayer(root.Player), OpponentWithoutCards(30), checkpoint));
-			EngineHost.Frame(0.1f);
-			Assert.Equal("BattleView", SceneManager.GetActiveScene().name);
+			var view = BattleView.Load(CheckpointBattle(checkpoint, OpponentWithoutCards(30)));
 
-			var view = BattleView.Create();
-			RunUntil(() => view.Checkpoint.IsStarted);
+			Assert.Same(view.Checkpoint, view.Controller);
 			Assert.True(view.Checkpoint.PlayerPlaysCard(0, 1));
-			RunUntil(() => view.Checkpoint.IsEnded);
+			BattleView.RunUntil(() => view.Checkpoint.IsEnded);
 
 			Assert.True(view.Checkpoint.Opponent.IsDead);
 			Assert.Equal(1, checkpoint.TimesWon);
 			Assert.Equal(coins + checkpoint.Properties.CoinRewardAmount, root.Player.Coins);
 			Assert.Equal(CardPackType.Tutorial2, root.CardPackController.GetOccupiedSlots()[0].Type);
-
-			var victory = view.Checkpoint.EndOfBattlePresenter.GetComponentInChildren<VictoryScreenPresenter>(true);
-			RunUntil(() => victory.gameObject.activeInHierarchy);
-			victory.OnContinueButtonClicked();
-			EngineHost.Frame(0.1f);
+			LeaveThroughEndScreen<VictoryScreenPresenter>(view, screen => screen.OnContinueButtonClicked());
 			Assert.Equal("Main", SceneManager.GetActiveScene().name);
+			Assert.Empty(_exceptions);
+		}
+
+		[Fact]
+		public void AiOpponentPlaysItsCardsAndBeatsAPlayerWhoDoesNot()
+		{
+			TestGame.Start();
+			var checkpoint = RootController.Instance.CampaignController.GetCheckpoint(0, 0);
+			var view = BattleView.Load(CheckpointBattle(checkpoint, BattlePlayer.CreateOpponentForCheckpoint(checkpoint)));
+			int played = 0;
+			view.Checkpoint.OnOpponentCardPlayedEvent += slot => played++;
+
+			BattleView.RunUntil(() => view.Checkpoint.IsEnded, 170);
+
+			Assert.True(played >= 3);
+			Assert.True(view.Checkpoint.Player.IsDead);
+			Assert.Equal(1, checkpoint.TimesLost);
+			LeaveThroughEndScreen<DefeatScreenPresenter>(view, screen => screen.OnContinueButtonClicked());
+			Assert.Equal("WorldMap", SceneManager.GetActiveScene().name);
+			Assert.Empty(_exceptions);
+		}
+
+		// The player plays what its energy allows into free slots until the battle ends; the opponent's AI is off.
+		private static void PlayerPlaysUntilTheEnd(BattleControllerBase battle, List<PlayerCard> played)
+		{
+			battle.AiController.SetEnabled(false);
+			BattleView.RunUntil(() =>
+			{
+				int hand = Array.FindIndex(battle.Player.Hand, card => card != null && battle.Player.CanPlayCard(card));
+				int slot = Array.IndexOf(battle.Player.Table, null);
+				if (!battle.IsEnded && hand >= 0 && slot >= 0)
+				{
+					played.Add(battle.Player.Hand[hand]);
+					battle.PlayerPlaysCard(hand, slot);
+				}
+				return battle.IsEnded;
+			}, 170);
+		}
+
+		[Fact]
+		public void EnduranceBattleWonMarksThePlayedCardsUsedAndGivesTheTiersPack()
+		{
+			TestGame.Start();
+			var root = RootController.Instance;
+			var endurance = root.EnduranceController;
+			endurance.EnduranceBattleDeck.AddRange(root.Player.ActiveBattleDeck);
+			// as EnduranceDeckViewController.StartBattle loads it
+			var view = BattleView.Load(new EnduranceBattleSceneData(
+				BattlePlayer.CreateFromDeck(endurance.EnduranceBattleDeck, root.Player.MaxHealth, true), endurance.StartBattle()));
+			var played = new List<PlayerCard>();
+
+			PlayerPlaysUntilTheEnd(view.Endurance, played);
+
+			Assert.True(view.Endurance.Opponent.IsDead);
+			Assert.All(played, card => Assert.True(endurance.CardIsUsed(card)));
+			Assert.Equal(endurance.UnevenPackTypeReward, root.CardPackController.GetOccupiedSlots()[0].Type);
+			Assert.Empty(_exceptions);
+		}
+
+		[Fact]
+		public void TournamentBattleWonGainsTheMatchsTrophies()
+		{
+			OnlineGame.NewServers();
+			OnlineGame.Start();
+			var root = RootController.Instance;
+			// as the register alert does
+			root.GameSparksControllerForever.Authenticator.Register("alice", "alice", "secret1", result => Assert.True(result.Success));
+			var tournaments = root.GameSparksControllerGame.TournamentController;
+			tournaments.EnterTournament(root.Player, result => Assert.True(result.Success));
+			TournamentLoader.LoadScene("BattleView", OnlinePlayer.CreateFromPlayer(root.Player), tournaments.CurrentTournament.League);
+			EngineHost.Frame(0.1f);
+			var view = BattleView.Create();
+			BattleView.RunUntil(() => view.Tournament.IsStarted);
+
+			PlayerPlaysUntilTheEnd(view.Tournament, new List<PlayerCard>());
+
+			Assert.True(view.Tournament.Opponent.IsDead);
+			Assert.Equal(GSServer.Instance.TrophiesGainedOnWin, tournaments.CurrentTournament.Trophies);
+			long coins = root.Player.Coins;
+			LeaveThroughEndScreen<TournamentVictoryScreenPresenter>(view, screen =>
+			{
+				// the player picks the coins of the rewards offered
+				var coinCard = Array.Find(UnityEngine.Object.FindObjectsOfType<VictoryScreenCardPresenter>(), card => card.Reward is CoinReward);
+				coinCard.OnPointerClick(null);
+				Assert.Equal(coins + ((CoinReward)coinCard.Reward).Amount, root.Player.Coins);
+				screen.OnStopButtonClicked();
+			});
+			Assert.Equal("Main", SceneManager.GetActiveScene().name);
+			Assert.Empty(_exceptions);
+		}
+
+		[Fact]
+		public void GivingUpInThePauseAlertLosesTheBattle()
+		{
+			TestGame.Start();
+			var checkpoint = RootController.Instance.CampaignController.GetCheckpoint(0, 0);
+			var view = BattleView.Load(CheckpointBattle(checkpoint, OpponentWithoutCards(30)));
+
+			view.Presenter.GetComponentInChildren<PauseButton>().OnClicked();
+			((BattlePauseAlert)IXBERO.AlertSystem.AlertController.Instance.GetAlert<BattlePauseAlert>()).OnGiveUpButtonClicked();
+
+			Assert.True(view.Checkpoint.IsEnded);
+			Assert.False(view.Checkpoint.Player.IsDead);
+			Assert.Equal(1, checkpoint.TimesLost);
+			LeaveThroughEndScreen<DefeatScreenPresenter>(view, screen => screen.OnContinueButtonClicked());
+			Assert.Equal("WorldMap", SceneManager.GetActiveScene().name);
+			Assert.Empty(_exceptions);
+		}
+
+		[Fact]
+		public void PauseStopsTheBattleClockAndTheWakeLockUntilResumed()
+		{
+			TestGame.Start();
+			var view = BattleView.Load(CheckpointBattle(RootController.Instance.CampaignController.GetCheckpoint(0, 0), OpponentWithoutCards(30)));
+			var alert = (BattlePauseAlert)IXBERO.AlertSystem.AlertController.Instance.GetAlert<BattlePauseAlert>();
+			Assert.Equal(SleepTimeout.NeverSleep, Screen.sleepTimeout);
+
+			view.Presenter.GetComponentInChildren<PauseButton>().OnClicked();
+			float time = view.Checkpoint.CurrentTime;
+			BattleView.Run(2);
+			Assert.Equal(time, view.Checkpoint.CurrentTime);
+			Assert.True(alert.gameObject.activeSelf);
+			Assert.Equal(SleepTimeout.SystemSetting, Screen.sleepTimeout);
+
+			alert.OnResumeButtonClicked();
+			BattleView.Run(1);
+			Assert.Equal(time + 1, view.Checkpoint.CurrentTime, 3);
+			Assert.Equal(SleepTimeout.NeverSleep, Screen.sleepTimeout);
+
+			EngineHost.ApplicationPause(true);
+			Assert.True(view.Checkpoint.IsPaused);
+			Assert.True(alert.gameObject.activeSelf);
+			Assert.Empty(_exceptions);
+		}
+
+		[Fact]
+		public void SpeedButtonHalvesTheBattleTime()
+		{
+			TestGame.Start();
+			var view = BattleView.Load(CheckpointBattle(RootController.Instance.CampaignController.GetCheckpoint(0, 0), OpponentWithoutCards(30)));
+			float time = view.Checkpoint.CurrentTime;
+
+			view.Presenter.GetComponentInChildren<SpeedButton>().OnClicked();
+			BattleView.Run(2);
+
+			Assert.Equal(time + 1, view.Checkpoint.CurrentTime, 3);
 			Assert.Empty(_exceptions);
 		}
 	}

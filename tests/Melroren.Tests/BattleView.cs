@@ -8,6 +8,7 @@ using MELROREN.Controller;
 using MELROREN.EndOfBattle;
 using MELROREN.Effects;
 using MELROREN.Properties;
+using MELROREN.SceneLoading;
 using MELROREN.UI;
 using UnityEngine;
 
@@ -28,6 +29,37 @@ namespace Melroren.Tests
 		public BattleControllerTutorial Tutorial;
 		public BattleCardSlot[] PlayerSlots;
 
+		public BattleControllerBase Controller
+		{
+			get { return EntryPoint.CurrentBattleController; }
+		}
+
+		/// <summary>Loads the scene with the data, as a loader does, creates its objects and runs until its battle has started.</summary>
+		public static BattleView Load(ISceneData sceneData)
+		{
+			RegularLoader.LoadScene("BattleView", sceneData);
+			EngineHost.Frame(0.1f);
+			var view = Create();
+			RunUntil(() => view.Controller != null && view.Controller.IsStarted);
+			return view;
+		}
+
+		public static void RunUntil(Func<bool> condition, float maxSeconds = 120)
+		{
+			for (float t = 0; !condition(); t += 0.1f)
+			{
+				if (t > maxSeconds)
+					throw new TimeoutException();
+				EngineHost.Frame(0.1f);
+			}
+		}
+
+		public static void Run(float seconds)
+		{
+			for (int i = (int)Math.Round(seconds * 10); i > 0; i--)
+				EngineHost.Frame(0.1f);
+		}
+
 		public static BattleView Create()
 		{
 			var view = new BattleView();
@@ -39,7 +71,7 @@ namespace Melroren.Tests
 				.Prefab("StackCardSlot.cardPrefab", typeof(StackCardPresenter))
 				.Prefab("attackEffectPrefab", typeof(AttackEffectPresenter))
 				.Prefab("deathEffectPrefab", typeof(ParticleSystem))
-				.Length("StackPresenter.cardPresenters", 3)
+				.Length("StackPresenter.cardPresenters", 3).Length("cardParents", 4)
 				.Length("TraitIconList.traitPresenters", 0).Length("segments", 10).Length("damageTakenPresenters", 3)
 				.Length("frameImages2D", 4).Length("backImages2D", 4).Length("frameImages3D", 4).Length("backImages3D", 4);
 
@@ -60,10 +92,10 @@ namespace Melroren.Tests
 			view.Presenter = (BattlePresenter)objects.Fill(presenter);
 			objects.Share(presenter);
 
-			view.Checkpoint = Controller<BattleControllerCheckpoint, AiControllerRegular, RegularEndOfBattlePresenter>(objects, root);
-			view.Endurance = Controller<BattleControllerEndurance, AiControllerRegular, RegularEndOfBattlePresenter>(objects, root);
-			view.Tournament = Controller<BattleControllerTournament, AiControllerTournament, TournamentEndOfBattlePresenter>(objects, root);
-			view.Tutorial = Controller<BattleControllerTutorial, AiControllerTutorial, TutorialEndOfBattlePresenter>(objects, root);
+			view.Checkpoint = NewController<BattleControllerCheckpoint, AiControllerRegular, RegularEndOfBattlePresenter>(objects, root);
+			view.Endurance = NewController<BattleControllerEndurance, AiControllerRegular, RegularEndOfBattlePresenter>(objects, root);
+			view.Tournament = NewController<BattleControllerTournament, AiControllerTournament, TournamentEndOfBattlePresenter>(objects, root);
+			view.Tutorial = NewController<BattleControllerTutorial, AiControllerTutorial, TutorialEndOfBattlePresenter>(objects, root);
 
 			view.EntryPoint = New<BattleSceneEntryPoint>("EntryPoint", root.transform);
 			EngineHost.SetField(view.EntryPoint, "checkpointController", view.Checkpoint);
@@ -84,10 +116,15 @@ namespace Melroren.Tests
 			objects.Fill(alerts);
 
 			root.SetActive(true);
+			// the card prefab plays its play animation, which tells the tutorials that a card was played
+			foreach (var slot in view.PlayerSlots)
+				EngineHost.SetField(slot.Card, "performPlayAnimation", true);
+			for (int i = 0; i < 3; i++)
+				EngineHost.SetField(view.Presenter.GetOpponentTableSlot(i).Card, "performPlayAnimation", true);
 			return view;
 		}
 
-		private static T Controller<T, TAi, TEnd>(SceneObjects objects, GameObject root) where T : BattleControllerBase where TAi : AiControllerBase where TEnd : EndOfBattlePresenter
+		private static T NewController<T, TAi, TEnd>(SceneObjects objects, GameObject root) where T : BattleControllerBase where TAi : AiControllerBase where TEnd : EndOfBattlePresenter
 		{
 			var gameObject = Child(typeof(T).Name, root.transform);
 			gameObject.SetActive(false);

@@ -89,9 +89,13 @@ namespace Melroren.Tests
 				int length;
 				if (!_arrayLengths.TryGetValue(key, out length) && !_arrayLengths.TryGetValue(name, out length))
 					length = 1;
-				var array = Array.CreateInstance(elementType, length);
-				for (int i = 0; i < length && !elementType.IsValueType; i++)
-					array.SetValue(Create(elementType, key, name + i, parent, owner), i);
+				var elements = new List<object>();
+				for (int i = 0; i < length; i++)
+					elements.Add(elementType.IsValueType ? Activator.CreateInstance(elementType) : Create(elementType, key, name + i, parent, owner));
+				elements.RemoveAll(element => element == null);
+				var array = Array.CreateInstance(elementType, elements.Count);
+				for (int i = 0; i < elements.Count; i++)
+					array.SetValue(elements[i], i);
 				return type.IsArray ? array : Activator.CreateInstance(type, array);
 			}
 			if (type == typeof(AnimationCurve))
