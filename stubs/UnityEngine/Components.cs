@@ -49,9 +49,12 @@ namespace UnityEngine
 			m_Bools[id] = value;
 		}
 
+		// No controller runs its states here: an animator rests in the state its scene sets (none unless set).
+		string m_State;
+
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
-			return new AnimatorStateInfo();
+			return new AnimatorStateInfo { shortNameHash = m_State == null ? 0 : StringToHash(m_State) };
 		}
 
 		public bool IsInTransition(int layerIndex)

@@ -78,6 +78,22 @@ namespace Melroren.Tests
 		}
 
 		[Fact]
+		public void BattleOutOfTimeGoesToTheSideWithMoreHealth()
+		{
+			TestGame.Start();
+			var checkpoint = RootController.Instance.CampaignController.GetCheckpoint(0, 0);
+			var view = BattleView.Load(CheckpointBattle(checkpoint, OpponentWithoutCards(1000)));
+
+			BattleView.RunUntil(() => view.Checkpoint.IsEnded, 200);
+
+			Assert.Equal(0, view.Checkpoint.BattleSecondsLeft);
+			Assert.Equal(1, checkpoint.TimesLost);
+			LeaveThroughEndScreen<DefeatScreenPresenter>(view, screen => screen.OnContinueButtonClicked());
+			Assert.Equal("WorldMap", SceneManager.GetActiveScene().name);
+			Assert.Empty(_exceptions);
+		}
+
+		[Fact]
 		public void AiOpponentPlaysItsCardsAndBeatsAPlayerWhoDoesNot()
 		{
 			TestGame.Start();
@@ -166,7 +182,7 @@ namespace Melroren.Tests
 		}
 
 		[Fact]
-		public void GivingUpInThePauseAlertLosesTheBattle()
+		public void GivingUpInThePauseAlertLosesTheBattleAndRetryingStartsItAgain()
 		{
 			TestGame.Start();
 			var checkpoint = RootController.Instance.CampaignController.GetCheckpoint(0, 0);
@@ -178,8 +194,12 @@ namespace Melroren.Tests
 			Assert.True(view.Checkpoint.IsEnded);
 			Assert.False(view.Checkpoint.Player.IsDead);
 			Assert.Equal(1, checkpoint.TimesLost);
-			LeaveThroughEndScreen<DefeatScreenPresenter>(view, screen => screen.OnContinueButtonClicked());
-			Assert.Equal("WorldMap", SceneManager.GetActiveScene().name);
+			// retrying loads the battle again, the loss counted once
+			LeaveThroughEndScreen<DefeatScreenPresenter>(view, screen => screen.OnRetryButtonClicked());
+			Assert.Equal(1, checkpoint.TimesLost);
+			Assert.Equal(1, RootController.Instance.Player.BattlesLost);
+			Assert.Equal(checkpoint, ((BattleSceneData)Loader.CurrentSceneData).Checkpoint);
+			Assert.Equal("BattleView", SceneManager.GetActiveScene().name);
 			Assert.Empty(_exceptions);
 		}
 

@@ -84,6 +84,10 @@ namespace Melroren.Tests
 			var presenter = New<BattlePresenter>("BattlePresenter", root.transform);
 			view.PlayerSlots = Slots<BattleCardSlot>(objects, "PlayerSlot", table.transform, 3);
 			EngineHost.SetField(presenter, "battleRoot", battleRoot);
+			// the "time's up" animation ends in its Done state
+			var timesUp = Child("TimesUp", presenter.transform);
+			EngineHost.SetField(timesUp.AddComponent<Animator>(), "m_State", "Done");
+			EngineHost.SetField(presenter, "timesUp", timesUp);
 			EngineHost.SetField(presenter, "playerTableCardSlots", view.PlayerSlots);
 			EngineHost.SetField(presenter, "opponentTableCardSlots", Slots<BattleCardSlot>(objects, "OpponentSlot", opponentTable.transform, 3));
 			EngineHost.SetField(presenter, "handCardSlots", Slots<HandCardSlot>(objects, "HandSlot", hand.transform, 4));

@@ -35,6 +35,9 @@ public abstract class BattleControllerRegular : BattleControllerBase
 
 	protected override void EndBattle ()
 	{
+		// a battle ends once: a retry after the end must not apply its result again
+		if (IsEnded)
+			return;
 		base.EndBattle();
 		ApplyAndShowBattleResult();
 	}
