@@ -6,6 +6,10 @@ using MELROREN.CardPacks;
 using MELROREN.Controller;
 using MELROREN.EndOfBattle;
 using MELROREN.Model;
+using MELROREN.Properties;
+using MELROREN.Tutorial;
+using IXBERO.AlertSystem;
+using MELROREN;
 using MELROREN.SceneLoading;
 using MELROREN.UI;
 using UnityEngine;
@@ -200,6 +204,55 @@ namespace Melroren.Tests
 			Assert.Equal(1, RootController.Instance.Player.BattlesLost);
 			Assert.Equal(checkpoint, ((BattleSceneData)Loader.CurrentSceneData).Checkpoint);
 			Assert.Equal("BattleView", SceneManager.GetActiveScene().name);
+			Assert.Empty(_exceptions);
+		}
+
+		[Fact]
+		public void WelcomeTutorialBattleExplainsTheOpponentsTraitsAndGivesThePackAfterALoss()
+		{
+			TestGame.Start();
+			var root = RootController.Instance;
+			Assert.True(root.TutorialController.ShouldStartBattleTutorial());
+			// as First loads it
+			WelcomeTutorialLoader.LoadScene("BattleView", null);
+			EngineHost.Frame(0.1f);
+			var view = BattleView.Create();
+			var tutorial = MonoBehaviourSingleton<TutorialPresenter>.Instance;
+			var text = tutorial.transform.Find("textBox").gameObject;
+			Action click = () =>
+			{
+				BattleView.RunUntil(() => text.activeSelf);
+				tutorial.OnScreenClicked();
+			};
+
+			// the opponent's fast attacker, at the card and then in the trait's alert; how to counter it
+			click();
+			Assert.Equal(CardProperties.Trait.FastAttacker, Assert.Single(view.Tutorial.Opponent.Table, card => card != null).Properties.Traits[0]);
+			var traitAlert = AlertController.Instance.GetAlert<TraitExplanationAlert>();
+			BattleView.RunUntil(() => traitAlert.gameObject.activeSelf);
+			traitAlert.Hide();
+			click();
+			Assert.True(view.Tutorial.IsPaused);
+			Assert.True(view.Tutorial.PlayerPlaysCard(0, 1));
+			// then the drain card, the energy, and the ambush card
+			click();
+			click();
+			click();
+			Assert.Contains(view.Tutorial.Opponent.Table, card => card != null && card.OriginalCard.HasTrait(CardProperties.Trait.Drain));
+			Assert.Contains(view.Tutorial.Opponent.Table, card => card != null && card.OriginalCard.HasTrait(CardProperties.Trait.Ambush));
+			Assert.False(view.Tutorial.IsPaused);
+
+			// the AI plays on and beats the player, who takes the pack and goes on
+			BattleView.RunUntil(() => view.Tutorial.IsEnded);
+			var lostAlert = (GenericAlert)AlertController.Instance.GetAlert<GenericAlert>();
+			BattleView.RunUntil(() => lostAlert.gameObject.activeSelf);
+			string continueTitle = IXBERO.Localization.Localization.Key("continue_message_simple");
+			Array.Find(lostAlert.GetComponentsInChildren<UnityEngine.UI.Button>(), button =>
+				button.GetComponentInChildren<TMPro.TextMeshProUGUI>().text == continueTitle).onClick.Invoke();
+			Assert.True(root.TutorialController.HasFinishedTutorial("BattleTutorial_03"));
+			Assert.Equal(CardPackType.Tutorial1, root.CardPackController.GetOccupiedSlots()[0].Type);
+			LeaveThroughEndScreen<DefeatScreenPresenter>(view, screen => screen.OnContinueButtonClicked());
+			Assert.Equal("Main", SceneManager.GetActiveScene().name);
 			Assert.Empty(_exceptions);
 		}
 

@@ -9,6 +9,7 @@ using MELROREN.EndOfBattle;
 using MELROREN.Effects;
 using MELROREN.Properties;
 using MELROREN.SceneLoading;
+using MELROREN.Tutorial;
 using MELROREN.UI;
 using UnityEngine;
 
@@ -108,6 +109,16 @@ namespace Melroren.Tests
 			EngineHost.SetField(view.EntryPoint, "tutorialController", view.Tutorial);
 			objects.Share(view.EntryPoint).Add<BattleWakeLock>("WakeLock", root.transform);
 
+			var tutorial = New<TutorialPresenter>("TutorialPresenter", root.transform);
+			var anchors = new List<RectTransform>();
+			foreach (var anchor in new[] { "battleViewCenter", "battleViewPlayer", "opponentTableSlot", "playerTableSlot" })
+			{
+				for (int i = 0; i < (anchor.EndsWith("Slot") ? 3 : 1); i++)
+					anchors.Add((RectTransform)Child(anchor.EndsWith("Slot") ? anchor + i : anchor, tutorial.transform).transform);
+			}
+			EngineHost.SetField(tutorial, "anchors", anchors.ToArray());
+			objects.Fill(tutorial);
+
 			var alerts = New<AlertController>("Alerts", root.transform);
 			var overlay = Child("Overlay", alerts.transform);
 			overlay.SetActive(false);
@@ -116,7 +127,7 @@ namespace Melroren.Tests
 			EngineHost.SetField(fade, "key", "Fade");
 			EngineHost.SetField(fade, "target", overlay.AddComponent<CanvasGroup>());
 			EngineHost.SetField(alerts, "overlay", overlay);
-			EngineHost.SetField(alerts, "alertPrefabs", new Alert[] { AlertPrefab<BattlePauseAlert>(objects), AlertPrefab<CardInfoAlert>(objects), AlertPrefab<TraitExplanationAlert>(objects) });
+			EngineHost.SetField(alerts, "alertPrefabs", new Alert[] { AlertPrefab<BattlePauseAlert>(objects), AlertPrefab<CardInfoAlert>(objects), AlertPrefab<TraitExplanationAlert>(objects), AlertPrefab<GenericAlert>(objects) });
 			objects.Fill(alerts);
 
 			root.SetActive(true);
@@ -182,9 +193,14 @@ namespace Melroren.Tests
 
 		private static T AlertPrefab<T>(SceneObjects objects) where T : Alert
 		{
-			var prefab = New<T>(typeof(T).Name, null);
-			prefab.gameObject.SetActive(false);
-			return (T)objects.Fill(prefab);
+			var gameObject = Child(typeof(T).Name, null);
+			gameObject.SetActive(false);
+			var prefab = gameObject.AddComponent<T>();
+			objects.Fill(prefab);
+			// a button prefab's label
+			foreach (var button in prefab.GetComponentsInChildren<UnityEngine.UI.Button>(true))
+				Child("Label", button.transform).AddComponent<TMPro.TextMeshProUGUI>();
+			return prefab;
 		}
 
 		private static T[] Slots<T>(SceneObjects objects, string name, Transform parent, int count) where T : Component
