@@ -98,6 +98,26 @@ namespace Melroren.Tests
 		}
 
 		[Fact]
+		public void FirstBossBattleStartsAfterTheBossTutorial()
+		{
+			TestGame.Start();
+			var boss = RootController.Instance.CampaignController.GetCheckpoint(0, 2);
+			RegularLoader.LoadScene("BattleView", CheckpointBattle(boss, OpponentWithoutCards(30)));
+			EngineHost.Frame(0.1f);
+			var view = BattleView.Create();
+			var tutorial = MonoBehaviourSingleton<TutorialPresenter>.Instance;
+
+			BattleView.Run(5);
+			Assert.False(view.Checkpoint.IsStarted);
+			tutorial.OnScreenClicked();
+			tutorial.OnScreenClicked();
+			BattleView.RunUntil(() => view.Checkpoint.IsStarted);
+
+			Assert.True(RootController.Instance.TutorialController.HasFinishedTutorial("BossBattleTutorial"));
+			Assert.Empty(_exceptions);
+		}
+
+		[Fact]
 		public void AiOpponentPlaysItsCardsAndBeatsAPlayerWhoDoesNot()
 		{
 			TestGame.Start();
