@@ -50,7 +50,7 @@ namespace UnityEngine
 		}
 
 		// No controller runs its states here: an animator rests in the state its scene sets (none unless set).
-		string m_State;
+		string m_State = null;
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
