@@ -8,6 +8,8 @@ using MELROREN.Controller;
 using MELROREN.EndOfBattle;
 using MELROREN.Effects;
 using MELROREN.Properties;
+using MELROREN.SceneLoading;
+using MELROREN.Tutorial;
 using MELROREN.UI;
 using UnityEngine;
 
@@ -28,6 +30,37 @@ namespace Melroren.Tests
 		public BattleControllerTutorial Tutorial;
 		public BattleCardSlot[] PlayerSlots;
 
+		public BattleControllerBase Controller
+		{
+			get { return EntryPoint.CurrentBattleController; }
+		}
+
+		/// <summary>Loads the scene with the data, as a loader does, creates its objects and runs until its battle has started.</summary>
+		public static BattleView Load(ISceneData sceneData)
+		{
+			RegularLoader.LoadScene("BattleView", sceneData);
+			EngineHost.Frame(0.1f);
+			var view = Create();
+			RunUntil(() => view.Controller != null && view.Controller.IsStarted);
+			return view;
+		}
+
+		public static void RunUntil(Func<bool> condition, float maxSeconds = 120)
+		{
+			for (float t = 0; !condition(); t += 0.1f)
+			{
+				if (t > maxSeconds)
+					throw new TimeoutException();
+				EngineHost.Frame(0.1f);
+			}
+		}
+
+		public static void Run(float seconds)
+		{
+			for (int i = (int)Math.Round(seconds * 10); i > 0; i--)
+				EngineHost.Frame(0.1f);
+		}
+
 		public static BattleView Create()
 		{
 			var view = new BattleView();
@@ -39,7 +72,7 @@ namespace Melroren.Tests
 				.Prefab("StackCardSlot.cardPrefab", typeof(StackCardPresenter))
 				.Prefab("attackEffectPrefab", typeof(AttackEffectPresenter))
 				.Prefab("deathEffectPrefab", typeof(ParticleSystem))
-				.Length("StackPresenter.cardPresenters", 3)
+				.Length("StackPresenter.cardPresenters", 3).Length("cardParents", 4)
 				.Length("TraitIconList.traitPresenters", 0).Length("segments", 10).Length("damageTakenPresenters", 3)
 				.Length("frameImages2D", 4).Length("backImages2D", 4).Length("frameImages3D", 4).Length("backImages3D", 4);
 
@@ -52,6 +85,10 @@ namespace Melroren.Tests
 			var presenter = New<BattlePresenter>("BattlePresenter", root.transform);
 			view.PlayerSlots = Slots<BattleCardSlot>(objects, "PlayerSlot", table.transform, 3);
 			EngineHost.SetField(presenter, "battleRoot", battleRoot);
+			// the "time's up" animation ends in its Done state
+			var timesUp = Child("TimesUp", presenter.transform);
+			EngineHost.SetField(timesUp.AddComponent<Animator>(), "m_State", "Done");
+			EngineHost.SetField(presenter, "timesUp", timesUp);
 			EngineHost.SetField(presenter, "playerTableCardSlots", view.PlayerSlots);
 			EngineHost.SetField(presenter, "opponentTableCardSlots", Slots<BattleCardSlot>(objects, "OpponentSlot", opponentTable.transform, 3));
 			EngineHost.SetField(presenter, "handCardSlots", Slots<HandCardSlot>(objects, "HandSlot", hand.transform, 4));
@@ -60,10 +97,10 @@ namespace Melroren.Tests
 			view.Presenter = (BattlePresenter)objects.Fill(presenter);
 			objects.Share(presenter);
 
-			view.Checkpoint = Controller<BattleControllerCheckpoint, AiControllerRegular, RegularEndOfBattlePresenter>(objects, root);
-			view.Endurance = Controller<BattleControllerEndurance, AiControllerRegular, RegularEndOfBattlePresenter>(objects, root);
-			view.Tournament = Controller<BattleControllerTournament, AiControllerTournament, TournamentEndOfBattlePresenter>(objects, root);
-			view.Tutorial = Controller<BattleControllerTutorial, AiControllerTutorial, TutorialEndOfBattlePresenter>(objects, root);
+			view.Checkpoint = NewController<BattleControllerCheckpoint, AiControllerRegular, RegularEndOfBattlePresenter>(objects, root);
+			view.Endurance = NewController<BattleControllerEndurance, AiControllerRegular, RegularEndOfBattlePresenter>(objects, root);
+			view.Tournament = NewController<BattleControllerTournament, AiControllerTournament, TournamentEndOfBattlePresenter>(objects, root);
+			view.Tutorial = NewController<BattleControllerTutorial, AiControllerTutorial, TutorialEndOfBattlePresenter>(objects, root);
 
 			view.EntryPoint = New<BattleSceneEntryPoint>("EntryPoint", root.transform);
 			EngineHost.SetField(view.EntryPoint, "checkpointController", view.Checkpoint);
@@ -71,6 +108,16 @@ namespace Melroren.Tests
 			EngineHost.SetField(view.EntryPoint, "tournamentController", view.Tournament);
 			EngineHost.SetField(view.EntryPoint, "tutorialController", view.Tutorial);
 			objects.Share(view.EntryPoint).Add<BattleWakeLock>("WakeLock", root.transform);
+
+			var tutorial = New<TutorialPresenter>("TutorialPresenter", root.transform);
+			var anchors = new List<RectTransform>();
+			foreach (var anchor in new[] { "battleViewCenter", "battleViewPlayer", "opponentTableSlot", "playerTableSlot" })
+			{
+				for (int i = 0; i < (anchor.EndsWith("Slot") ? 3 : 1); i++)
+					anchors.Add((RectTransform)Child(anchor.EndsWith("Slot") ? anchor + i : anchor, tutorial.transform).transform);
+			}
+			EngineHost.SetField(tutorial, "anchors", anchors.ToArray());
+			objects.Fill(tutorial);
 
 			var alerts = New<AlertController>("Alerts", root.transform);
 			var overlay = Child("Overlay", alerts.transform);
@@ -80,14 +127,19 @@ namespace Melroren.Tests
 			EngineHost.SetField(fade, "key", "Fade");
 			EngineHost.SetField(fade, "target", overlay.AddComponent<CanvasGroup>());
 			EngineHost.SetField(alerts, "overlay", overlay);
-			EngineHost.SetField(alerts, "alertPrefabs", new Alert[] { AlertPrefab<BattlePauseAlert>(objects), AlertPrefab<CardInfoAlert>(objects), AlertPrefab<TraitExplanationAlert>(objects) });
+			EngineHost.SetField(alerts, "alertPrefabs", new Alert[] { AlertPrefab<BattlePauseAlert>(objects), AlertPrefab<CardInfoAlert>(objects), AlertPrefab<TraitExplanationAlert>(objects), AlertPrefab<GenericAlert>(objects) });
 			objects.Fill(alerts);
 
 			root.SetActive(true);
+			// the card prefab plays its play animation, which tells the tutorials that a card was played
+			foreach (var slot in view.PlayerSlots)
+				EngineHost.SetField(slot.Card, "performPlayAnimation", true);
+			for (int i = 0; i < 3; i++)
+				EngineHost.SetField(view.Presenter.GetOpponentTableSlot(i).Card, "performPlayAnimation", true);
 			return view;
 		}
 
-		private static T Controller<T, TAi, TEnd>(SceneObjects objects, GameObject root) where T : BattleControllerBase where TAi : AiControllerBase where TEnd : EndOfBattlePresenter
+		private static T NewController<T, TAi, TEnd>(SceneObjects objects, GameObject root) where T : BattleControllerBase where TAi : AiControllerBase where TEnd : EndOfBattlePresenter
 		{
 			var gameObject = Child(typeof(T).Name, root.transform);
 			gameObject.SetActive(false);
@@ -141,9 +193,14 @@ namespace Melroren.Tests
 
 		private static T AlertPrefab<T>(SceneObjects objects) where T : Alert
 		{
-			var prefab = New<T>(typeof(T).Name, null);
-			prefab.gameObject.SetActive(false);
-			return (T)objects.Fill(prefab);
+			var gameObject = Child(typeof(T).Name, null);
+			gameObject.SetActive(false);
+			var prefab = gameObject.AddComponent<T>();
+			objects.Fill(prefab);
+			// a button prefab's label
+			foreach (var button in prefab.GetComponentsInChildren<UnityEngine.UI.Button>(true))
+				Child("Label", button.transform).AddComponent<TMPro.TextMeshProUGUI>();
+			return prefab;
 		}
 
 		private static T[] Slots<T>(SceneObjects objects, string name, Transform parent, int count) where T : Component
