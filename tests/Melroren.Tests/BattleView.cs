@@ -72,7 +72,16 @@ namespace Melroren.Tests
 			EngineHost.SetField(view.EntryPoint, "tutorialController", view.Tutorial);
 			objects.Share(view.EntryPoint).Add<BattleWakeLock>("WakeLock", root.transform);
 
-			var alerts = New<AlertController>("Alerts", root.transform);
+			Alerts(objects, root.transform, AlertPrefab<BattlePauseAlert>(objects), AlertPrefab<CardInfoAlert>(objects), AlertPrefab<TraitExplanationAlert>(objects));
+
+			root.SetActive(true);
+			return view;
+		}
+
+		// The scene's alert controller with its overlay and the alerts it shows.
+		internal static AlertController Alerts(SceneObjects objects, Transform parent, params Alert[] prefabs)
+		{
+			var alerts = New<AlertController>("Alerts", parent);
 			var overlay = Child("Overlay", alerts.transform);
 			overlay.SetActive(false);
 			overlay.AddComponent<Canvas>();
@@ -80,11 +89,9 @@ namespace Melroren.Tests
 			EngineHost.SetField(fade, "key", "Fade");
 			EngineHost.SetField(fade, "target", overlay.AddComponent<CanvasGroup>());
 			EngineHost.SetField(alerts, "overlay", overlay);
-			EngineHost.SetField(alerts, "alertPrefabs", new Alert[] { AlertPrefab<BattlePauseAlert>(objects), AlertPrefab<CardInfoAlert>(objects), AlertPrefab<TraitExplanationAlert>(objects) });
+			EngineHost.SetField(alerts, "alertPrefabs", prefabs);
 			objects.Fill(alerts);
-
-			root.SetActive(true);
-			return view;
+			return alerts;
 		}
 
 		private static T Controller<T, TAi, TEnd>(SceneObjects objects, GameObject root) where T : BattleControllerBase where TAi : AiControllerBase where TEnd : EndOfBattlePresenter
@@ -104,7 +111,7 @@ namespace Melroren.Tests
 		}
 
 		// The icon of each trait, with the attack icon of each set of directions and the heal icon of each side.
-		private static TraitIconList TraitIcons(SceneObjects objects)
+		internal static TraitIconList TraitIcons(SceneObjects objects)
 		{
 			var list = objects.Add<TraitIconList>("TraitIcons", objects.PrefabRoot);
 			var icons = new List<TraitIconPresenter>();
@@ -139,11 +146,11 @@ namespace Melroren.Tests
 			return icon;
 		}
 
-		private static T AlertPrefab<T>(SceneObjects objects) where T : Alert
+		internal static T AlertPrefab<T>(SceneObjects objects) where T : Alert
 		{
-			var prefab = New<T>(typeof(T).Name, null);
-			prefab.gameObject.SetActive(false);
-			return (T)objects.Fill(prefab);
+			var gameObject = Child(typeof(T).Name, null);
+			gameObject.SetActive(false);
+			return (T)objects.Fill(gameObject.AddComponent<T>());
 		}
 
 		private static T[] Slots<T>(SceneObjects objects, string name, Transform parent, int count) where T : Component
@@ -154,12 +161,12 @@ namespace Melroren.Tests
 			return slots;
 		}
 
-		private static T New<T>(string name, Transform parent) where T : Component
+		internal static T New<T>(string name, Transform parent) where T : Component
 		{
 			return Child(name, parent).AddComponent<T>();
 		}
 
-		private static GameObject Child(string name, Transform parent)
+		internal static GameObject Child(string name, Transform parent)
 		{
 			var gameObject = new GameObject(name, typeof(RectTransform));
 			gameObject.transform.SetParent(parent, false);

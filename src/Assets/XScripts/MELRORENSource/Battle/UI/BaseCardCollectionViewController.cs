@@ -8,8 +8,8 @@ using UnityEngine;
 namespace MELROREN.UI
 {
     /// <summary>
-    /// The card collection screen: the eight cards of a battle deck (the active deck of the player) above the other
-    /// cards of the collection, found ones first, then the ones not found yet. A click selects a card and opens its menu;
+    /// The card collection screen: the eight cards of a battle deck (the active deck of the player, shown again when
+    /// another deck is selected) above the other cards of the collection, found ones first, then the ones not found yet. A click selects a card and opens its menu;
     /// "use" shows the card as a preview until a card on the other side (deck or collection) is clicked to swap it with;
     /// "info" and "upgrade" open the card's popup.
     /// </summary>
@@ -58,6 +58,18 @@ namespace MELROREN.UI
             base.Awake();
             _collectionPresenters = new PresenterPool(cardPrefab);
             _useButtonShownPredicate = card => Player.OwnsCard(card.Name);
+        }
+
+        protected override void OnEnable()
+        {
+            base.OnEnable();
+            Player.DeckSelectedEvent += FillCardCollection;
+        }
+
+        protected override void OnDisable()
+        {
+            base.OnDisable();
+            Player.DeckSelectedEvent -= FillCardCollection;
         }
 
         protected override void OnShowing()

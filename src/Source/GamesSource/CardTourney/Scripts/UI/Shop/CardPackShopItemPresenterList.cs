@@ -4,7 +4,6 @@ using MELROREN.CardPacks;
 using MELROREN.Controller;
 using TMPro;
 using UnityEngine;
-using UnityEngine.UI;
 
 namespace MELROREN.UI.Shop
 {
@@ -15,7 +14,6 @@ namespace MELROREN.UI.Shop
     public class CardPackShopItemPresenterList : ShopItemPresenterList<CardPackShopItem>
     {
         [SerializeField] private CardPackImages cardPackImages;
-        [SerializeField] private ScrollRect scrollRect;
         [SerializeField] private ScrollToPosition scrollToPosition;
 
         [SerializeField, Header("Free packs")] private RectTransform freePackTile;
@@ -49,7 +47,7 @@ namespace MELROREN.UI.Shop
 
         public void ResetScrollPosition()
         {
-            scrollRect.horizontalNormalizedPosition = 0f;
+            scrollToPosition.ResetScroll();
         }
 
         public void OnFreePackClicked()

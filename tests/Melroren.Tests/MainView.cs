@@ -1,0 +1,145 @@
+using System.Collections.Generic;
+using IXBERO.AlertSystem;
+using MELROREN.UI;
+using MELROREN.UI.Shop;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Melroren.Tests
+{
+	/// <summary>
+	/// The Main scene's objects between battles as the scene holds them: the navigation over the shop, card collection,
+	/// card popup and card pack views, the tab bar, the card pack slots, the deck selection, the rarity colours and the
+	/// alerts. Created inactive, then activated, as a loaded scene is; the shop shows first.
+	/// </summary>
+	public class MainView
+	{
+		public NavigationController Navigation;
+		public TabBarController TabBar;
+		public TabBarButton ShopButton;
+		public TabBarButton CollectionButton;
+		public ShopViewController Shop;
+		public BaseCardCollectionViewController Collection;
+		public CardInfoViewController CardInfo;
+		public CardPackView CardPack;
+		public CardPackController Slots;
+		public DeckSelectionController Decks;
+		public AlertController Alerts;
+
+		public static MainView Create()
+		{
+			var view = new MainView();
+			var root = new GameObject("Main");
+			root.SetActive(false);
+			var objects = new SceneObjects()
+				.Prefab("cardSummaryCardPrefab", typeof(PackCardSummaryPresenter))
+				.Length("frameImages2D", 4).Length("backImages2D", 4).Length("frameImages3D", 4).Length("backImages3D", 4)
+				.Length("slotPresenters", 4).Length("specialIconHandles", 0);
+			objects.Share(BattleView.TraitIcons(objects));
+			objects.Add<GlobalUIColors>("Colors", root.transform);
+
+			var pages = BattleView.Child("Pages", root.transform).transform;
+			view.Shop = View<ShopViewController>(objects, pages, shop =>
+			{
+				var tile = objects.Add<ShopItemPresenter>("CardTile", objects.PrefabRoot);
+				objects.Fill(tile.gameObject.AddComponent<ShopCardPresenter>());
+				var cards = BattleView.New<CardShopItemPresenterList>("Cards", shop.transform);
+				EngineHost.SetField(cards, "itemPrefab", tile);
+				EngineHost.SetField(shop, "cardList", objects.Fill(cards));
+				var packs = BattleView.New<CardPackShopItemPresenterList>("CardPacks", shop.transform);
+				EngineHost.SetField(packs, "scrollToPosition", ScrollView("PackScroll", packs.transform));
+				EngineHost.SetField(shop, "cardPackList", objects.Fill(packs));
+				EngineHost.SetField(shop, "scrollToPosition", ScrollView("ShopScroll", shop.transform));
+			});
+			view.Collection = View<BaseCardCollectionViewController>(objects, pages, collection =>
+			{
+				var card = objects.Add<CollectionCardPresenter>("CollectionCard", objects.PrefabRoot);
+				card.GetComponentInChildren<Animation>(true).clip = new AnimationClip();
+				EngineHost.SetField(collection, "cardPrefab", card);
+				var preview = BattleView.New<PreviewCard>("Preview", collection.transform);
+				EngineHost.SetField(preview, "collectionView", collection);
+				EngineHost.SetField(collection, "previewRoot", preview.gameObject);
+			});
+			view.CardInfo = View<CardInfoViewController>(objects, pages, cardInfo =>
+				EngineHost.SetField(cardInfo, "cardPresenter", objects.Fill(BattleView.New<CardAtLevelPresenter>("Card", cardInfo.transform))));
+			view.CardPack = View<CardPackView>(objects, pages, cardPack =>
+				EngineHost.SetField(cardPack, "cardPrefab", objects.Add<PackCardPresenter>("PackCard", objects.PrefabRoot)));
+
+			view.Navigation = BattleView.New<NavigationController>("Navigation", root.transform);
+			EngineHost.SetField(view.Navigation, "views", new List<ViewController> { view.Shop, view.Collection, view.CardInfo, view.CardPack });
+			EngineHost.SetField(view.Navigation, "initialView", ViewController.ViewType.Shop);
+			EngineHost.SetField(view.Navigation, "pages", pages);
+
+			view.ShopButton = TabButton(objects, root.transform, ViewController.ViewType.Shop);
+			view.CollectionButton = TabButton(objects, root.transform, ViewController.ViewType.CardCollection);
+			var campaignButton = TabButton(objects, root.transform, ViewController.ViewType.Campaign);
+			var tournamentButton = TabButton(objects, root.transform, ViewController.ViewType.Tournament);
+			view.TabBar = BattleView.New<TabBarController>("TabBar", root.transform);
+			EngineHost.SetField(view.TabBar, "navigationController", view.Navigation);
+			EngineHost.SetField(view.TabBar, "tabButtons", new List<TabBarButton> { campaignButton, view.ShopButton, view.CollectionButton, tournamentButton });
+			EngineHost.SetField(view.TabBar, "storeButton", view.ShopButton);
+			EngineHost.SetField(view.TabBar, "cardsButton", view.CollectionButton);
+			EngineHost.SetField(view.TabBar, "campaignButton", campaignButton);
+			EngineHost.SetField(view.TabBar, "tournamentButton", tournamentButton);
+			objects.Fill(view.TabBar);
+
+			view.Slots = objects.Add<CardPackController>("CardPackSlots", root.transform);
+			view.Decks = objects.Add<DeckSelectionController>("DeckSelection", root.transform);
+
+			var genericAlert = BattleView.AlertPrefab<GenericAlert>(objects);
+			var button = objects.Add<Button>("Button", objects.PrefabRoot);
+			BattleView.Child("Label", button.transform).AddComponent<TextMeshProUGUI>();
+			EngineHost.SetField(genericAlert, "buttonPrefab", button);
+			view.Alerts = BattleView.Alerts(objects, root.transform, (Alert)objects.Fill(genericAlert),
+				BattleView.AlertPrefab<BuyCardPackAlert>(objects), BattleView.AlertPrefab<BusyWaitingAlert>(objects),
+				BattleView.AlertPrefab<PurchaseCardAlert>(objects), BattleView.AlertPrefab<OpenPackAlert>(objects),
+				BattleView.AlertPrefab<LevelupAlert>(objects));
+
+			root.SetActive(true);
+			return view;
+		}
+
+		/// <summary>The alert of the type that shows, or null.</summary>
+		public T ShownAlert<T>() where T : Alert
+		{
+			return Alerts.IsAlertShowing<T>() ? (T)Alerts.GetAlert<T>() : null;
+		}
+
+		/// <summary>Clicks the shown generic alert's button of the given index (0: ok or yes, 1: no).</summary>
+		public void ClickGenericAlertButton(int index)
+		{
+			var buttons = Alerts.GetAlert<GenericAlert>().GetComponentsInChildren<Button>();
+			new List<Button>(buttons).FindAll(b => b.transform.parent.name == "buttonContainer")[index].onClick.Invoke();
+		}
+
+		// A view of the pager, with the parts the scene gives it beyond those made for each empty field; no open animation.
+		private static T View<T>(SceneObjects objects, Transform pages, System.Action<T> setUp) where T : ViewController
+		{
+			var view = BattleView.New<T>(typeof(T).Name, pages);
+			if (setUp != null)
+			{
+				setUp(view);
+			}
+			objects.Fill(view);
+			EngineHost.SetField(view, "openAnimation", null);
+			return view;
+		}
+
+		// A scroll view: its viewport holds the content it scrolls.
+		private static ScrollToPosition ScrollView(string name, Transform parent)
+		{
+			var scrollRect = BattleView.New<ScrollRect>(name, parent);
+			scrollRect.viewport = (RectTransform)BattleView.Child("Viewport", scrollRect.transform).transform;
+			scrollRect.content = (RectTransform)BattleView.Child("Content", scrollRect.viewport).transform;
+			return scrollRect.gameObject.AddComponent<ScrollToPosition>();
+		}
+
+		private static TabBarButton TabButton(SceneObjects objects, Transform parent, ViewController.ViewType type)
+		{
+			var button = BattleView.New<TabBarButton>(type + "Button", parent);
+			EngineHost.SetField(button, "type", type);
+			return (TabBarButton)objects.Fill(button);
+		}
+	}
+}
