@@ -383,7 +383,8 @@ namespace MELROREN.IAP
                 return 0;
             var maxBattleForRarity = properties.GetUniqueCardMaxAt(battlegroundIndex + 1);
             var maxAmountForRarity = properties.MaxAmount(rarity);
-            var amount = Math.Min(properties.GetPointsAt(battlegroundIndex + 1) / properties.Cost(rarity),
+            var cost = properties.Cost(rarity);
+            var amount = Math.Min(cost > 0 ? properties.GetPointsAt(battlegroundIndex + 1) / cost : int.MaxValue,
                 maxAmountForRarity * maxBattleForRarity);
             return amount;
         }
