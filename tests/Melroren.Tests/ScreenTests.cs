@@ -409,5 +409,25 @@ namespace Melroren.Tests
 			Assert.Equal(5 * 3, preview.AmountForRarity[MELROREN.Properties.CardProperties.CardRarity.Rare]);
 			Assert.Equal(24, preview.AmountForRarity[MELROREN.Properties.CardProperties.CardRarity.Common]);
 		}
+
+		[Fact]
+		public void TheCardsOfTheDayAreCardsThePlayerOwnsAndCanStillLevelUp()
+		{
+			foreach (CheckpointData checkpoint in RootController.Instance.CampaignController.GetTerritory(0).Checkpoints)
+			{
+				checkpoint.BattleEnded(true);
+			}
+			Player.GetCardByName("healer").SetLevel(4);
+			Player.GetCardByName("knight").SetLevel(4);
+			OpenMain();
+
+			var offered = _view.Shop.GetComponentsInChildren<ShopItemPresenter>();
+			Assert.NotEmpty(System.Array.FindAll(offered, tile => tile.Item is CardShopItem));
+			foreach (var tile in offered)
+			{
+				var item = tile.Item as CardShopItem;
+				Assert.True(item == null || Player.OwnsCard(item.CardName) && !Player.GetCardByName(item.CardName).ReachedMaxLevel, item?.CardName);
+			}
+		}
 	}
 }

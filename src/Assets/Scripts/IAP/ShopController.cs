@@ -798,7 +798,7 @@ namespace MELROREN.IAP
             
             PlayerCard cardInstance = RootController.Instance.Player.GetCardByName(cardProperties.BaseKey);
 
-            return cardInstance != null && !cardInstance.ReachedMaxLevel;
+            return RootController.Instance.Player.OwnsCard(cardProperties.BaseKey) && !cardInstance.ReachedMaxLevel;
         }
 
         /// <summary>
