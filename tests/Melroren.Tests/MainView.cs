@@ -35,7 +35,7 @@ namespace Melroren.Tests
 			var objects = new SceneObjects()
 				.Prefab("cardSummaryCardPrefab", typeof(PackCardSummaryPresenter))
 				.Length("frameImages2D", 4).Length("backImages2D", 4).Length("frameImages3D", 4).Length("backImages3D", 4)
-				.Length("slotPresenters", 4).Length("specialIconHandles", 0);
+				.Length("slotPresenters", 4).Length("specialIconHandles", 0).Length("tracks", 0);
 			objects.Share(BattleView.TraitIcons(objects));
 			objects.Add<GlobalUIColors>("Colors", root.transform);
 

@@ -429,5 +429,44 @@ namespace Melroren.Tests
 				Assert.True(item == null || Player.OwnsCard(item.CardName) && !Player.GetCardByName(item.CardName).ReachedMaxLevel, item?.CardName);
 			}
 		}
+
+		[Fact]
+		public void AVideoSpeedsUpAnUnlockingSlotPackForFreeOncePerInterval()
+		{
+			RootController.Instance.PropertiesManager.GetOverriddenProperties("gamesparks")
+				.SetProperties(new Dictionary<string, string> { { "bronze.upspeedVideoHours", "2" } });
+			AdColony.VideoAds.TestVideos = 2;
+			try
+			{
+				OpenMain();
+				CardPack opened = null;
+				CardPacks.CardPackOpenedEvent += (slot, pack) => opened = pack;
+				CardPacks.AddCardPackPromise(CardPackType.Bronze);
+				CardPacks.StartOpeningSlot(0);
+				Frames(1);
+
+				Click(_view.Slots.GetSlotPresenter(0), "button");
+				Frames(3);
+				var alert = _view.ShownAlert<OpenPackAlert>();
+				Assert.True(alert.transform.Find("upspeedButton").gameObject.activeSelf);
+				alert.OnUpspeedButtonClicked();
+				Frames(25);
+
+				Assert.Equal(50, Player.Diamonds);
+				Assert.NotNull(opened);
+				Assert.False(CardPacks.UpspeedPackAvailable);
+				ShowPackToTheEnd(opened);
+
+				CardPacks.AddCardPackPromise(CardPackType.Bronze);
+				CardPacks.StartOpeningSlot(0);
+				Click(_view.Slots.GetSlotPresenter(0), "button");
+				Frames(3);
+				Assert.False(_view.ShownAlert<OpenPackAlert>().transform.Find("upspeedButton").gameObject.activeSelf);
+			}
+			finally
+			{
+				AdColony.VideoAds.TestVideos = 0;
+			}
+		}
 	}
 }
