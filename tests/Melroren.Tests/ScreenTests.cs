@@ -468,5 +468,31 @@ namespace Melroren.Tests
 				AdColony.VideoAds.TestVideos = 0;
 			}
 		}
+
+		[Fact]
+		public void TheTabBarBadgesNewCardsUntilTheCollectionIsSeenAndAClaimableVictoryPack()
+		{
+			OpenMain();
+			var cardsBadge = _view.CollectionButton.transform.Find("badge").gameObject;
+			var shopBadge = _view.ShopButton.transform.Find("exclamationBadge").gameObject;
+			_view.TabBar.ShowView(ViewController.ViewType.CardCollection);
+			Frames(5);
+			Assert.False(cardsBadge.activeSelf);
+
+			Player.AddCard("assassin", CardFoundSource.Shop);
+			for (int i = 0; i < 3; i++)
+			{
+				CardPacks.AddFreeVictoryPackProgress();
+			}
+			Assert.True(cardsBadge.activeSelf);
+			Assert.Equal("1", _view.CollectionButton.transform.Find("badgeText").GetComponent<TextMeshProUGUI>().text);
+			Assert.True(shopBadge.activeSelf);
+
+			_view.TabBar.ShowView(ViewController.ViewType.Shop);
+			Frames(5);
+			_view.CollectionButton.GetComponentInChildren<Button>().onClick.Invoke();
+			Frames(5);
+			Assert.False(cardsBadge.activeSelf);
+		}
 	}
 }
