@@ -34,7 +34,7 @@ namespace Melroren.Tests
 		[Fact]
 		public void CheckpointChosenOnTheMapStartsItsBattle()
 		{
-			var scene = MainScene.Create();
+			var scene = MainView.Create();
 			OnlineGame.Frames(2);
 
 			scene.Click(scene.Territory(1));
@@ -66,7 +66,7 @@ namespace Melroren.Tests
 			{
 				checkpoint.BattleEnded(true);
 			}
-			var scene = MainScene.Create();
+			var scene = MainView.Create();
 			OnlineGame.Frames(2);
 			Assert.True(scene.Territory(1).CheckpointPresenters[0].gameObject.activeSelf);
 

@@ -1,21 +1,29 @@
 using System.Collections.Generic;
 using IXBERO.AlertSystem;
+using MELROREN.Controller;
+using MELROREN.Tutorial;
 using MELROREN.UI;
 using MELROREN.UI.Shop;
+using MELROREN.UI.WorldMap;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace Melroren.Tests
 {
 	/// <summary>
-	/// The Main scene's objects between battles as the scene holds them: the navigation over the shop, card collection,
-	/// card popup and card pack views, the tab bar, the card pack slots, the deck selection, the rarity colours and the
-	/// alerts. Created inactive, then activated, as a loaded scene is; the shop shows first.
+	/// The Main scene's objects between battles as the scene holds them: the navigation over the campaign (the world map
+	/// with its director and the cards of the focused territory, the card pack slots), shop, card collection, card popup
+	/// and card pack views, the tab bar, the deck selection, the rarity colours, the alerts and the tutorial overlay.
+	/// Created inactive, then activated, as a loaded scene is; the shop shows first.
 	/// </summary>
 	public class MainView
 	{
 		public NavigationController Navigation;
+		public CampaignViewController Campaign;
+		public MapPresenter Map;
+		public TutorialPresenter Tutorial;
 		public TabBarController TabBar;
 		public TabBarButton ShopButton;
 		public TabBarButton CollectionButton;
@@ -34,12 +42,19 @@ namespace Melroren.Tests
 			root.SetActive(false);
 			var objects = new SceneObjects()
 				.Prefab("cardSummaryCardPrefab", typeof(PackCardSummaryPresenter))
+				.Prefab("worldmapCardPrefab", typeof(WorldmapCardPresenter))
 				.Length("frameImages2D", 4).Length("backImages2D", 4).Length("frameImages3D", 4).Length("backImages3D", 4)
 				.Length("slotPresenters", 4).Length("specialIconHandles", 0).Length("tracks", 0);
 			objects.Share(BattleView.TraitIcons(objects));
 			objects.Add<GlobalUIColors>("Colors", root.transform);
 
 			var pages = BattleView.Child("Pages", root.transform).transform;
+			view.Campaign = View<CampaignViewController>(objects, pages, campaign =>
+			{
+				view.Slots = objects.Add<CardPackController>("CardPackSlots", campaign.transform);
+				EngineHost.SetField(campaign, "cardPackController", view.Slots);
+				view.Map = WorldMap(objects, campaign.transform);
+			});
 			view.Shop = View<ShopViewController>(objects, pages, shop =>
 			{
 				var tile = objects.Add<ShopItemPresenter>("CardTile", objects.PrefabRoot);
@@ -67,7 +82,7 @@ namespace Melroren.Tests
 				EngineHost.SetField(cardPack, "cardPrefab", objects.Add<PackCardPresenter>("PackCard", objects.PrefabRoot)));
 
 			view.Navigation = BattleView.New<NavigationController>("Navigation", root.transform);
-			EngineHost.SetField(view.Navigation, "views", new List<ViewController> { view.Shop, view.Collection, view.CardInfo, view.CardPack });
+			EngineHost.SetField(view.Navigation, "views", new List<ViewController> { view.Campaign, view.Shop, view.Collection, view.CardInfo, view.CardPack });
 			EngineHost.SetField(view.Navigation, "initialView", ViewController.ViewType.Shop);
 			EngineHost.SetField(view.Navigation, "pages", pages);
 
@@ -84,7 +99,6 @@ namespace Melroren.Tests
 			EngineHost.SetField(view.TabBar, "tournamentButton", tournamentButton);
 			objects.Fill(view.TabBar);
 
-			view.Slots = objects.Add<CardPackController>("CardPackSlots", root.transform);
 			view.Decks = objects.Add<DeckSelectionController>("DeckSelection", root.transform);
 
 			var genericAlert = BattleView.AlertPrefab<GenericAlert>(objects);
@@ -94,10 +108,29 @@ namespace Melroren.Tests
 			view.Alerts = BattleView.Alerts(objects, root.transform, (Alert)objects.Fill(genericAlert),
 				BattleView.AlertPrefab<BuyCardPackAlert>(objects), BattleView.AlertPrefab<BusyWaitingAlert>(objects),
 				BattleView.AlertPrefab<PurchaseCardAlert>(objects), BattleView.AlertPrefab<OpenPackAlert>(objects),
-				BattleView.AlertPrefab<LevelupAlert>(objects));
+				BattleView.AlertPrefab<LevelupAlert>(objects), BattleView.AlertPrefab<CheckpointAlert>(objects),
+				BattleView.AlertPrefab<CardsInBattlegroundAlert>(objects));
+
+			view.Tutorial = BattleView.New<TutorialPresenter>("Tutorial", root.transform);
+			var anchors = new List<RectTransform>();
+			foreach (var anchor in new[] { "cardPackSlot0", "cardPackSlot1", "cardPackSlot2", "cardPackSlot3", "storeButtonPointer", "cardCollectionButtonPointer", "uniqueBattlegroundCards" })
+				anchors.Add((RectTransform)BattleView.Child(anchor, view.Tutorial.transform).transform);
+			EngineHost.SetField(view.Tutorial, "anchors", anchors.ToArray());
+			EngineHost.SetField(view.Tutorial, "badges", new[] { BattleView.Child("storeButtonBadge", view.ShopButton.transform), BattleView.Child("cardCollectionButtonBadge", view.CollectionButton.transform) });
+			objects.Fill(view.Tutorial);
 
 			root.SetActive(true);
 			return view;
+		}
+
+		public TerritoryPresenter Territory(int index)
+		{
+			return Map.GetTerritoryPresenter(index);
+		}
+
+		public void Click(TerritoryPresenter territory)
+		{
+			territory.OnPointerClick(new PointerEventData(null));
 		}
 
 		/// <summary>The alert of the type that shows, or null.</summary>
@@ -124,6 +157,30 @@ namespace Melroren.Tests
 			objects.Fill(view);
 			EngineHost.SetField(view, "openAnimation", null);
 			return view;
+		}
+
+		// The world map, its director and the cards of the focused territory, with the map's territory and checkpoint prefabs.
+		private static MapPresenter WorldMap(SceneObjects objects, Transform parent)
+		{
+			var territory = objects.Add<TerritoryPresenter>("Territory", objects.PrefabRoot);
+			territory.gameObject.AddComponent<RectTransform>();
+			territory.transform.Find("pathPrefab").GetComponent<Image>().sprite = new Sprite();
+			var checkpoint = objects.Add<CheckpointPresenter>("Checkpoint", objects.PrefabRoot);
+			checkpoint.gameObject.AddComponent<RectTransform>();
+			checkpoint.transform.Find("playerCoin").gameObject.AddComponent<CanvasGroup>();
+
+			var mapRoot = BattleView.Child("Map", parent);
+			var director = mapRoot.AddComponent<MapViewDirector>();
+			var cards = mapRoot.AddComponent<CardsInTerritoryPresenter>();
+			var map = mapRoot.AddComponent<MapPresenter>();
+			EngineHost.SetField(director, "mapPresenter", map);
+			EngineHost.SetField(director, "cardsInTerritoryPresenter", cards);
+			EngineHost.SetField(map, "mapViewDirector", director);
+			EngineHost.SetField(map, "territoryPrefab", territory);
+			EngineHost.SetField(map, "checkpointPrefab", checkpoint);
+			objects.Fill(map);
+			objects.Fill(cards);
+			return map;
 		}
 
 		// A scroll view: its viewport holds the content it scrolls.
