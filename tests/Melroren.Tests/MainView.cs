@@ -52,6 +52,8 @@ namespace Melroren.Tests
 			view.Campaign = View<CampaignViewController>(objects, pages, campaign =>
 			{
 				view.Slots = objects.Add<CardPackController>("CardPackSlots", campaign.transform);
+				for (int i = 0; i < 4; i++)
+					view.Slots.GetSlotPresenter(i).gameObject.AddComponent<RectTransform>();
 				EngineHost.SetField(campaign, "cardPackController", view.Slots);
 				view.Map = WorldMap(objects, campaign.transform);
 			});

@@ -1,10 +1,12 @@
 using System.Collections.Generic;
 using IXBERO.AlertSystem;
+using MELROREN.CardPacks;
 using MELROREN.Controller;
 using MELROREN.Model;
 using MELROREN.SceneLoading;
 using MELROREN.UI;
 using TMPro;
+using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -12,9 +14,9 @@ using Xunit;
 namespace Melroren.Tests
 {
 	[Collection("Engine")]
-	public class CampaignMapTests
+	public class CampaignScreenTests
 	{
-		public CampaignMapTests()
+		public CampaignScreenTests()
 		{
 			TestGame.NewDevice();
 			TestGame.Start();
@@ -92,6 +94,58 @@ namespace Melroren.Tests
 			alert.OnBattleClicked();
 			OnlineGame.Frames(1);
 			Assert.Same(Campaign.GetCheckpoint(1, 0), ((BattleSceneData)Loader.CurrentSceneData).Checkpoint);
+		}
+
+		[Fact]
+		public void CardPacksTutorialStepsThroughOpeningTheTutorialPackWonInTheFirstBattle()
+		{
+			// The first campaign win gives the tutorial pack, as the checkpoint battle applies it.
+			var tutorials = RootController.Instance.TutorialController;
+			tutorials.IsTutorialCardPack2Given = true;
+			CardPackRootController cardPacks = RootController.Instance.CardPackController;
+			cardPacks.AddCardPackPromise(CardPackType.Tutorial2, 1);
+			RootController.Instance.ShopController.Init();
+			RootController.Instance.CardPackDiscountController.Init(RootController.Instance.ShopController);
+			var exceptions = new LoggedExceptions();
+			var view = MainView.Create();
+			view.TabBar.ShowView(ViewController.ViewType.Campaign);
+			OnlineGame.Frames(5);
+
+			Assert.Equal("CardPacksTutorial", tutorials.CurrentTutorial);
+			Transform pointer = view.Tutorial.transform.Find("pointer");
+			Assert.Equal(view.Tutorial.transform.Find("cardPackSlot0").position, pointer.position);
+			view.Tutorial.OnScreenClicked();
+			view.Tutorial.OnScreenClicked();
+			Assert.False(view.Tutorial.transform.Find("screenClickCatcher").gameObject.activeSelf);
+
+			view.Slots.GetSlotPresenter(0).transform.Find("button").GetComponent<Button>().onClick.Invoke();
+			OnlineGame.Frames(3);
+			view.ShownAlert<OpenPackAlert>().OnActionButtonClicked();
+			OnlineGame.Frames(3);
+			Assert.True(cardPacks.GetPromise(0).IsUnlocking);
+			view.Slots.GetSlotPresenter(0).transform.Find("button").GetComponent<Button>().onClick.Invoke();
+			OnlineGame.Frames(3);
+			view.ShownAlert<OpenPackAlert>().OnActionButtonClicked();
+			OnlineGame.Frames(15);
+
+			Assert.True(tutorials.HasFinishedTutorial("CardPacksTutorial"));
+			Assert.Same(view.CardPack, view.Navigation.TargetView);
+			for (int i = 0; i < 10 && view.Navigation.TargetView == view.CardPack; i++)
+			{
+				view.CardPack.OnScreenClicked();
+				view.CardPack.OnContinueClicked();
+				OnlineGame.Frames(10);
+			}
+			Assert.Same(view.Campaign, view.Navigation.TargetView);
+
+			Assert.True(view.ShopButton.transform.Find("storeButtonBadge").gameObject.activeSelf);
+			view.Tutorial.OnScreenClicked();
+			Assert.True(view.CollectionButton.transform.Find("cardCollectionButtonBadge").gameObject.activeSelf);
+			view.Tutorial.OnScreenClicked();
+			Assert.Null(tutorials.CurrentTutorial);
+			Assert.True(tutorials.StoreBadgeShown && tutorials.CardCollectionBadgeShown);
+			exceptions.Dispose();
+			Assert.Empty(exceptions.Messages);
 		}
 	}
 }
