@@ -15,12 +15,12 @@ namespace Melroren.Tests
 		public MenuTests()
 		{
 			TestGame.NewDevice();
-			TestGame.Start();
 		}
 
 		[Fact]
 		public void SettingsTogglesShowAndChangeThePreferences()
 		{
+			TestGame.Start();
 			GamePreferences preferences = RootController.Instance.GamePreferences;
 			preferences.SoundOn = false;
 			OnlineGame.Alerts(OnlineGame.Prefab<SettingsAlert>());
@@ -39,6 +39,20 @@ namespace Melroren.Tests
 			}
 
 			Assert.Equal(new[] { !music0, true, !notifications0 }, new[] { preferences.MusicOn, preferences.SoundOn, preferences.NotificationsOn });
+		}
+
+		[Fact]
+		public void LockedViewShowsTheReasonFirstLockedTheGameFor()
+		{
+			string balance = TestGame.BalanceText.Replace("game.versionLockDates=", "game.versionLockDates=1.4.12,01/01/2020 0:00");
+			Assert.Equal("LockedGameView", TestGame.StartFirstScene(balance));
+
+			var view = OnlineGame.Prefab<LockedGameViewController>();
+			view.gameObject.SetActive(true);
+
+			Assert.Equal("The beta of Battle Cards Savage Heroes MELROREN has ended. Thank you for playing!", view.transform.Find("reasonText").GetComponent<TextMeshProUGUI>().text);
+			Assert.Equal("Send feedback", view.transform.Find("actionButtonText").GetComponent<TextMeshProUGUI>().text);
+			Assert.True(view.transform.Find("actionButton").gameObject.activeSelf);
 		}
 	}
 }
