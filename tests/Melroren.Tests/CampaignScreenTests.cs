@@ -147,5 +147,44 @@ namespace Melroren.Tests
 			exceptions.Dispose();
 			Assert.Empty(exceptions.Messages);
 		}
+
+		[Fact]
+		public void AfterTheCardPacksTutorialTheCampaignTabRunsThePackDiscountTutorialThenAsksForARating()
+		{
+			var tutorials = RootController.Instance.TutorialController;
+			RootController.Instance.WebController.LastUserPropsResponse["adjust_tokens"] = "battle_won,pack_opened";
+			RootController.Instance.ShopController.Init();
+			RootController.Instance.CardPackDiscountController.Init(RootController.Instance.ShopController);
+			var view = MainView.Create();
+			System.Action showCampaign = () =>
+			{
+				view.TabBar.ShowView(ViewController.ViewType.Shop);
+				OnlineGame.Frames(5);
+				view.TabBar.ShowView(ViewController.ViewType.Campaign);
+				OnlineGame.Frames(5);
+			};
+
+			showCampaign();
+			Assert.Null(tutorials.CurrentTutorial);
+			Assert.Null(view.ShownAlert<RatingRequestAlert>());
+
+			// The tutorial pack was won and opened in the card-packs tutorial.
+			tutorials.IsTutorialCardPack2Given = true;
+			tutorials.StartTutorial("CardPacksTutorial");
+			tutorials.EndCurrentTutorial(true);
+			showCampaign();
+			Assert.Equal("CardPackDiscountTutorial", tutorials.CurrentTutorial);
+			Assert.True(RootController.Instance.CardPackDiscountController.DiscountsAreTimed);
+			view.Tutorial.OnScreenClicked();
+			Assert.True(tutorials.HasFinishedTutorial("CardPackDiscountTutorial"));
+			Assert.Null(view.ShownAlert<RatingRequestAlert>());
+
+			showCampaign();
+			view.ShownAlert<RatingRequestAlert>().OnYesClicked();
+			OnlineGame.Frames(2);
+			view.ShownAlert<RatingAnswerYesAlert>().OnYesClicked();
+			Assert.True(RootController.Instance.RateGameController.HasGivenRating);
+			Assert.False(RootController.Instance.RateGameController.HasTokensToConsume());
+		}
 	}
 }

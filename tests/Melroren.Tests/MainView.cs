@@ -111,7 +111,8 @@ namespace Melroren.Tests
 				BattleView.AlertPrefab<BuyCardPackAlert>(objects), BattleView.AlertPrefab<BusyWaitingAlert>(objects),
 				BattleView.AlertPrefab<PurchaseCardAlert>(objects), BattleView.AlertPrefab<OpenPackAlert>(objects),
 				BattleView.AlertPrefab<LevelupAlert>(objects), BattleView.AlertPrefab<CheckpointAlert>(objects),
-				BattleView.AlertPrefab<CardsInBattlegroundAlert>(objects));
+				BattleView.AlertPrefab<CardsInBattlegroundAlert>(objects), BattleView.AlertPrefab<RatingRequestAlert>(objects),
+				BattleView.AlertPrefab<RatingAnswerYesAlert>(objects), BattleView.AlertPrefab<RatingAnswerNoAlert>(objects));
 
 			view.Tutorial = BattleView.New<TutorialPresenter>("Tutorial", root.transform);
 			var anchors = new List<RectTransform>();
