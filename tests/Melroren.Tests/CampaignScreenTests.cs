@@ -186,5 +186,75 @@ namespace Melroren.Tests
 			Assert.True(RootController.Instance.RateGameController.HasGivenRating);
 			Assert.False(RootController.Instance.RateGameController.HasTokensToConsume());
 		}
+
+		private static MainView OpenMain()
+		{
+			RootController.Instance.ShopController.Init();
+			RootController.Instance.CardPackDiscountController.Init(RootController.Instance.ShopController);
+			var view = MainView.Create();
+			view.TabBar.ShowView(ViewController.ViewType.Campaign);
+			OnlineGame.Frames(5);
+			return view;
+		}
+
+		private static List<string> CardNames<T>(Transform parent, System.Func<T, string> name) where T : Component
+		{
+			var names = new List<T>(parent.GetComponentsInChildren<T>()).ConvertAll(card => name(card));
+			names.Sort();
+			return names;
+		}
+
+		[Fact]
+		public void FocusedTerritoryShowsItsNewCardsAllOfThemInTheAlertAndClosingItGoesBackToTheOverview()
+		{
+			foreach (CheckpointData checkpoint in Campaign.GetTerritory(0).Checkpoints)
+			{
+				checkpoint.BattleEnded(true);
+			}
+			MainView view = OpenMain();
+			Transform territoryCards = view.Map.transform.Find("cardsParent");
+
+			view.Click(view.Territory(1));
+			OnlineGame.Frames(15);
+			Assert.Equal(new List<string> { "alchemist", "assassin", "berserker", "phoenix" }, CardNames<WorldmapCardPresenter>(territoryCards, card => card.Card.BaseKey));
+			Assert.Equal(0f, view.Territory(0).ChildCanvasGroup.alpha);
+
+			view.Map.GetComponent<MapViewDirector>().OnShowAllCardsClicked();
+			OnlineGame.Frames(2);
+			var allCards = view.ShownAlert<CardsInBattlegroundAlert>();
+			Assert.Equal(12, CardNames<UICardPresenter>(allCards.transform.Find("cardsParent"), card => card.Card.Name).Count);
+			allCards.Hide();
+			ShownCheckpointAlert().Hide();
+			OnlineGame.Frames(15);
+
+			Assert.Empty(territoryCards.GetComponentsInChildren<WorldmapCardPresenter>());
+			Assert.Equal(1f, view.Territory(1).ChildCanvasGroup.alpha);
+			view.Click(view.Territory(0));
+			OnlineGame.Frames(2);
+			Assert.False(ShownCheckpointAlert().transform.Find("previousButton").GetComponent<Button>().interactable);
+		}
+
+		[Fact]
+		public void EnduranceOpensFromTheCampaignTabOnceUnlockedAndIsThenSeen()
+		{
+			MainView view = OpenMain();
+			Button endurance = view.Campaign.transform.Find("enduranceButton").GetComponent<Button>();
+			GameObject badge = view.TabBar.transform.parent.Find("CampaignButton/exclamationBadge").gameObject;
+			Assert.False(endurance.interactable);
+
+			var player = RootController.Instance.Player;
+			player.AddXP((int)player.XPForNextLevel);
+			view.TabBar.ShowView(ViewController.ViewType.Shop);
+			OnlineGame.Frames(5);
+			view.TabBar.ShowView(ViewController.ViewType.Campaign);
+			OnlineGame.Frames(5);
+			Assert.True(badge.activeSelf);
+			Assert.True(endurance.interactable);
+
+			view.Campaign.OnEnduranceClicked();
+			Assert.False(badge.activeSelf);
+			OnlineGame.Frames(1);
+			Assert.Equal("EnduranceMode", SceneManager.GetActiveScene().name);
+		}
 	}
 }

@@ -111,7 +111,7 @@ namespace Melroren.Tests
 				BattleView.AlertPrefab<BuyCardPackAlert>(objects), BattleView.AlertPrefab<BusyWaitingAlert>(objects),
 				BattleView.AlertPrefab<PurchaseCardAlert>(objects), BattleView.AlertPrefab<OpenPackAlert>(objects),
 				BattleView.AlertPrefab<LevelupAlert>(objects), BattleView.AlertPrefab<CheckpointAlert>(objects),
-				BattleView.AlertPrefab<CardsInBattlegroundAlert>(objects), BattleView.AlertPrefab<RatingRequestAlert>(objects),
+				CardsInBattlegroundAlertPrefab(objects), BattleView.AlertPrefab<RatingRequestAlert>(objects),
 				BattleView.AlertPrefab<RatingAnswerYesAlert>(objects), BattleView.AlertPrefab<RatingAnswerNoAlert>(objects));
 
 			view.Tutorial = BattleView.New<TutorialPresenter>("Tutorial", root.transform);
@@ -184,6 +184,17 @@ namespace Melroren.Tests
 			objects.Fill(map);
 			objects.Fill(cards);
 			return map;
+		}
+
+		// The battleground's cards scroll in the alert's view.
+		private static CardsInBattlegroundAlert CardsInBattlegroundAlertPrefab(SceneObjects objects)
+		{
+			var alert = BattleView.AlertPrefab<CardsInBattlegroundAlert>(objects);
+			var scrollRect = alert.transform.Find("scrollRect").GetComponent<ScrollRect>();
+			scrollRect.viewport = scrollRect.gameObject.AddComponent<RectTransform>();
+			scrollRect.content = alert.transform.Find("cardsParent").gameObject.AddComponent<RectTransform>();
+			EngineHost.SetField(alert, "cardsParent", scrollRect.content);
+			return alert;
 		}
 
 		// A scroll view: its viewport holds the content it scrolls.
