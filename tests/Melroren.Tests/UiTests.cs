@@ -1,6 +1,9 @@
-using IXBERO.AlertSystem;
+using System.Collections.Generic;
+using MELROREN;
+using MELROREN.CardPacks;
 using MELROREN.Controller;
 using MELROREN.UI;
+using Prime31;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -10,9 +13,9 @@ using Xunit;
 namespace Melroren.Tests
 {
 	[Collection("Engine")]
-	public class MenuTests
+	public class UiTests
 	{
-		public MenuTests()
+		public UiTests()
 		{
 			TestGame.NewDevice();
 		}
@@ -53,6 +56,30 @@ namespace Melroren.Tests
 			Assert.Equal("The beta of Battle Cards Savage Heroes MELROREN has ended. Thank you for playing!", view.transform.Find("reasonText").GetComponent<TextMeshProUGUI>().text);
 			Assert.Equal("Send feedback", view.transform.Find("actionButtonText").GetComponent<TextMeshProUGUI>().text);
 			Assert.True(view.transform.Find("actionButton").gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void NotificationsAreScheduledWhenTheAppPausesAndCancelledWhenItResumes()
+		{
+			TestGame.Start();
+			RootController.Instance.ShopController.Init();
+			CardPackRootController cardPacks = RootController.Instance.CardPackController;
+			cardPacks.AddCardPackPromise(CardPackType.Bronze);
+			cardPacks.StartOpeningSlot(0);
+			int unlockingSeconds = (int)cardPacks.CurrentlyUnlockingSlot.TimeLeft.TotalSeconds;
+			new GameObject("Notifications").AddComponent<LocalNotificationScheduler>();
+
+			EngineHost.ApplicationPause(true);
+			var seconds = new List<AndroidNotificationConfiguration>(EtceteraAndroid.ScheduledNotifications.Values).ConvertAll(n => n.secondsFromNow);
+			Assert.Contains(unlockingSeconds, seconds);
+			Assert.All(seconds, s => Assert.True(s >= 180));
+
+			EngineHost.ApplicationPause(false);
+			Assert.Empty(EtceteraAndroid.ScheduledNotifications);
+
+			RootController.Instance.GamePreferences.NotificationsOn = false;
+			EngineHost.ApplicationPause(true);
+			Assert.Empty(EtceteraAndroid.ScheduledNotifications);
 		}
 	}
 }
