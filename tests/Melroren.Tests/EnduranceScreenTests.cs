@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using IXBERO.AlertSystem;
 using IXBERO.AlertSystem.Animation;
 using MELROREN.CardPacks;
 using MELROREN.Controller;
@@ -44,6 +45,7 @@ namespace Melroren.Tests
 			public EnduranceDeckViewController Deck;
 			public RectTransform TierList;
 			public Transform CollectionSection;
+			public AlertController Alerts;
 
 			public static EnduranceScene Create()
 			{
@@ -84,6 +86,7 @@ namespace Melroren.Tests
 				}
 				EngineHost.SetField(navigation, "views", new List<ViewController> { scene.Tiers, scene.Deck });
 				EngineHost.SetField(navigation, "initialView", ViewController.ViewType.EnduranceTiers);
+				scene.Alerts = BattleView.Alerts(objects, root.transform, MainView.GenericAlertPrefab(objects));
 
 				root.SetActive(true);
 				return scene;
@@ -102,25 +105,35 @@ namespace Melroren.Tests
 			}
 		}
 
-		/// <summary>
-		/// Puts each card of the collection into the deck as the player does: a click selects it, a second click uses it,
-		/// a click on a free deck place puts it there; the preview's use animation then ends the preview.
-		/// </summary>
-		private static void FillDeck(EnduranceScene scene)
+		/// <summary>Uses the card on the deck screen in place of the deck's card at the index, as the player does.</summary>
+		private static void UseInDeck(EnduranceScene scene, BaseCollectionCardPresenter card, BaseCollectionCardPresenter deckCard)
+		{
+			scene.Deck.OnCardClicked(card);
+			scene.Deck.OnCardClicked(card);
+			scene.Deck.OnCardClicked(deckCard);
+			scene.Deck.TurnOffPreview();
+			scene.Deck.UpdatePresentersAfterSwitch();
+		}
+
+		private static List<BaseCollectionCardPresenter> DeckPresenters(EnduranceScene scene)
 		{
 			var deckPresenters = new List<BaseCollectionCardPresenter>();
 			foreach (Transform row in new[] { scene.Deck.transform.Find("topBattleDeckRow"), scene.Deck.transform.Find("bottomBattleDeckRow") })
 			{
 				deckPresenters.AddRange(row.GetComponentsInChildren<BaseCollectionCardPresenter>());
 			}
-			for (int i = 0; i < deckPresenters.Count; i++)
+			return deckPresenters;
+		}
+
+		/// <summary>
+		/// Puts each card of the collection into the deck as the player does: a click selects it, a second click uses it,
+		/// a click on a free deck place puts it there; the preview's use animation then ends the preview.
+		/// </summary>
+		private static void FillDeck(EnduranceScene scene)
+		{
+			foreach (var deckCard in DeckPresenters(scene))
 			{
-				var card = scene.CollectionSection.GetComponentInChildren<BaseCollectionCardPresenter>();
-				scene.Deck.OnCardClicked(card);
-				scene.Deck.OnCardClicked(card);
-				scene.Deck.OnCardClicked(deckPresenters[i]);
-				scene.Deck.TurnOffPreview();
-				scene.Deck.UpdatePresentersAfterSwitch();
+				UseInDeck(scene, scene.CollectionSection.GetComponentInChildren<BaseCollectionCardPresenter>(), deckCard);
 			}
 		}
 
@@ -167,6 +180,44 @@ namespace Melroren.Tests
 			Assert.Equal(diamonds - 10, RootController.Instance.Player.Diamonds);
 			CardPackType rerolled = Endurance.EvenPackReward.Properties.PackType;
 			Assert.InRange(rerolled, won, CardPackType.EndurancePlatinum);
+			Assert.Empty(_exceptions.Messages);
+		}
+
+		[Fact]
+		public void DeckScreenRefusesABattleWithAUsedCardAndAsksFirstWhenTheTiersPackFindsNoFreeSlot()
+		{
+			RootController.Instance.Player.AddCard("assassin", CardFoundSource.Campaign);
+			var scene = EnduranceScene.Create();
+			OnlineGame.Frames(5);
+			scene.Tiers.OnBattleClicked();
+			OnlineGame.Frames(5);
+			FillDeck(scene);
+			string used = Endurance.EnduranceBattleDeck[0].Name;
+			Endurance.SetCardUsed(used);
+			scene.Deck.UpdatePresentersAfterSwitch();
+			BaseCollectionCardPresenter usedInDeck = DeckPresenters(scene)[0];
+			Assert.True(usedInDeck.transform.Find("lockOverlay").gameObject.activeSelf);
+
+			scene.Deck.OnBattleClicked();
+			OnlineGame.Frames(2);
+			Assert.True(scene.Alerts.IsAlertShowing<GenericAlert>());
+			MainView.ClickGenericAlertButton(scene.Alerts, 0);
+			OnlineGame.Frames(2);
+
+			UseInDeck(scene, scene.CollectionSection.GetComponentInChildren<BaseCollectionCardPresenter>(), usedInDeck);
+			Assert.DoesNotContain(used, Endurance.EnduranceBattleDeck.ToCardNames());
+			for (int i = 0; i < 4; i++)
+			{
+				RootController.Instance.CardPackController.AddCardPackPromise(CardPackType.Bronze);
+			}
+			scene.Deck.OnBattleClicked();
+			OnlineGame.Frames(2);
+			Assert.True(scene.Alerts.IsAlertShowing<GenericAlert>());
+			Assert.NotEqual("BattleView", SceneManager.GetActiveScene().name);
+
+			MainView.ClickGenericAlertButton(scene.Alerts, 0);
+			OnlineGame.Frames(1);
+			Assert.Equal("BattleView", SceneManager.GetActiveScene().name);
 			Assert.Empty(_exceptions.Messages);
 		}
 	}

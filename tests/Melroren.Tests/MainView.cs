@@ -103,11 +103,7 @@ namespace Melroren.Tests
 
 			view.Decks = objects.Add<DeckSelectionController>("DeckSelection", root.transform);
 
-			var genericAlert = BattleView.AlertPrefab<GenericAlert>(objects);
-			var button = objects.Add<Button>("Button", objects.PrefabRoot);
-			BattleView.Child("Label", button.transform).AddComponent<TextMeshProUGUI>();
-			EngineHost.SetField(genericAlert, "buttonPrefab", button);
-			view.Alerts = BattleView.Alerts(objects, root.transform, (Alert)objects.Fill(genericAlert),
+			view.Alerts = BattleView.Alerts(objects, root.transform, GenericAlertPrefab(objects),
 				BattleView.AlertPrefab<BuyCardPackAlert>(objects), BattleView.AlertPrefab<BusyWaitingAlert>(objects),
 				BattleView.AlertPrefab<PurchaseCardAlert>(objects), BattleView.AlertPrefab<OpenPackAlert>(objects),
 				BattleView.AlertPrefab<LevelupAlert>(objects), BattleView.AlertPrefab<CheckpointAlert>(objects),
@@ -145,7 +141,12 @@ namespace Melroren.Tests
 		/// <summary>Clicks the shown generic alert's button of the given index (0: ok or yes, 1: no).</summary>
 		public void ClickGenericAlertButton(int index)
 		{
-			var buttons = Alerts.GetAlert<GenericAlert>().GetComponentsInChildren<Button>();
+			ClickGenericAlertButton(Alerts, index);
+		}
+
+		internal static void ClickGenericAlertButton(AlertController alerts, int index)
+		{
+			var buttons = alerts.GetAlert<GenericAlert>().GetComponentsInChildren<Button>();
 			new List<Button>(buttons).FindAll(b => b.transform.parent.name == "buttonContainer")[index].onClick.Invoke();
 		}
 
@@ -184,6 +185,16 @@ namespace Melroren.Tests
 			objects.Fill(map);
 			objects.Fill(cards);
 			return map;
+		}
+
+		// The generic alert with its button prefab.
+		internal static GenericAlert GenericAlertPrefab(SceneObjects objects)
+		{
+			var genericAlert = BattleView.AlertPrefab<GenericAlert>(objects);
+			var button = objects.Add<Button>("Button", objects.PrefabRoot);
+			BattleView.Child("Label", button.transform).AddComponent<TextMeshProUGUI>();
+			EngineHost.SetField(genericAlert, "buttonPrefab", button);
+			return (GenericAlert)objects.Fill(genericAlert);
 		}
 
 		// The battleground's cards scroll in the alert's view.
