@@ -69,6 +69,7 @@ namespace Melroren.Tests
 				EngineHost.SetField(tiersPresenter, "tierPrefab", tierPrefab);
 				EngineHost.SetField(scene.Tiers, "tiersPresenter", objects.Fill(tiersPresenter));
 				var scrollRect = tiersPresenter.transform.Find("scroller").GetComponent<ScrollRect>();
+				scrollRect.horizontal = false;
 				scrollRect.viewport = scrollRect.gameObject.AddComponent<RectTransform>();
 				scrollRect.viewport.sizeDelta = new Vector2(300, 300);
 				scrollRect.content = scene.TierList = (RectTransform)tiersPresenter.transform.Find("tierList");
@@ -169,6 +170,7 @@ namespace Melroren.Tests
 			scene = EnduranceScene.Create();
 			OnlineGame.Frames(40);
 			Assert.Equal(1, Endurance.PreviousTierIndex);
+			Assert.True(scene.Tiers.CanvasGroup.blocksRaycasts);
 			Assert.True(scene.Tier(0).transform.Find("rewardsCheckmark").gameObject.activeSelf);
 			Assert.False(scene.Tier(1).transform.Find("tierLock").gameObject.activeSelf);
 
@@ -219,6 +221,29 @@ namespace Melroren.Tests
 			OnlineGame.Frames(1);
 			Assert.Equal("BattleView", SceneManager.GetActiveScene().name);
 			Assert.Empty(_exceptions.Messages);
+		}
+
+		[Fact]
+		public void TierScreenResetsAStartedRunForItsDiamonds()
+		{
+			Endurance.StartBattle();
+			Endurance.BattleWon();
+			var scene = EnduranceScene.Create();
+			OnlineGame.Frames(40);
+			Button paidReset = scene.Tiers.transform.Find("resetPaidButton").GetComponent<Button>();
+			Assert.True(paidReset.gameObject.activeSelf && paidReset.interactable);
+			int cost = Endurance.ResetCost;
+			Assert.InRange(cost, 1, 10);
+
+			scene.Tiers.OnPaidResetClicked();
+			OnlineGame.Frames(2);
+			MainView.ClickGenericAlertButton(scene.Alerts, 0);
+			OnlineGame.Frames(2);
+
+			Assert.Equal(50 - cost, RootController.Instance.Player.Diamonds);
+			Assert.Equal(0, Endurance.CurrentTierIndex);
+			Assert.True(scene.Tier(1).transform.Find("tierLock").gameObject.activeSelf);
+			Assert.False(paidReset.interactable);
 		}
 	}
 }
