@@ -7,6 +7,7 @@ using Prime31;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -80,6 +81,27 @@ namespace Melroren.Tests
 			RootController.Instance.GamePreferences.NotificationsOn = false;
 			EngineHost.ApplicationPause(true);
 			Assert.Empty(EtceteraAndroid.ScheduledNotifications);
+		}
+
+		[Fact]
+		public void IntroWelcomesOnTheFirstRunUntilContinueAndGoesStraightOnLater()
+		{
+			var intro = OnlineGame.Prefab<IntroVideoPlayer>();
+			intro.gameObject.SetActive(true);
+			OnlineGame.Frames(2);
+			Assert.True(intro.transform.Find("welcomeScreenRoot").gameObject.activeSelf);
+			Assert.NotEqual("First", SceneManager.GetActiveScene().name);
+
+			intro.OnContinueClicked();
+			OnlineGame.Frames(1);
+			Assert.Equal("First", SceneManager.GetActiveScene().name);
+
+			// The next run: the scene is left for First at once.
+			intro = OnlineGame.Prefab<IntroVideoPlayer>();
+			intro.gameObject.SetActive(true);
+			OnlineGame.Frames(1);
+			Assert.True(intro == null);
+			Assert.Equal("First", SceneManager.GetActiveScene().name);
 		}
 	}
 }
