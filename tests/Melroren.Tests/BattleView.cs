@@ -104,7 +104,7 @@ namespace Melroren.Tests
 		}
 
 		// The icon of each trait, with the attack icon of each set of directions and the heal icon of each side.
-		private static TraitIconList TraitIcons(SceneObjects objects)
+		internal static TraitIconList TraitIcons(SceneObjects objects)
 		{
 			var list = objects.Add<TraitIconList>("TraitIcons", objects.PrefabRoot);
 			var icons = new List<TraitIconPresenter>();

@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using GameSparks.Core;
 using IXBERO.AlertSystem;
 using IXBERO.AlertSystem.Animation;
@@ -14,7 +13,7 @@ namespace Melroren.Tests
 {
 	/// <summary>
 	/// Starts the game as the host does, with the first scene's initializers that go online, against new stand-in servers;
-	/// builds the scene objects (alerts, views) with their serialized fields filled.
+	/// builds the scene's alerts and views.
 	/// </summary>
 	public static class OnlineGame
 	{
@@ -120,52 +119,23 @@ namespace Melroren.Tests
 		}
 
 		/// <summary>
-		/// An inactive object holding a T, each of whose unset serialized fields of a component or GameObject type is a child of its own,
-		/// as a prefab made in the editor holds them (a field holding a prefab gets one made the same way).
+		/// An inactive object holding a T, its fields filled as the scene holds them (SceneObjects, with the card presenters'
+		/// art and trait icons); <paramref name="before"/> sets fields first.
 		/// </summary>
-		public static T Prefab<T>() where T : Component
+		public static T Prefab<T>(Action<SceneObjects, T> before = null) where T : Component
 		{
-			return (T) Prefab(typeof(T), 2);
-		}
-
-		static Component Prefab(Type type, int depth)
-		{
-			var root = new GameObject(type.Name, typeof(RectTransform));
-			root.SetActive(false);
-			Component component = root.AddComponent(type);
-			for (Type t = type; t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
+			var objects = new SceneObjects()
+				.Length("TraitIconList.traitPresenters", 0)
+				.Length("frameImages2D", 4).Length("backImages2D", 4).Length("frameImages3D", 4).Length("backImages3D", 4);
+			objects.Share(BattleView.TraitIcons(objects));
+			var gameObject = new GameObject(typeof(T).Name, typeof(RectTransform));
+			gameObject.SetActive(false);
+			T component = gameObject.AddComponent<T>();
+			if (before != null)
 			{
-				foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-				{
-					bool serialized = field.IsPublic || field.IsDefined(typeof(SerializeField));
-					if (!serialized || (field.GetValue(component) != null && !field.GetValue(component).Equals(null)))
-					{
-						continue;
-					}
-					if (field.FieldType == typeof(GameObject))
-					{
-						field.SetValue(component, Child(field.Name, root).gameObject);
-					}
-					else if (typeof(Component).IsAssignableFrom(field.FieldType) && !field.FieldType.IsAbstract && depth > 0
-						&& field.Name.EndsWith("Prefab", StringComparison.Ordinal))
-					{
-						field.SetValue(component, Prefab(field.FieldType, depth - 1));
-					}
-					else if (typeof(Component).IsAssignableFrom(field.FieldType) && !field.FieldType.IsAbstract)
-					{
-						field.SetValue(component, field.FieldType == typeof(Transform) || field.FieldType == typeof(RectTransform)
-							? Child(field.Name, root) : Child(field.Name, root).gameObject.AddComponent(field.FieldType));
-					}
-				}
+				before(objects, component);
 			}
-			return component;
-		}
-
-		static Transform Child(string name, GameObject parent)
-		{
-			var child = new GameObject(name, typeof(RectTransform));
-			child.transform.SetParent(parent.transform, false);
-			return child.transform;
+			return (T) objects.Fill(component);
 		}
 
 		static void Assert(bool condition, string message)

@@ -1,8 +1,12 @@
+using System.Collections.Generic;
+using System.Linq;
 using GameSparks;
 using GameSparks.Core;
 using IXBERO.AlertSystem;
 using MELROREN.Controller;
+using MELROREN.GameSparks;
 using MELROREN.Model;
+using MELROREN.Properties;
 using MELROREN.UI;
 using TMPro;
 using UnityEngine;
@@ -107,7 +111,7 @@ namespace Melroren.Tests
 			Login("alice", "wrong12");
 			OnlineGame.Frames(1);
 
-			Assert.Equal("ALDEFEN_INVALID_USERNAME_OR_PASSWORD", GenericAlertMessage());
+			Assert.Equal("Wrong user name or password.", GenericAlertMessage());
 			Assert.False(Authenticator.IsLoggedIn);
 			OnlineGame.Alert<GenericAlert>().Hide();
 
@@ -148,12 +152,169 @@ namespace Melroren.Tests
 			EngineHost.ApplicationPause(false);
 			OnlineGame.Frames(12, 1f);
 
-			Assert.Equal("found_conflicting_savegame", GenericAlertMessage());
+			Assert.StartsWith("There is a saved game from", GenericAlertMessage());
 			OnlineGame.Alert<GenericAlert>().transform.Find("Buttons").GetComponentsInChildren<Button>()[0].onClick.Invoke();
 			OnlineGame.Frames(1);
 			OnlineGame.Restart();
 
 			Assert.Equal(coinsOnA + 50, Player.Coins);
+		}
+
+		static GameSparksControllerGame GameController
+		{
+			get { return RootController.Instance.GameSparksControllerGame; }
+		}
+
+		static CheckpointProperties Checkpoint(int territory, int checkpoint)
+		{
+			return RootController.Instance.CampaignController.Territories[territory].Checkpoints[checkpoint].Properties;
+		}
+
+		[Fact]
+		public void VictoryPointsFromTheServerAreLaidOverTheBalanceFileOnceThePlayerIsSignedIn()
+		{
+			GSServer.Instance.Properties["BattlegroundScoreSettings"] = new Dictionary<string, object> { { "List", new List<object>
+			{
+				new Dictionary<string, object> { { "PointsArena", 15L }, { "PointsBoss", 45L }, { "Arenas", 3L } },
+				new Dictionary<string, object> { { "PointsArena", 25L }, { "PointsBoss", 75L }, { "Arenas", 3L } },
+			} } };
+			OnlineGame.Start();
+			AccountAlerts();
+
+			Assert.Equal(30, Checkpoint(1, 2).VictoryPoints);
+
+			Register("carol", "secret1");
+
+			Assert.Equal(15, Checkpoint(0, 0).VictoryPoints);
+			Assert.Equal(75, Checkpoint(1, 2).VictoryPoints);
+		}
+
+		[Fact]
+		public void BattlesWonWhileLoggedOutAreKeptAndSentOnRegisteringAndALostBattleIsReported()
+		{
+			OnlineGame.Start();
+			GameController.SendCampaignBattleWonEvent(1, 1, Player.ActiveBattleDeck);
+			GameController.SendCampaignBattleWonEvent(1, 3, Player.ActiveBattleDeck);
+			RootController.Instance.SaveAll();
+			OnlineGame.Resume(OnlineGame.DataFolder);
+			OnlineGame.Start();
+			AccountAlerts();
+
+			Register("dave", "secret1");
+
+			GSServer.Player dave = GSServer.Instance.Players.Find(p => p.UserName == "dave");
+			Assert.Equal(10 + 30, dave.Score);
+			Assert.Contains(GSServer.Instance.Feed, entry => (string) entry["Type"] == "BossBattleWon" && (string) entry["UserId"] == dave.UserId);
+
+			Player.UpdateDeckPower(0);
+			GameController.SendCampaignBattleLostEvent(1, 2, Player.ActiveBattleDeck);
+
+			Assert.Equal(Player.ActiveBattleDeck.Sum(card => card.Level), Player.ActiveDeckPower);
+			Assert.Equal(10 + 30, dave.Score);
+		}
+
+		[Fact]
+		public void LeaderboardListsThePlayersWithTheirPoints()
+		{
+			OnlineGame.Start();
+			AccountAlerts();
+			Register("erin", "secret1");
+			GameController.SendCampaignBattleWonEvent(2, 3, Player.ActiveBattleDeck);
+			OnlineGame.NewDevice();
+			OnlineGame.Start();
+			AccountAlerts();
+			Register("frank", "secret1");
+			GameController.SendCampaignBattleWonEvent(1, 1, Player.ActiveBattleDeck);
+
+			LeaderboardsController.LeaderboardResult result = null;
+			RootController.Instance.GameSparksControllerForever.LeaderboardsController.GetLeaderboardData(10, callback: r => result = r);
+
+			Assert.True(result.Success);
+			Assert.Equal(new[] { "erin", "frank" }, result.Leaderboard.Entries.Select(entry => entry.DisplayName));
+			Assert.Equal(new long[] { 60, 10 }, result.Leaderboard.Entries.Select(entry => entry.Primary));
+			Assert.Equal(new long[] { 1, 2 }, result.Leaderboard.Entries.Select(entry => entry.Rank));
+			Assert.Equal(Player.ActiveBattleDeck.Count, result.Leaderboard.Entries[1].Deck.Count);
+		}
+
+		static void FeedScene()
+		{
+			var requestAlert = OnlineGame.Prefab<CardRequestAlert>((objects, alert) =>
+				EngineHost.SetField(alert, "cardPrefab", objects.Add<RequestCardPresenter>("cardPrefab", objects.PrefabRoot)));
+			requestAlert.transform.Find("scrollRect").GetComponent<ScrollRect>().content = (RectTransform) requestAlert.transform.Find("cardsParent");
+			OnlineGame.Alerts(AlertTests.GenericAlertPrefab(), OnlineGame.Prefab<ALDEFENRegisterAlert>(), OnlineGame.Prefab<ALDEFENJoinAlert>(),
+				OnlineGame.Prefab<ALDEFENAddFriendAlert>(), requestAlert, OnlineGame.Prefab<CardRequestFulfilledAlert>());
+			OnlineGame.Prefab<GlobalUIColors>().gameObject.SetActive(true);
+		}
+
+		static ClanView ShowClanView()
+		{
+			var clan = OnlineGame.Prefab<ClanView>();
+			clan.ShowContent(true);
+			OnlineGame.Frames(2);
+			return clan;
+		}
+
+		static string Text(Component view, string name)
+		{
+			return view.transform.Find(name).GetComponent<TextMeshProUGUI>().text;
+		}
+
+		[Fact]
+		public void FriendSeesAPlayersFeedAndDonatesToTheirCardRequestWhoseCardIsThenClaimed()
+		{
+			// Gina registers and shows her invite code; she unlocks an epic card, and requests another from the clan view.
+			OnlineGame.Start();
+			FeedScene();
+			Register("gina", "secret1");
+			var community = OnlineGame.Prefab<CommunityView>();
+			community.ShowContent(true);
+			string inviteCode = Text(community, "inviteCodeText").Replace("Your invite code: ", "");
+			Player.AddCard("berserker", CardFoundSource.Shop);
+			ShowClanView().OnRequestClicked();
+			OnlineGame.Frames(1);
+			var requestAlert = OnlineGame.Alert<CardRequestAlert>();
+			requestAlert.GetComponentsInChildren<RequestCardPresenter>().First(card => card.Card.Name == "shaman").OnCardClicked();
+			requestAlert.OnOkClicked();
+			long shamanBefore = Player.GetCardByName("shaman").Progress;
+			RootController.Instance.SaveAll();
+			string ginasDevice = OnlineGame.DataFolder;
+
+			// Hank adds her as a friend with her code, sees her entries and donates a shaman from the request's cell.
+			OnlineGame.NewDevice();
+			OnlineGame.Start();
+			FeedScene();
+			Register("hank", "secret1");
+			Player.AddCard("shaman", CardFoundSource.Shop);
+			var addFriend = OnlineGame.Show<ALDEFENAddFriendAlert>();
+			Field<InputField>(addFriend, "friendCode", inviteCode);
+			addFriend.OnFriendCodeChanged();
+			addFriend.OnAddButtonClicked();
+
+			Assert.Equal("gina is now your friend.", GenericAlertMessage());
+
+			Transform feed = ShowClanView().transform.Find("feedAdapter/enhancedScroller");
+			var unlockCell = feed.GetComponentInChildren<FeedCardUnlockCellView>();
+			var requestCell = feed.GetComponentInChildren<CardRequestCellView>();
+			Assert.Equal("gina has found a new card:", Text(unlockCell, "unlockText"));
+			Assert.Contains("\"berserker\"", Text(unlockCell, "cardName"));
+			Assert.Equal("gina asks for a card", Text(requestCell, "title"));
+			Assert.Contains("\"shaman\"", Text(requestCell, "cardName"));
+			Assert.True(requestCell.transform.Find("donateButton").GetComponent<Button>().interactable);
+			long coins = Player.Coins;
+			requestCell.OnDonateClicked();
+
+			Assert.Equal(coins + new CardRequestProperties().RewardForRarity(CardProperties.CardRarity.Epic), Player.Coins);
+
+			// Back on Gina's device, her clan view claims the donated card and shows it.
+			OnlineGame.Resume(ginasDevice);
+			OnlineGame.Start();
+			FeedScene();
+			ShowClanView();
+
+			Assert.Equal(shamanBefore + 1, Player.GetCardByName("shaman").Progress);
+			Assert.NotEqual(AlertStatus.Hidden, OnlineGame.Alert<CardRequestFulfilledAlert>().Status);
+			Assert.Empty(GSServer.Instance.Feed.FindAll(entry => (string) entry["Type"] == "CardRequest"
+				&& (string) ((Dictionary<string, object>) entry["EntryData"])["RequestStatus"] == "Open"));
 		}
 	}
 }

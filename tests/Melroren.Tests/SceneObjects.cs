@@ -147,9 +147,10 @@ namespace Melroren.Tests
 			return component;
 		}
 
+		// Under a UI object (a RectTransform), a UI object.
 		private static GameObject Child(string name, Transform parent)
 		{
-			var gameObject = new GameObject(name);
+			var gameObject = parent is RectTransform ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
 			gameObject.transform.SetParent(parent, false);
 			return gameObject;
 		}

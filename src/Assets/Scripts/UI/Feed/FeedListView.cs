@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using GameSparks;
 using IXBERO.AlertSystem;
@@ -28,13 +29,20 @@ namespace MELROREN.UI
 		private void OnEnable()
 		{
 			FeedController.FeedChangedEvent += OnFeedChanged;
-			OnFeedChanged();
-			FeedController.FetchFeed(OnFeedFetched);
+			StartCoroutine(FetchFeed());
 		}
 
 		private void OnDisable()
 		{
 			FeedController.FeedChangedEvent -= OnFeedChanged;
+		}
+
+		// The adapter has started by the next frame: the entries in the cache are listed, and those fetched when they come.
+		private IEnumerator FetchFeed()
+		{
+			yield return null;
+			OnFeedChanged();
+			FeedController.FetchFeed(OnFeedFetched);
 		}
 
 		public void OnRequestClicked()
