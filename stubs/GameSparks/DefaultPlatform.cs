@@ -1,6 +1,7 @@
 // Stand-in for the GameSparks SDK's Unity platform (DefaultPlatform, a MonoBehaviour) and its settings (GameSparksSettings, which
 // GameSparksUnity reads): once started the platform gives GS the device's id and connects to the stand-in server, and connects
-// again on the frame after a GS.Reset, so that GS.Available turns true and GameSparksAvailable(true) fires.
+// again on the frame after a GS.Reset, so that GS.Available turns true and GameSparksAvailable(true) fires; each frame it hands
+// the answers that came in to their requests' callbacks.
 using GameSparks.Core;
 using UnityEngine;
 
@@ -22,6 +23,7 @@ namespace GameSparks.Platforms
 		void Update()
 		{
 			GS.Connect();
+			GS.DeliverAnswers();
 		}
 	}
 }

@@ -1,8 +1,10 @@
 // Stand-in for the GameSparks SDK's connection (GS): it is available once a DefaultPlatform has started and the stand-in
-// server (GSServer) is online, sends each request to that server and answers at once, and keeps the signed-in player. As the
+// server (GSServer) is online, sends each request to that server and hands its answer to the request's callback on the
+// platform's next Update, as the SDK does; it keeps the signed-in player. As the
 // SDK does, it remembers the signed-in player on the device (in the data folder) and signs them in again when it connects in
 // a new run of the app; Reset forgets them.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 
@@ -37,6 +39,7 @@ namespace GameSparks.Core
 			Authenticated = false;
 			GSPlatform.UserId = null;
 			File.Delete(SessionFile);
+			Answers.Clear();
 		}
 
 		internal static void Connect()
@@ -57,10 +60,24 @@ namespace GameSparks.Core
 				GameSparksAuthenticated(userId);
 		}
 
-		internal static GSObject Send(GSRequestData request)
+		// Answers that came in, handed to their callbacks on the platform's next Update (as the SDK does on the main thread).
+		static readonly Queue<Action> Answers = new Queue<Action>();
+
+		internal static void Send(GSRequestData request, Action<GSObject> callback)
 		{
 			string reply = Available ? GSServer.Instance.Receive(request.JSON, Authenticated ? GSPlatform.UserId : null) : GSServer.Timeout;
-			GSObject response = new GSObject((System.Collections.Generic.IDictionary<string, object>)GSJson.From(reply));
+			Answers.Enqueue(() => callback(Receive(reply)));
+		}
+
+		internal static void DeliverAnswers()
+		{
+			for (int count = Answers.Count; count > 0; count--)
+				Answers.Dequeue()();
+		}
+
+		static GSObject Receive(string reply)
+		{
+			GSObject response = new GSObject((IDictionary<string, object>)GSJson.From(reply));
 			string responseClass = response.GetString("@class");
 			if (!response.ContainsKey("error") && (responseClass == ".AuthenticationResponse" || responseClass == ".RegistrationResponse"))
 			{

@@ -1,5 +1,5 @@
 // Stand-in for the GameSparks SDK's typed requests and responses: a request is a GSRequestData that Send hands to GS;
-// the answer comes back at once, through the callback, as the request's typed response.
+// the answer comes back through the callback (on the platform's next Update), as the request's typed response.
 using System;
 
 namespace GameSparks.Core
@@ -17,7 +17,7 @@ namespace GameSparks.Core
 
 		protected abstract GSTypedResponse BuildResponse(GSObject response);
 
-		// The stand-in server answers at once, so there is no time to wait and no queue to keep a request in.
+		// The stand-in server answers by the next frame, so there is no time to wait and no queue to keep a request in.
 		public TRequest SetMaxResponseTimeInSeconds(int seconds) { return (TRequest)this; }
 
 		public TRequest SetMaxQueueTimeInSeconds(int seconds) { return (TRequest)this; }
@@ -32,9 +32,11 @@ namespace GameSparks.Core
 
 		public void Send(Action<TResponse> callback)
 		{
-			TResponse response = (TResponse)BuildResponse(GS.Send(request));
-			if (callback != null)
-				callback(response);
+			GS.Send(request, response =>
+			{
+				if (callback != null)
+					callback((TResponse)BuildResponse(response));
+			});
 		}
 	}
 

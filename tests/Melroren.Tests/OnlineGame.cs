@@ -69,9 +69,13 @@ namespace Melroren.Tests
 			Frames(3);
 		}
 
-		/// <summary>The game loaded the "Restart" scene: the first scene starts again, as on the host.</summary>
+		/// <summary>Once the game has loaded the "Restart" scene, the first scene starts again, as on the host.</summary>
 		public static void Restart()
 		{
+			for (int i = 0; i < 50 && SceneManager.GetActiveScene().name != "Restart"; i++)
+			{
+				EngineHost.Frame(0.1f);
+			}
 			Assert("Restart" == SceneManager.GetActiveScene().name, "the game did not restart");
 			UnityEngine.Object.DestroyImmediate(_initializers);
 			Start();

@@ -10,6 +10,7 @@ using MELROREN.Properties;
 using MELROREN.UI;
 using TMPro;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -35,7 +36,7 @@ namespace Melroren.Tests
 				OnlineGame.Prefab<ALDEFENJoinAlert>(), OnlineGame.Prefab<ALDEFENLogoutAlert>(), OnlineGame.Prefab<ALDEFENLoggedInAlert>());
 		}
 
-		static void Field<T>(Alert alert, string name, string text)
+		static void Type(Alert alert, string name, string text)
 		{
 			alert.transform.Find(name).GetComponent<InputField>().text = text;
 		}
@@ -49,28 +50,28 @@ namespace Melroren.Tests
 		static void Login(string username, string password)
 		{
 			var login = OnlineGame.Show<ALDEFENLoginAlert>();
-			Field<InputField>(login, "usernameField", username);
-			Field<InputField>(login, "passwordField", password);
+			Type(login, "usernameField", username);
+			Type(login, "passwordField", password);
 			login.OnInputChanged();
 			login.OnLoginClicked();
+			OnlineGame.Frames(3);
 		}
 
 		static void Register(string username, string password)
 		{
 			var register = OnlineGame.Show<ALDEFENRegisterAlert>();
-			Field<InputField>(register, "usernameField", username);
-			Field<InputField>(register, "passwordField", password);
+			Type(register, "usernameField", username);
+			Type(register, "passwordField", password);
 			register.transform.Find("toggleTermsOfService").GetComponent<Toggle>().isOn = true;
 			register.OnInputChanged();
 			register.OnRegisterClicked();
-			OnlineGame.Frames(1);
+			OnlineGame.Frames(3);
 		}
 
 		static void LoginAndContinue(string username, string password)
 		{
 			Login(username, password);
 			OnlineGame.Alert<ALDEFENLoggedInAlert>().OnContinueClicked();
-			OnlineGame.Frames(1);
 			OnlineGame.Restart();
 		}
 
@@ -102,7 +103,6 @@ namespace Melroren.Tests
 			OnlineGame.Frames(1);
 
 			OnlineGame.Show<ALDEFENLogoutAlert>().OnLogoutClicked();
-			OnlineGame.Frames(2);
 			OnlineGame.Restart();
 			AccountAlerts();
 
@@ -208,6 +208,7 @@ namespace Melroren.Tests
 
 			Player.UpdateDeckPower(0);
 			GameController.SendCampaignBattleLostEvent(1, 2, Player.ActiveBattleDeck);
+			OnlineGame.Frames(1);
 
 			Assert.Equal(Player.ActiveBattleDeck.Sum(card => card.Level), Player.ActiveDeckPower);
 			Assert.Equal(10 + 30, dave.Score);
@@ -220,14 +221,17 @@ namespace Melroren.Tests
 			AccountAlerts();
 			Register("erin", "secret1");
 			GameController.SendCampaignBattleWonEvent(2, 3, Player.ActiveBattleDeck);
+			OnlineGame.Frames(1);
 			OnlineGame.NewDevice();
 			OnlineGame.Start();
 			AccountAlerts();
 			Register("frank", "secret1");
 			GameController.SendCampaignBattleWonEvent(1, 1, Player.ActiveBattleDeck);
+			OnlineGame.Frames(1);
 
 			LeaderboardsController.LeaderboardResult result = null;
 			RootController.Instance.GameSparksControllerForever.LeaderboardsController.GetLeaderboardData(10, callback: r => result = r);
+			OnlineGame.Frames(1);
 
 			Assert.True(result.Success);
 			Assert.Equal(new[] { "erin", "frank" }, result.Leaderboard.Entries.Select(entry => entry.DisplayName));
@@ -250,7 +254,7 @@ namespace Melroren.Tests
 		{
 			var clan = OnlineGame.Prefab<ClanView>();
 			clan.ShowContent(true);
-			OnlineGame.Frames(2);
+			OnlineGame.Frames(4);
 			return clan;
 		}
 
@@ -268,6 +272,7 @@ namespace Melroren.Tests
 			Register("gina", "secret1");
 			var community = OnlineGame.Prefab<CommunityView>();
 			community.ShowContent(true);
+			OnlineGame.Frames(1);
 			string inviteCode = Text(community, "inviteCodeText").Replace("Your invite code: ", "");
 			Player.AddCard("berserker", CardFoundSource.Shop);
 			ShowClanView().OnRequestClicked();
@@ -275,6 +280,7 @@ namespace Melroren.Tests
 			var requestAlert = OnlineGame.Alert<CardRequestAlert>();
 			requestAlert.GetComponentsInChildren<RequestCardPresenter>().First(card => card.Card.Name == "shaman").OnCardClicked();
 			requestAlert.OnOkClicked();
+			OnlineGame.Frames(1);
 			long shamanBefore = Player.GetCardByName("shaman").Progress;
 			RootController.Instance.SaveAll();
 			string ginasDevice = OnlineGame.DataFolder;
@@ -286,9 +292,10 @@ namespace Melroren.Tests
 			Register("hank", "secret1");
 			Player.AddCard("shaman", CardFoundSource.Shop);
 			var addFriend = OnlineGame.Show<ALDEFENAddFriendAlert>();
-			Field<InputField>(addFriend, "friendCode", inviteCode);
+			Type(addFriend, "friendCode", inviteCode);
 			addFriend.OnFriendCodeChanged();
 			addFriend.OnAddButtonClicked();
+			OnlineGame.Frames(1);
 
 			Assert.Equal("gina is now your friend.", GenericAlertMessage());
 
@@ -302,6 +309,7 @@ namespace Melroren.Tests
 			Assert.True(requestCell.transform.Find("donateButton").GetComponent<Button>().interactable);
 			long coins = Player.Coins;
 			requestCell.OnDonateClicked();
+			OnlineGame.Frames(1);
 
 			Assert.Equal(coins + new CardRequestProperties().RewardForRarity(CardProperties.CardRarity.Epic), Player.Coins);
 
@@ -315,6 +323,99 @@ namespace Melroren.Tests
 			Assert.NotEqual(AlertStatus.Hidden, OnlineGame.Alert<CardRequestFulfilledAlert>().Status);
 			Assert.Empty(GSServer.Instance.Feed.FindAll(entry => (string) entry["Type"] == "CardRequest"
 				&& (string) ((Dictionary<string, object>) entry["EntryData"])["RequestStatus"] == "Open"));
+		}
+
+		static void RunUntil(System.Func<bool> condition, float maxSeconds = 120)
+		{
+			for (float t = 0; !condition(); t += 0.1f)
+			{
+				Assert.True(t < maxSeconds, "timed out");
+				EngineHost.Frame(0.1f);
+			}
+		}
+
+		static void TournamentAlerts()
+		{
+			OnlineGame.Alerts(AlertTests.GenericAlertPrefab(), OnlineGame.Prefab<ALDEFENRegisterAlert>(), OnlineGame.Prefab<ALDEFENJoinAlert>(),
+				OnlineGame.Prefab<JoinTournamentAlert>(), OnlineGame.Prefab<BuyMoreCoinsAlert>(), OnlineGame.Prefab<TournamentRewardsAlert>());
+		}
+
+		// The scene's navigation, showing the tournament tab.
+		static TournamentViewController ShowTournamentView()
+		{
+			var view = OnlineGame.Prefab<TournamentViewController>();
+			view.transform.Find("disabledRoot").gameObject.SetActive(false);
+			EngineHost.SetField(view, "openAnimation", null);
+			var navigation = OnlineGame.Prefab<NavigationController>((objects, nav) =>
+			{
+				nav.gameObject.AddComponent<CanvasGroup>();
+				EngineHost.SetField(nav, "views", new List<ViewController> { view });
+				EngineHost.SetField(nav, "initialView", ViewController.ViewType.Tournament);
+			});
+			view.transform.SetParent(navigation.transform, false);
+			view.gameObject.SetActive(true);
+			navigation.gameObject.SetActive(true);
+			OnlineGame.Frames(10);
+			return view;
+		}
+
+		static bool Active(Component view, string name)
+		{
+			return view.transform.Find(name).gameObject.activeSelf;
+		}
+
+		[Fact]
+		public void PlayerEntersTheTournamentWinsAMatchAndIsGivenTheLeagueAndTournamentRewards()
+		{
+			GSServer.Instance.TrophiesGainedOnWin = 100;
+			OnlineGame.Start();
+			Player.AddLevel();
+			Player.AddLevel();
+			TournamentAlerts();
+			Register("ivan", "secret1");
+			TournamentViewController view = ShowTournamentView();
+			long coins = Player.Coins;
+
+			Assert.True(Active(view, "enterButton"));
+			view.OnEnterClicked();
+			OnlineGame.Frames(1);
+			OnlineGame.Alert<JoinTournamentAlert>().OnActionButtonClicked();
+			OnlineGame.Frames(3);
+
+			Assert.Equal(coins - GSServer.Instance.TournamentEntryCostCoins, Player.Coins);
+			Assert.True(Active(view, "battleButton"));
+
+			// The battle: the match's opponent from the server, worn down, loses to the first card played.
+			view.OnBattleClicked();
+			EngineHost.Frame(0.1f);
+			Assert.Equal("BattleView", SceneManager.GetActiveScene().name);
+			var battle = BattleView.Create();
+			RunUntil(() => battle.Tournament.IsStarted);
+			battle.Tournament.Opponent.CurrentHealth = 1;
+			Assert.True(battle.Tournament.PlayerPlaysCard(0, 1));
+			RunUntil(() => battle.Tournament.IsEnded);
+			OnlineGame.Frames(2);
+
+			Assert.Equal(100, GSServer.Instance.Players.Find(p => p.UserName == "ivan").Trophies);
+
+			// Back on the tab, the league left behind gives its rewards; when the tournament ends, its rewards are claimed.
+			coins = Player.Coins;
+			long diamonds = Player.Diamonds;
+			TournamentAlerts();
+			view = ShowTournamentView();
+			RunUntil(() => GameController.TournamentController.RewardsController.HighestAwardedLeague == 1, 10);
+
+			Assert.Equal(coins + 50, Player.Coins);
+			OnlineGame.Frames(15);
+
+			GSServer.Instance.TournamentEndUtc = System.DateTime.UtcNow.AddSeconds(-1);
+			view.OnRetryButtonClicked();
+			OnlineGame.Frames(6);
+
+			Assert.NotEqual(AlertStatus.Hidden, OnlineGame.Alert<TournamentRewardsAlert>().Status);
+			Assert.Equal(coins + 50 + 100, Player.Coins);
+			Assert.Equal(diamonds + 5, Player.Diamonds);
+			Assert.Empty(GSServer.Instance.Players.Find(p => p.UserName == "ivan").PendingRewards);
 		}
 	}
 }

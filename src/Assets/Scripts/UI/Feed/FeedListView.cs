@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using GameSparks;
 using IXBERO.AlertSystem;
@@ -29,20 +28,12 @@ namespace MELROREN.UI
 		private void OnEnable()
 		{
 			FeedController.FeedChangedEvent += OnFeedChanged;
-			StartCoroutine(FetchFeed());
+			FeedController.FetchFeed(OnFeedFetched);
 		}
 
 		private void OnDisable()
 		{
 			FeedController.FeedChangedEvent -= OnFeedChanged;
-		}
-
-		// The adapter has started by the next frame: the entries in the cache are listed, and those fetched when they come.
-		private IEnumerator FetchFeed()
-		{
-			yield return null;
-			OnFeedChanged();
-			FeedController.FetchFeed(OnFeedFetched);
 		}
 
 		public void OnRequestClicked()
