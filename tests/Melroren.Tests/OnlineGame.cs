@@ -5,6 +5,7 @@ using IXBERO.AlertSystem.Animation;
 using IXBERO.Storage;
 using MELROREN;
 using MELROREN.SceneLoading;
+using MELROREN.Webservice;
 using MelrorenWebService;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -62,6 +63,8 @@ namespace Melroren.Tests
 			initializers.AddComponent<DontDestroyOnLoad>();
 			initializers.AddComponent<GameSparksUnity>();
 			initializers.AddComponent<CloudSaveRoutineController>();
+			initializers.AddComponent<ExceptionReporter>();
+			initializers.AddComponent<WebClient>();
 			initializers.AddComponent<FacebookController>();
 			var first = new GameObject("First").AddComponent<First>();
 			EngineHost.SetField(first, "propertiesAsset", new TextAsset(TestGame.BalanceText));

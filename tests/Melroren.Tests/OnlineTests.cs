@@ -8,6 +8,8 @@ using MELROREN.GameSparks;
 using MELROREN.Model;
 using MELROREN.Properties;
 using MELROREN.UI;
+using MELROREN.Webservice;
+using MelrorenWebService;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -416,6 +418,70 @@ namespace Melroren.Tests
 			Assert.Equal(coins + 50 + 100, Player.Coins);
 			Assert.Equal(diamonds + 5, Player.Diamonds);
 			Assert.Empty(GSServer.Instance.Players.Find(p => p.UserName == "ivan").PendingRewards);
+		}
+
+		[Fact]
+		public void PlayerSubscribesToTheNewsletterFromTheCommunityTab()
+		{
+			OnlineGame.Start();
+			OnlineGame.Alerts(AlertTests.GenericAlertPrefab(), OnlineGame.Prefab<ALDEFENNewsletterRegisterAlert>());
+			OnlineGame.Prefab<CommunityView>().OpenNewsletterSubscription();
+			OnlineGame.Frames(1);
+			var newsletter = OnlineGame.Alert<ALDEFENNewsletterRegisterAlert>();
+			Type(newsletter, "username", "Jane");
+			Type(newsletter, "email", "jane@example.com");
+
+			newsletter.OnSendClicked();
+			OnlineGame.Frames(2);
+
+			Assert.Equal("Thank you!", GenericAlertMessage());
+			Assert.Equal(new KeyValuePair<string, string>("Jane", "jane@example.com"), WebServiceServer.Instance.NewsletterSubscriptions.Single());
+		}
+
+		[Fact]
+		public void PlayersSentToTheWebServiceComeBackAsOpponentsWithTheUserProps()
+		{
+			OnlineGame.Start();
+			new MultiplayerOpponentsController().RetrievePlayersFromServer();
+			OnlineGame.Frames(2);
+			string firstPlayer = WebClient.Instance.UserKey;
+			List<string> firstDeck = Player.ActiveBattleDeck.ToCardNames();
+			OnlineGame.NewDevice();
+			OnlineGame.Start();
+			WebServiceServer.Instance.UserProps[WebClient.Instance.UserKey] = new Dictionary<string, string> { { "adjust_tokens", "a1,b2" } };
+			var opponents = new MultiplayerOpponentsController();
+			bool? retrieved = null;
+
+			opponents.RetrievePlayersFromServer(success => retrieved = success);
+			OnlineGame.Frames(2);
+
+			Assert.True(retrieved);
+			OnlinePlayer opponent = opponents.BattleRandomPlayer();
+			Assert.Equal(firstPlayer, opponent.Name);
+			Assert.Equal(firstDeck.OrderBy(name => name), opponent.BattlePlayer.Stack.Select(card => card.Name).OrderBy(name => name));
+			Assert.True(RootController.Instance.RateGameController.HasTokensToConsume());
+		}
+
+		[Fact]
+		public void ErrorsLoggedByTheGameAreReportedToTheWebService()
+		{
+			OnlineGame.Start();
+
+			Debug.LogError("the card pack has no cards");
+			OnlineGame.Frames(1);
+
+			Assert.Contains(WebServiceServer.Instance.CrashReports, report => report["log"] == "the card pack has no cards" && report["crashing"] == "False");
+		}
+
+		[Fact]
+		public void FacebookIsToldOfEachStartAndResumeOfTheApp()
+		{
+			int activations = Facebook.Unity.FB.AppActivations;
+			OnlineGame.Start();
+			EngineHost.ApplicationPause(true);
+			EngineHost.ApplicationPause(false);
+
+			Assert.Equal(activations + 2, Facebook.Unity.FB.AppActivations);
 		}
 	}
 }
