@@ -123,8 +123,10 @@ namespace Melroren.Tests
 			Assert.Equal("alice", Authenticator.DisplayName);
 		}
 
-		[Fact]
-		public void SaveIsPushedAndPulledOnASecondDeviceAndTheConflictAlertKeepsTheRemoteSave()
+		[Theory]
+		[InlineData(true)]
+		[InlineData(false)]
+		public void SaveIsPushedAndPulledOnASecondDeviceAndTheConflictAlertKeepsTheSaveChosen(bool keepRemote)
 		{
 			// Device A: the cloud save routine pushes a registered player's save once the coins change.
 			OnlineGame.Start();
@@ -146,7 +148,7 @@ namespace Melroren.Tests
 			Player.AddCoins(50);
 			OnlineGame.Frames(12, 1f);
 
-			// Back on A, whose save is behind the cloud's: the player keeps the remote save.
+			// Back on A, whose save is behind the cloud's: the player keeps the remote save (yes) or this one (no).
 			OnlineGame.Resume(deviceA);
 			OnlineGame.Start();
 			AccountAlerts();
@@ -155,11 +157,19 @@ namespace Melroren.Tests
 			OnlineGame.Frames(12, 1f);
 
 			Assert.StartsWith("There is a saved game from", GenericAlertMessage());
-			OnlineGame.Alert<GenericAlert>().transform.Find("Buttons").GetComponentsInChildren<Button>()[0].onClick.Invoke();
-			OnlineGame.Frames(1);
-			OnlineGame.Restart();
+			OnlineGame.Alert<GenericAlert>().transform.Find("Buttons").GetComponentsInChildren<Button>()[keepRemote ? 0 : 1].onClick.Invoke();
+			OnlineGame.Frames(2);
 
-			Assert.Equal(coinsOnA + 50, Player.Coins);
+			if (keepRemote)
+			{
+				OnlineGame.Restart();
+				Assert.Equal(coinsOnA + 50, Player.Coins);
+			}
+			else
+			{
+				Assert.Equal(coinsOnA, Player.Coins);
+				Assert.Equal(SystemInfo.deviceUniqueIdentifier, GSServer.Instance.Players.Find(p => p.UserName == "bob").CloudSaves["Game"].MetaData["CloudSaveDeviceID"]);
+			}
 		}
 
 		static GameSparksControllerGame GameController
@@ -482,6 +492,75 @@ namespace Melroren.Tests
 			EngineHost.ApplicationPause(false);
 
 			Assert.Equal(activations + 2, Facebook.Unity.FB.AppActivations);
+		}
+
+		[Fact]
+		public void ServerRefusalsAndALostConnectionAreShownAsTheAlertsShowThem()
+		{
+			OnlineGame.Start();
+			OnlineGame.Alerts(AlertTests.GenericAlertPrefab(), OnlineGame.Prefab<ALDEFENLoginAlert>(), OnlineGame.Prefab<ALDEFENRegisterAlert>(),
+				OnlineGame.Prefab<ALDEFENJoinAlert>(), OnlineGame.Prefab<ALDEFENAddFriendAlert>());
+			Register("kim", "secret1");
+			OnlineGame.Alert<ALDEFENJoinAlert>().Hide();
+			OnlineGame.Frames(1);
+
+			Register("kim", "secret2");
+			Assert.Equal("This name is taken. Please choose another one.", GenericAlertMessage());
+			OnlineGame.Alert<GenericAlert>().Hide();
+			OnlineGame.Alert<ALDEFENRegisterAlert>().Hide();
+			OnlineGame.Frames(1);
+
+			string ownCode = null;
+			RootController.Instance.GameSparksControllerForever.FriendsController.GetInviteCode(result => ownCode = result.InviteCode);
+			OnlineGame.Frames(1);
+			foreach (string code in new[] { "NOBODY", ownCode })
+			{
+				var addFriend = OnlineGame.Show<ALDEFENAddFriendAlert>();
+				Type(addFriend, "friendCode", code);
+				addFriend.OnAddButtonClicked();
+				OnlineGame.Frames(1);
+				Assert.Equal("There is no player with this invite code.", GenericAlertMessage());
+				OnlineGame.Alert<GenericAlert>().Hide();
+				addFriend.Hide();
+				OnlineGame.Frames(1);
+			}
+
+			LeaderboardsController.LeaderboardResult leaderboard = null;
+			RootController.Instance.GameSparksControllerForever.LeaderboardsController.GetLeaderboardData(10, aroundMe: true, callback: r => leaderboard = r);
+			OnlineGame.Frames(1);
+			Assert.Equal(GSError.NoLeaderboardEntry, leaderboard.Error);
+
+			GSServer.Instance.Online = false;
+			Login("kim", "secret1");
+			Assert.Equal("Something went wrong. Please try again later.", GenericAlertMessage());
+		}
+
+		[Fact]
+		public void JoiningWithTooFewCoinsOffersTheShopInstead()
+		{
+			OnlineGame.Start();
+			Player.AddLevel();
+			Player.AddLevel();
+			Player.SpendCoins((int) Player.Coins - 40);
+			TournamentAlerts();
+			Register("lou", "secret1");
+			TournamentViewController view = ShowTournamentView();
+
+			view.OnEnterClicked();
+			OnlineGame.Frames(1);
+			var join = OnlineGame.Alert<JoinTournamentAlert>();
+			join.OnActionButtonClicked();
+			OnlineGame.Frames(1);
+
+			var buyCoins = OnlineGame.Alert<BuyMoreCoinsAlert>();
+			Assert.NotEqual(AlertStatus.Hidden, buyCoins.Status);
+			Assert.Equal("60", Text(buyCoins, "coinsNeeded"));
+			buyCoins.OnGotoShopClicked();
+			OnlineGame.Frames(2);
+
+			Assert.Equal(AlertStatus.Hidden, join.Status);
+			Assert.False(GSServer.Instance.Players.Find(p => p.UserName == "lou").Entered);
+			Assert.Equal(40, Player.Coins);
 		}
 	}
 }
