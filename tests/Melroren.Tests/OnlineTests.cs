@@ -49,9 +49,14 @@ namespace Melroren.Tests
 			return alert.Status != AlertStatus.Hidden ? alert.transform.Find("Message").GetComponent<TextMeshProUGUI>().text : null;
 		}
 
+		// In the login alert, shown unless a screen has shown it.
 		static void Login(string username, string password)
 		{
-			var login = OnlineGame.Show<ALDEFENLoginAlert>();
+			var login = OnlineGame.Alert<ALDEFENLoginAlert>();
+			if (login.Status == AlertStatus.Hidden)
+			{
+				login = OnlineGame.Show<ALDEFENLoginAlert>();
+			}
 			Type(login, "usernameField", username);
 			Type(login, "passwordField", password);
 			login.OnInputChanged();
@@ -121,6 +126,36 @@ namespace Melroren.Tests
 
 			Assert.True(Authenticator.IsLoggedIn);
 			Assert.Equal("alice", Authenticator.DisplayName);
+		}
+
+		[Fact]
+		public void PlayerSwitchesToAnotherAccountWhoseSaveIsPulledAndKeepsTheirOwnSave()
+		{
+			OnlineGame.Start();
+			AccountAlerts();
+			Register("noa", "secret1");
+			Player.AddCoins(700);
+			OnlineGame.Frames(12, 1f);
+			long noasCoins = Player.Coins;
+			OnlineGame.NewDevice();
+			OnlineGame.Start();
+			AccountAlerts();
+			Register("mia", "secret1");
+			OnlineGame.Alert<ALDEFENJoinAlert>().Hide();
+			OnlineGame.Frames(1);
+
+			OnlineGame.Prefab<CommunityView>().OnSwitchUserClicked();
+			OnlineGame.Frames(1);
+			Login("mia", "secret1");
+			Assert.Equal("Something went wrong. Please try again later.", GenericAlertMessage());
+			OnlineGame.Alert<GenericAlert>().Hide();
+			OnlineGame.Frames(1);
+
+			LoginAndContinue("noa", "secret1");
+
+			Assert.Equal("noa", Authenticator.CurrentUsername);
+			Assert.Equal(noasCoins, Player.Coins);
+			Assert.True(RootController.Instance.HasSaveGameFor("mia"));
 		}
 
 		[Theory]
@@ -276,9 +311,10 @@ namespace Melroren.Tests
 		}
 
 		[Fact]
-		public void FriendSeesAPlayersFeedAndDonatesToTheirCardRequestWhoseCardIsThenClaimed()
+		public void FriendSeesAPlayersUnlocksAndUpgradesAndDonatesToTheirCardRequestWhoseCardIsThenClaimed()
 		{
-			// Gina registers and shows her invite code; she unlocks an epic card, and requests another from the clan view.
+			// Gina registers and shows her invite code; she unlocks an epic card, upgrades another and requests a third from the
+			// clan view.
 			OnlineGame.Start();
 			FeedScene();
 			Register("gina", "secret1");
@@ -287,6 +323,8 @@ namespace Melroren.Tests
 			OnlineGame.Frames(1);
 			string inviteCode = Text(community, "inviteCodeText").Replace("Your invite code: ", "");
 			Player.AddCard("berserker", CardFoundSource.Shop);
+			Player.AddCard("warrior", CardFoundSource.Shop, 4);
+			Player.GetCardByName("warrior").LevelUp();
 			ShowClanView().OnRequestClicked();
 			OnlineGame.Frames(1);
 			var requestAlert = OnlineGame.Alert<CardRequestAlert>();
@@ -314,8 +352,11 @@ namespace Melroren.Tests
 			Transform feed = ShowClanView().transform.Find("feedAdapter/enhancedScroller");
 			var unlockCell = feed.GetComponentInChildren<FeedCardUnlockCellView>();
 			var requestCell = feed.GetComponentInChildren<CardRequestCellView>();
+			var upgradeCell = feed.GetComponentInChildren<FeedCardUpgradeCellView>();
 			Assert.Equal("gina has found a new card:", Text(unlockCell, "unlockText"));
 			Assert.Contains("\"berserker\"", Text(unlockCell, "cardName"));
+			Assert.Equal("gina has raised a card to level 2:", Text(upgradeCell, "upgradeText"));
+			Assert.Contains("\"warrior\"", Text(upgradeCell, "cardName"));
 			Assert.Equal("gina asks for a card", Text(requestCell, "title"));
 			Assert.Contains("\"shaman\"", Text(requestCell, "cardName"));
 			Assert.True(requestCell.transform.Find("donateButton").GetComponent<Button>().interactable);
