@@ -128,15 +128,21 @@ namespace Melroren.Tests
 			Assert.Equal("alice", Authenticator.DisplayName);
 		}
 
-		[Fact]
-		public void PlayerSwitchesToAnotherAccountWhoseSaveIsPulledAndKeepsTheirOwnSave()
+		// A new player registers and earns coins; the cloud save routine pushes their save once the coins change.
+		static long StartRegisterAndPushCoins(string username)
 		{
 			OnlineGame.Start();
 			AccountAlerts();
-			Register("noa", "secret1");
-			Player.AddCoins(700);
+			Register(username, "secret1");
+			Player.AddCoins(1000);
 			OnlineGame.Frames(12, 1f);
-			long noasCoins = Player.Coins;
+			return Player.Coins;
+		}
+
+		[Fact]
+		public void PlayerSwitchesToAnotherAccountWhoseSaveIsPulledAndKeepsTheirOwnSave()
+		{
+			long noasCoins = StartRegisterAndPushCoins("noa");
 			OnlineGame.NewDevice();
 			OnlineGame.Start();
 			AccountAlerts();
@@ -163,13 +169,7 @@ namespace Melroren.Tests
 		[InlineData(false)]
 		public void SaveIsPushedAndPulledOnASecondDeviceAndTheConflictAlertKeepsTheSaveChosen(bool keepRemote)
 		{
-			// Device A: the cloud save routine pushes a registered player's save once the coins change.
-			OnlineGame.Start();
-			AccountAlerts();
-			Register("bob", "secret1");
-			Player.AddCoins(1000);
-			OnlineGame.Frames(12, 1f);
-			long coinsOnA = Player.Coins;
+			long coinsOnA = StartRegisterAndPushCoins("bob");
 			RootController.Instance.SaveAll();
 			string deviceA = OnlineGame.DataFolder;
 
