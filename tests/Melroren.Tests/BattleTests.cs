@@ -181,8 +181,10 @@ namespace Melroren.Tests
 			var root = RootController.Instance;
 			// as the register alert does
 			root.GameSparksControllerForever.Authenticator.Register("alice", "alice", "secret1", result => Assert.True(result.Success));
+			OnlineGame.Frames(1);
 			var tournaments = root.GameSparksControllerGame.TournamentController;
 			tournaments.EnterTournament(root.Player, result => Assert.True(result.Success));
+			OnlineGame.Frames(1);
 			TournamentLoader.LoadScene("BattleView", OnlinePlayer.CreateFromPlayer(root.Player), tournaments.CurrentTournament.League);
 			EngineHost.Frame(0.1f);
 			var view = BattleView.Create();
@@ -191,6 +193,7 @@ namespace Melroren.Tests
 			PlayerPlaysUntilTheEnd(view.Tournament, new List<PlayerCard>());
 
 			Assert.True(view.Tournament.Opponent.IsDead);
+			OnlineGame.Frames(1);
 			Assert.Equal(GSServer.Instance.TrophiesGainedOnWin, tournaments.CurrentTournament.Trophies);
 			long coins = root.Player.Coins;
 			LeaveThroughEndScreen<TournamentVictoryScreenPresenter>(view, screen =>
