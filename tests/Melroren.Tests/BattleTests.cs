@@ -174,21 +174,25 @@ namespace Melroren.Tests
 		}
 
 		[Fact]
-		public void TournamentBattleWonGainsTheMatchsTrophies()
+		public void TournamentBattleWonGainsTheTrophiesAndThePickedReward()
 		{
 			OnlineGame.NewServers();
 			OnlineGame.Start();
 			var root = RootController.Instance;
-			// as the register alert does
-			root.GameSparksControllerForever.Authenticator.Register("alice", "alice", "secret1", result => Assert.True(result.Success));
 			var tournaments = root.GameSparksControllerGame.TournamentController;
-			tournaments.EnterTournament(root.Player, result => Assert.True(result.Success));
+			// as the register and join alerts do
+			root.GameSparksControllerForever.Authenticator.Register("alice", "alice", "secret1", null);
+			BattleView.RunUntil(() => root.GameSparksControllerForever.Authenticator.IsLoggedIn);
+			tournaments.EnterTournament(root.Player, null);
+			BattleView.RunUntil(() => tournaments.HasTournament);
 			TournamentLoader.LoadScene("BattleView", OnlinePlayer.CreateFromPlayer(root.Player), tournaments.CurrentTournament.League);
+			BattleView.RunUntil(() => Loader.CurrentSceneData is TournamentBattleSceneData);
 			EngineHost.Frame(0.1f);
 			var view = BattleView.Create();
 			BattleView.RunUntil(() => view.Tournament.IsStarted);
 
 			PlayerPlaysUntilTheEnd(view.Tournament, new List<PlayerCard>());
+			OnlineGame.Frames(2);
 
 			Assert.True(view.Tournament.Opponent.IsDead);
 			Assert.Equal(GSServer.Instance.TrophiesGainedOnWin, tournaments.CurrentTournament.Trophies);

@@ -87,7 +87,7 @@ namespace Melroren.Tests
 			EngineHost.SetField(presenter, "battleRoot", battleRoot);
 			// the "time's up" animation ends in its Done state
 			var timesUp = Child("TimesUp", presenter.transform);
-			EngineHost.SetField(timesUp.AddComponent<Animator>(), "m_State", "Done");
+			EngineHost.SetField(timesUp.AddComponent<Animator>(), "m_State", Animator.StringToHash("Done"));
 			EngineHost.SetField(presenter, "timesUp", timesUp);
 			EngineHost.SetField(presenter, "playerTableCardSlots", view.PlayerSlots);
 			EngineHost.SetField(presenter, "opponentTableCardSlots", Slots<BattleCardSlot>(objects, "OpponentSlot", opponentTable.transform, 3));
@@ -156,7 +156,7 @@ namespace Melroren.Tests
 		}
 
 		// The icon of each trait, with the attack icon of each set of directions and the heal icon of each side.
-		private static TraitIconList TraitIcons(SceneObjects objects)
+		internal static TraitIconList TraitIcons(SceneObjects objects)
 		{
 			var list = objects.Add<TraitIconList>("TraitIcons", objects.PrefabRoot);
 			var icons = new List<TraitIconPresenter>();

@@ -25,7 +25,7 @@ namespace MELROREN.Tutorial
             AbilitiesTutorial = new AbilitiesTutorial(this);
         }
 
-        /// <summary>Explains the traits of the opponent's cards within the battle tutorial that is running.</summary>
+        /// <summary>Explains the traits of the opponent's cards within the tutorial that is running.</summary>
         public AbilitiesTutorial AbilitiesTutorial { get; private set; }
 
         /// <summary>The name of the tutorial that is running, or null.</summary>

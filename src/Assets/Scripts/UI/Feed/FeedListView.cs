@@ -28,7 +28,6 @@ namespace MELROREN.UI
 		private void OnEnable()
 		{
 			FeedController.FeedChangedEvent += OnFeedChanged;
-			OnFeedChanged();
 			FeedController.FetchFeed(OnFeedFetched);
 		}
 
