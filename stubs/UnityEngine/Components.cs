@@ -6,13 +6,15 @@ namespace UnityEngine
 {
 	/// <summary>
 	/// An Animator without a controller: a trigger moves it at once into the state of the trigger's name, which plays for
-	/// one second (names hash without case: the game names its states after their triggers).
+	/// one second (names hash without case: the game names its states after their triggers). Before any trigger it rests
+	/// in the state its scene sets (m_State, none unless set).
 	/// </summary>
 	public class Animator : Behaviour
 	{
 		readonly HashSet<int> m_Triggers = new HashSet<int>();
 		readonly Dictionary<int, bool> m_Bools = new Dictionary<int, bool>();
-		int m_State;
+		string m_State = null;
+		int m_TriggeredState;
 		float m_StateStartTime;
 
 		public static int StringToHash(string name)
@@ -33,7 +35,7 @@ namespace UnityEngine
 		public void SetTrigger(int id)
 		{
 			m_Triggers.Add(id);
-			m_State = id;
+			m_TriggeredState = id;
 			m_StateStartTime = Time.time;
 		}
 
@@ -59,7 +61,8 @@ namespace UnityEngine
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
-			return new AnimatorStateInfo { shortNameHash = m_State, normalizedTime = m_State == 0 ? 0f : Time.time - m_StateStartTime };
+			int state = m_TriggeredState != 0 ? m_TriggeredState : m_State == null ? 0 : StringToHash(m_State);
+			return new AnimatorStateInfo { shortNameHash = state, normalizedTime = state == 0 ? 0f : Time.time - m_StateStartTime };
 		}
 
 		public bool IsInTransition(int layerIndex)

@@ -87,7 +87,7 @@ namespace Melroren.Tests
 			EngineHost.SetField(presenter, "battleRoot", battleRoot);
 			// the "time's up" animation ends in its Done state
 			var timesUp = Child("TimesUp", presenter.transform);
-			EngineHost.SetField(timesUp.AddComponent<Animator>(), "m_State", Animator.StringToHash("Done"));
+			EngineHost.SetField(timesUp.AddComponent<Animator>(), "m_State", "Done");
 			EngineHost.SetField(presenter, "timesUp", timesUp);
 			EngineHost.SetField(presenter, "playerTableCardSlots", view.PlayerSlots);
 			EngineHost.SetField(presenter, "opponentTableCardSlots", Slots<BattleCardSlot>(objects, "OpponentSlot", opponentTable.transform, 3));
@@ -119,16 +119,7 @@ namespace Melroren.Tests
 			EngineHost.SetField(tutorial, "anchors", anchors.ToArray());
 			objects.Fill(tutorial);
 
-			var alerts = New<AlertController>("Alerts", root.transform);
-			var overlay = Child("Overlay", alerts.transform);
-			overlay.SetActive(false);
-			overlay.AddComponent<Canvas>();
-			var fade = overlay.AddComponent<UIAnimation>();
-			EngineHost.SetField(fade, "key", "Fade");
-			EngineHost.SetField(fade, "target", overlay.AddComponent<CanvasGroup>());
-			EngineHost.SetField(alerts, "overlay", overlay);
-			EngineHost.SetField(alerts, "alertPrefabs", new Alert[] { AlertPrefab<BattlePauseAlert>(objects), AlertPrefab<CardInfoAlert>(objects), AlertPrefab<TraitExplanationAlert>(objects), AlertPrefab<GenericAlert>(objects) });
-			objects.Fill(alerts);
+			Alerts(objects, root.transform, AlertPrefab<BattlePauseAlert>(objects), AlertPrefab<CardInfoAlert>(objects), AlertPrefab<TraitExplanationAlert>(objects), AlertPrefab<GenericAlert>(objects));
 
 			root.SetActive(true);
 			// the card prefab plays its play animation, which tells the tutorials that a card was played
@@ -137,6 +128,22 @@ namespace Melroren.Tests
 			for (int i = 0; i < 3; i++)
 				EngineHost.SetField(view.Presenter.GetOpponentTableSlot(i).Card, "performPlayAnimation", true);
 			return view;
+		}
+
+		// The scene's alert controller with its overlay and the alerts it shows.
+		internal static AlertController Alerts(SceneObjects objects, Transform parent, params Alert[] prefabs)
+		{
+			var alerts = New<AlertController>("Alerts", parent);
+			var overlay = Child("Overlay", alerts.transform);
+			overlay.SetActive(false);
+			overlay.AddComponent<Canvas>();
+			var fade = overlay.AddComponent<UIAnimation>();
+			EngineHost.SetField(fade, "key", "Fade");
+			EngineHost.SetField(fade, "target", overlay.AddComponent<CanvasGroup>());
+			EngineHost.SetField(alerts, "overlay", overlay);
+			EngineHost.SetField(alerts, "alertPrefabs", prefabs);
+			objects.Fill(alerts);
+			return alerts;
 		}
 
 		private static T NewController<T, TAi, TEnd>(SceneObjects objects, GameObject root) where T : BattleControllerBase where TAi : AiControllerBase where TEnd : EndOfBattlePresenter
@@ -191,7 +198,7 @@ namespace Melroren.Tests
 			return icon;
 		}
 
-		private static T AlertPrefab<T>(SceneObjects objects) where T : Alert
+		internal static T AlertPrefab<T>(SceneObjects objects) where T : Alert
 		{
 			var gameObject = Child(typeof(T).Name, null);
 			gameObject.SetActive(false);
@@ -211,12 +218,12 @@ namespace Melroren.Tests
 			return slots;
 		}
 
-		private static T New<T>(string name, Transform parent) where T : Component
+		internal static T New<T>(string name, Transform parent) where T : Component
 		{
 			return Child(name, parent).AddComponent<T>();
 		}
 
-		private static GameObject Child(string name, Transform parent)
+		internal static GameObject Child(string name, Transform parent)
 		{
 			var gameObject = new GameObject(name, typeof(RectTransform));
 			gameObject.transform.SetParent(parent, false);
