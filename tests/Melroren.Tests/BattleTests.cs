@@ -154,7 +154,7 @@ namespace Melroren.Tests
 		}
 
 		[Fact]
-		public void EnduranceBattleWonMarksThePlayedCardsUsedAndGivesTheTiersPack()
+		public void EnduranceBattleWonMarksThePlayedCardsUsedGivesTheTiersPackAndShowsTheUsedCards()
 		{
 			TestGame.Start();
 			var root = RootController.Instance;
@@ -170,6 +170,12 @@ namespace Melroren.Tests
 			Assert.True(view.Endurance.Opponent.IsDead);
 			Assert.All(played, card => Assert.True(endurance.CardIsUsed(card)));
 			Assert.Equal(endurance.UnevenPackTypeReward, root.CardPackController.GetOccupiedSlots()[0].Type);
+			// the first tier's pack went to a free slot: the used cards are shown, then the campaign
+			LeaveThroughEndScreen<EnduranceVictoryScreenUnevenPresenter>(view, screen => screen.OnContinueButtonClicked());
+			UnityEngine.Object.FindObjectOfType<EnduranceUsedCardsScreenPresenter>().OnContinueClicked();
+			EngineHost.Frame(0.1f);
+			Assert.Equal("Main", SceneManager.GetActiveScene().name);
+			Assert.Equal(ViewController.ViewType.Campaign, ((EndOfBattleSceneData)Loader.CurrentSceneData).TargetView);
 			Assert.Empty(_exceptions);
 		}
 

@@ -98,7 +98,11 @@ namespace Melroren.Tests
 			objects.Share(presenter);
 
 			view.Checkpoint = NewController<BattleControllerCheckpoint, AiControllerRegular, RegularEndOfBattlePresenter>(objects, root);
-			view.Endurance = NewController<BattleControllerEndurance, AiControllerRegular, RegularEndOfBattlePresenter>(objects, root);
+			// the endurance victory screens lead to one used-cards screen beside them
+			var usedCards = objects.Add<EnduranceUsedCardsScreenPresenter>("UsedCards", root.transform);
+			usedCards.gameObject.SetActive(false);
+			objects.Share(usedCards);
+			view.Endurance = NewController<BattleControllerEndurance, AiControllerRegular, EnduranceEndOfBattlePresenter>(objects, root);
 			view.Tournament = NewController<BattleControllerTournament, AiControllerTournament, TournamentEndOfBattlePresenter>(objects, root);
 			view.Tutorial = NewController<BattleControllerTutorial, AiControllerTutorial, TutorialEndOfBattlePresenter>(objects, root);
 
