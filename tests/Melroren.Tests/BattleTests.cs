@@ -313,6 +313,23 @@ namespace Melroren.Tests
 		}
 
 		[Fact]
+		public void TappingACardShowsItsInfoWhileTheBattleWaits()
+		{
+			TestGame.Start();
+			var view = BattleView.Load(CheckpointBattle(RootController.Instance.CampaignController.GetCheckpoint(0, 0), OpponentWithoutCards(30)));
+			var card = view.Checkpoint.Player.Hand[0];
+			var alert = AlertController.Instance.GetAlert<CardInfoAlert>();
+
+			view.Presenter.GetHandCardPresenter(card).OnPointerClick(null);
+			Assert.True(view.Checkpoint.IsPaused);
+			Assert.Equal(CalrofenLocalizations.GetCardName(card.Properties), alert.transform.Find("title").GetComponent<TMPro.TextMeshProUGUI>().text);
+
+			alert.Hide();
+			Assert.False(view.Checkpoint.IsPaused);
+			Assert.Empty(_exceptions);
+		}
+
+		[Fact]
 		public void SpeedButtonHalvesTheBattleTime()
 		{
 			TestGame.Start();
