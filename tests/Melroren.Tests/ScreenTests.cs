@@ -494,5 +494,36 @@ namespace Melroren.Tests
 			Frames(5);
 			Assert.False(cardsBadge.activeSelf);
 		}
+
+		[Fact]
+		public void AListScrollsDuringASwipeOnlyOnceTheSwipeGoesItsWay()
+		{
+			var swipe = new GameObject("Views").AddComponent<MELROREN.Swiping.ViewSwipeHandler>();
+			var list = new GameObject("List");
+			list.SetActive(false);
+			var disabler = list.AddComponent<MELROREN.Swiping.ScrollDuringDragDisabler>();
+			EngineHost.SetField(disabler, "swipeHandler", swipe);
+			list.SetActive(true);
+			var scrollRect = list.GetComponent<ScrollRect>();
+			scrollRect.horizontal = false;
+			var drag = new UnityEngine.EventSystems.PointerEventData(null) { pressPosition = Vector2.zero };
+
+			drag.position = new Vector2(3, 0);
+			swipe.OnDrag(drag);
+			Assert.False(scrollRect.enabled);
+			drag.position = new Vector2(30, 5);
+			swipe.OnDrag(drag);
+			Assert.False(scrollRect.enabled);
+			swipe.OnEndDrag(drag);
+
+			drag.position = new Vector2(0, 3);
+			swipe.OnDrag(drag);
+			swipe.OnEndDrag(drag);
+			Assert.True(scrollRect.enabled);
+
+			drag.position = new Vector2(2, 30);
+			swipe.OnDrag(drag);
+			Assert.True(scrollRect.enabled);
+		}
 	}
 }
