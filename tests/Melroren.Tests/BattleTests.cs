@@ -154,7 +154,7 @@ namespace Melroren.Tests
 		}
 
 		[Fact]
-		public void EnduranceBattleWonMarksThePlayedCardsUsedAndGivesTheTiersPack()
+		public void EnduranceBattleWonMarksThePlayedCardsUsedGivesTheTiersPackAndShowsTheUsedCards()
 		{
 			TestGame.Start();
 			var root = RootController.Instance;
@@ -170,25 +170,35 @@ namespace Melroren.Tests
 			Assert.True(view.Endurance.Opponent.IsDead);
 			Assert.All(played, card => Assert.True(endurance.CardIsUsed(card)));
 			Assert.Equal(endurance.UnevenPackTypeReward, root.CardPackController.GetOccupiedSlots()[0].Type);
+			// the first tier's pack went to a free slot: the used cards are shown, then the campaign
+			LeaveThroughEndScreen<EnduranceVictoryScreenUnevenPresenter>(view, screen => screen.OnContinueButtonClicked());
+			UnityEngine.Object.FindObjectOfType<EnduranceUsedCardsScreenPresenter>().OnContinueClicked();
+			EngineHost.Frame(0.1f);
+			Assert.Equal("Main", SceneManager.GetActiveScene().name);
+			Assert.Equal(ViewController.ViewType.Campaign, ((EndOfBattleSceneData)Loader.CurrentSceneData).TargetView);
 			Assert.Empty(_exceptions);
 		}
 
 		[Fact]
-		public void TournamentBattleWonGainsTheMatchsTrophies()
+		public void TournamentBattleWonGainsTheTrophiesAndThePickedReward()
 		{
 			OnlineGame.NewServers();
 			OnlineGame.Start();
 			var root = RootController.Instance;
-			// as the register alert does
-			root.GameSparksControllerForever.Authenticator.Register("alice", "alice", "secret1", result => Assert.True(result.Success));
 			var tournaments = root.GameSparksControllerGame.TournamentController;
-			tournaments.EnterTournament(root.Player, result => Assert.True(result.Success));
+			// as the register and join alerts do
+			root.GameSparksControllerForever.Authenticator.Register("alice", "alice", "secret1", null);
+			BattleView.RunUntil(() => root.GameSparksControllerForever.Authenticator.IsLoggedIn);
+			tournaments.EnterTournament(root.Player, null);
+			BattleView.RunUntil(() => tournaments.HasTournament);
 			TournamentLoader.LoadScene("BattleView", OnlinePlayer.CreateFromPlayer(root.Player), tournaments.CurrentTournament.League);
+			BattleView.RunUntil(() => Loader.CurrentSceneData is TournamentBattleSceneData);
 			EngineHost.Frame(0.1f);
 			var view = BattleView.Create();
 			BattleView.RunUntil(() => view.Tournament.IsStarted);
 
 			PlayerPlaysUntilTheEnd(view.Tournament, new List<PlayerCard>());
+			OnlineGame.Frames(2);
 
 			Assert.True(view.Tournament.Opponent.IsDead);
 			Assert.Equal(GSServer.Instance.TrophiesGainedOnWin, tournaments.CurrentTournament.Trophies);
@@ -299,6 +309,23 @@ namespace Melroren.Tests
 			EngineHost.ApplicationPause(true);
 			Assert.True(view.Checkpoint.IsPaused);
 			Assert.True(alert.gameObject.activeSelf);
+			Assert.Empty(_exceptions);
+		}
+
+		[Fact]
+		public void TappingACardShowsItsInfoWhileTheBattleWaits()
+		{
+			TestGame.Start();
+			var view = BattleView.Load(CheckpointBattle(RootController.Instance.CampaignController.GetCheckpoint(0, 0), OpponentWithoutCards(30)));
+			var card = view.Checkpoint.Player.Hand[0];
+			var alert = AlertController.Instance.GetAlert<CardInfoAlert>();
+
+			view.Presenter.GetHandCardPresenter(card).OnPointerClick(null);
+			Assert.True(view.Checkpoint.IsPaused);
+			Assert.Equal(CalrofenLocalizations.GetCardName(card.Properties), alert.transform.Find("title").GetComponent<TMPro.TextMeshProUGUI>().text);
+
+			alert.Hide();
+			Assert.False(view.Checkpoint.IsPaused);
 			Assert.Empty(_exceptions);
 		}
 

@@ -70,7 +70,7 @@ namespace Melroren.Tests
 				EngineHost.SetField(scene.Tiers, "tiersPresenter", objects.Fill(tiersPresenter));
 				var scrollRect = tiersPresenter.transform.Find("scroller").GetComponent<ScrollRect>();
 				scrollRect.horizontal = false;
-				scrollRect.viewport = scrollRect.gameObject.AddComponent<RectTransform>();
+				scrollRect.viewport = (RectTransform)scrollRect.transform;
 				scrollRect.viewport.sizeDelta = new Vector2(300, 300);
 				scrollRect.content = scene.TierList = (RectTransform)tiersPresenter.transform.Find("tierList");
 				scrollRect.content.sizeDelta = new Vector2(300, 1000);

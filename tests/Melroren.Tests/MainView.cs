@@ -52,8 +52,6 @@ namespace Melroren.Tests
 			view.Campaign = View<CampaignViewController>(objects, pages, campaign =>
 			{
 				view.Slots = objects.Add<CardPackController>("CardPackSlots", campaign.transform);
-				for (int i = 0; i < 4; i++)
-					view.Slots.GetSlotPresenter(i).gameObject.AddComponent<RectTransform>();
 				EngineHost.SetField(campaign, "cardPackController", view.Slots);
 				view.Map = WorldMap(objects, campaign.transform);
 			});
@@ -113,7 +111,10 @@ namespace Melroren.Tests
 			view.Tutorial = BattleView.New<TutorialPresenter>("Tutorial", root.transform);
 			var anchors = new List<RectTransform>();
 			foreach (var anchor in new[] { "cardPackSlot0", "cardPackSlot1", "cardPackSlot2", "cardPackSlot3", "storeButtonPointer", "cardCollectionButtonPointer", "uniqueBattlegroundCards" })
+			{
 				anchors.Add((RectTransform)BattleView.Child(anchor, view.Tutorial.transform).transform);
+				anchors[anchors.Count - 1].localPosition = new Vector3(100 * anchors.Count, 0, 0);
+			}
 			EngineHost.SetField(view.Tutorial, "anchors", anchors.ToArray());
 			EngineHost.SetField(view.Tutorial, "badges", new[] { BattleView.Child("storeButtonBadge", view.ShopButton.transform), BattleView.Child("cardCollectionButtonBadge", view.CollectionButton.transform) });
 			objects.Fill(view.Tutorial);
@@ -202,9 +203,8 @@ namespace Melroren.Tests
 		{
 			var alert = BattleView.AlertPrefab<CardsInBattlegroundAlert>(objects);
 			var scrollRect = alert.transform.Find("scrollRect").GetComponent<ScrollRect>();
-			scrollRect.viewport = scrollRect.gameObject.AddComponent<RectTransform>();
-			scrollRect.content = alert.transform.Find("cardsParent").gameObject.AddComponent<RectTransform>();
-			EngineHost.SetField(alert, "cardsParent", scrollRect.content);
+			scrollRect.viewport = (RectTransform)scrollRect.transform;
+			scrollRect.content = (RectTransform)alert.transform.Find("cardsParent");
 			return alert;
 		}
 
