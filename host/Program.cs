@@ -50,6 +50,7 @@ namespace Melroren.Host
 			initializers.AddComponent<CardPackTimedHandler>();
 			initializers.AddComponent<ExceptionReporter>();
 			initializers.AddComponent<FacebookController>();
+			initializers.AddComponent<MELROREN.LocalNotificationScheduler>();
 
 			var first = new GameObject("First").AddComponent<First>();
 			EngineHost.SetField(first, "propertiesAsset", Resources.Load<TextAsset>("Balancing/properties"));
