@@ -1,4 +1,4 @@
-// Stands in for Unity's built-in components (animation, audio, particles, cameras, canvases, renderers, colliders): they keep what is set on them and do nothing else; an Animator goes to the state its trigger names.
+// Stands in for Unity's built-in components (animation, audio, particles, cameras, canvases, renderers, colliders): they keep what is set on them and do nothing else; an Animator goes to the state its trigger names; a polygon collider gives the world bounds of its path.
 using System.Collections.Generic;
 using UnityEngine.Audio;
 
