@@ -151,7 +151,7 @@ namespace Melroren.Tests
 			new List<Button>(buttons).FindAll(b => b.transform.parent.name == "buttonContainer")[index].onClick.Invoke();
 		}
 
-		// A view of the pager, with the parts the scene gives it beyond those made for each empty field; no open animation.
+		// A view of the pager, with the parts the scene gives it beyond those made for each empty field.
 		private static T View<T>(SceneObjects objects, Transform pages, System.Action<T> setUp) where T : ViewController
 		{
 			var view = BattleView.New<T>(typeof(T).Name, pages);
@@ -160,7 +160,6 @@ namespace Melroren.Tests
 				setUp(view);
 			}
 			objects.Fill(view);
-			EngineHost.SetField(view, "openAnimation", null);
 			return view;
 		}
 

@@ -280,6 +280,10 @@ namespace Melroren.Tests
 			Assert.Equal(ViewStatus.Hidden, _view.Shop.ViewStatus);
 			Assert.True(_view.CollectionButton.transform.Find("activeHighlight").gameObject.activeSelf);
 			Assert.False(_view.ShopButton.transform.Find("activeHighlight").gameObject.activeSelf);
+
+			_view.ShopButton.GetComponentInChildren<Button>().onClick.Invoke();
+			Frames(5);
+			Assert.Equal(ViewStatus.Shown, _view.Shop.ViewStatus);
 		}
 
 		// The rules the screens rest on.

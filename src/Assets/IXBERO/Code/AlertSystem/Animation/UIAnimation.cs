@@ -5,8 +5,8 @@ using UnityEngine;
 namespace IXBERO.AlertSystem.Animation
 {
     /// <summary>
-    /// A keyed animation of a CanvasGroup's alpha along a curve. It plays while enabled, backwards when Reverse is set,
-    /// and fires AnimationCompletedEvent once it is complete.
+    /// A keyed animation of a CanvasGroup's alpha along a curve. It plays from the beginning when enabled, backwards when
+    /// Reverse is set, and fires AnimationCompletedEvent once it is complete, disabling itself.
     /// </summary>
     public class UIAnimation : MonoBehaviour
     {
@@ -64,6 +64,11 @@ namespace IXBERO.AlertSystem.Animation
             Complete();
         }
 
+        private void OnEnable()
+        {
+            ResetToBegin();
+        }
+
         private void Update()
         {
             if (IsCompleted)
@@ -92,6 +97,7 @@ namespace IXBERO.AlertSystem.Animation
         private void Complete()
         {
             IsCompleted = true;
+            enabled = false;
             if (AnimationCompletedEvent != null)
             {
                 AnimationCompletedEvent(this);
