@@ -48,6 +48,7 @@ namespace Melroren.Host
 			initializers.AddComponent<StorageController>();
 			initializers.AddComponent<StorageChecker>();
 			initializers.AddComponent<CardPackTimedHandler>();
+			initializers.AddComponent<MELROREN.Webservice.WebClient>();
 			initializers.AddComponent<ExceptionReporter>();
 			initializers.AddComponent<FacebookController>();
 			initializers.AddComponent<MELROREN.LocalNotificationScheduler>();

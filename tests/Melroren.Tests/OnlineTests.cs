@@ -398,7 +398,6 @@ namespace Melroren.Tests
 		{
 			var view = OnlineGame.Prefab<TournamentViewController>();
 			view.transform.Find("disabledRoot").gameObject.SetActive(false);
-			EngineHost.SetField(view, "openAnimation", null);
 			var navigation = OnlineGame.Prefab<NavigationController>((objects, nav) =>
 			{
 				nav.gameObject.AddComponent<CanvasGroup>();
@@ -493,21 +492,18 @@ namespace Melroren.Tests
 		public void PlayersSentToTheWebServiceComeBackAsOpponentsWithTheUserProps()
 		{
 			OnlineGame.Start();
-			new MultiplayerOpponentsController().RetrievePlayersFromServer();
+			MELROREN.PlayerDataServerCallHandler.SendGameStats();
 			OnlineGame.Frames(2);
 			string firstPlayer = WebClient.Instance.UserKey;
 			List<string> firstDeck = Player.ActiveBattleDeck.ToCardNames();
 			OnlineGame.NewDevice();
 			OnlineGame.Start();
 			WebServiceServer.Instance.UserProps[WebClient.Instance.UserKey] = new Dictionary<string, string> { { "adjust_tokens", "a1,b2" } };
-			var opponents = new MultiplayerOpponentsController();
-			bool? retrieved = null;
 
-			opponents.RetrievePlayersFromServer(success => retrieved = success);
+			MELROREN.PlayerDataServerCallHandler.SendGameStats();
 			OnlineGame.Frames(2);
 
-			Assert.True(retrieved);
-			OnlinePlayer opponent = opponents.BattleRandomPlayer();
+			OnlinePlayer opponent = RootController.Instance.MultiplayerOpponentsController.BattleRandomPlayer();
 			Assert.Equal(firstPlayer, opponent.Name);
 			Assert.Equal(firstDeck.OrderBy(name => name), opponent.BattlePlayer.Stack.Select(card => card.Name).OrderBy(name => name));
 			Assert.True(RootController.Instance.RateGameController.HasTokensToConsume());

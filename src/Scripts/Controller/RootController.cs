@@ -82,6 +82,8 @@ namespace MELROREN.Controller
 
 		public WebController WebController { get; private set; }
 
+		public MultiplayerOpponentsController MultiplayerOpponentsController { get; private set; }
+
 		public VersionUpdateController VersionUpdateController { get; private set; }
 
 		/// <param name="propertiesText">The balance file's text.</param>
@@ -132,6 +134,7 @@ namespace MELROREN.Controller
 			TutorialController = new TutorialController(StorageHelpers.SubDictionary.GetOrCreate(gameStorage, TutorialControllerKey));
 			VideoAdController = new VideoAdController(StorageHelpers.SubDictionary.GetOrCreate(gameStorage, VideoAdControllerKey));
 			WebController = new WebController();
+			MultiplayerOpponentsController = new MultiplayerOpponentsController();
 			VersionUpdateController = new VersionUpdateController(_storage, GameMigrationController);
 			GameSparksControllerGame = new GameSparksControllerGame(GameSparksControllerForever.Authenticator,
 				StorageHelpers.SubDictionary.GetOrCreate(gameStorage, GameSparksControllerGameKey));
@@ -145,7 +148,7 @@ namespace MELROREN.Controller
 		private void Delete()
 		{
 			var controllers = new IController[] {
-				GameSparksControllerGame, VersionUpdateController, WebController, VideoAdController, TutorialController,
+				GameSparksControllerGame, VersionUpdateController, MultiplayerOpponentsController, WebController, VideoAdController, TutorialController,
 				RateGameController, GameLockController, CardSpriteLoadingController, CardPackDiscountController, ShopController,
 				EnduranceController, CardPackController, GameStats, CampaignController, Player, GameSparksControllerForever
 			};

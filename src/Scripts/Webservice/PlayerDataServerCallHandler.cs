@@ -1,16 +1,15 @@
 using MELROREN.Controller;
-using MELROREN.Webservice;
 
 namespace MELROREN
 {
 	/// <summary>
-	/// Sends the player's game stats to the studio's web service.
+	/// Sends the player's game stats to the studio's web service, which answers with the user props and the opponents.
 	/// </summary>
 	public static class PlayerDataServerCallHandler
 	{
 		public static void SendGameStats()
 		{
-			WebClient.Instance.SendPlayerData(RootController.Instance.GameStats.ToStringStringDictionary(), null);
+			RootController.Instance.MultiplayerOpponentsController.RetrievePlayersFromServer();
 		}
 	}
 }
