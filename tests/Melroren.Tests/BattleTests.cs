@@ -21,23 +21,16 @@ namespace Melroren.Tests
 	[Collection("Engine")]
 	public class BattleTests : IDisposable
 	{
-		private readonly List<string> _exceptions = new List<string>();
+		private readonly LoggedExceptions _exceptions = new LoggedExceptions();
 
 		public BattleTests()
 		{
 			TestGame.NewDevice();
-			Application.logMessageReceived += OnLog;
 		}
 
 		public void Dispose()
 		{
-			Application.logMessageReceived -= OnLog;
-		}
-
-		private void OnLog(string condition, string stackTrace, LogType type)
-		{
-			if (type == LogType.Exception)
-				_exceptions.Add(condition + "\n" + stackTrace);
+			_exceptions.Dispose();
 		}
 
 		private static BattlePlayer OpponentWithoutCards(float health)
@@ -78,7 +71,7 @@ namespace Melroren.Tests
 			Assert.Equal(CardPackType.Tutorial2, root.CardPackController.GetOccupiedSlots()[0].Type);
 			LeaveThroughEndScreen<VictoryScreenPresenter>(view, screen => screen.OnContinueButtonClicked());
 			Assert.Equal("Main", SceneManager.GetActiveScene().name);
-			Assert.Empty(_exceptions);
+			Assert.Empty(_exceptions.Messages);
 		}
 
 		[Fact]
@@ -94,7 +87,7 @@ namespace Melroren.Tests
 			Assert.Equal(1, checkpoint.TimesLost);
 			LeaveThroughEndScreen<DefeatScreenPresenter>(view, screen => screen.OnContinueButtonClicked());
 			Assert.Equal("WorldMap", SceneManager.GetActiveScene().name);
-			Assert.Empty(_exceptions);
+			Assert.Empty(_exceptions.Messages);
 		}
 
 		[Fact]
@@ -114,7 +107,7 @@ namespace Melroren.Tests
 			BattleView.RunUntil(() => view.Checkpoint.IsStarted);
 
 			Assert.True(RootController.Instance.TutorialController.HasFinishedTutorial("BossBattleTutorial"));
-			Assert.Empty(_exceptions);
+			Assert.Empty(_exceptions.Messages);
 		}
 
 		[Fact]
@@ -133,7 +126,7 @@ namespace Melroren.Tests
 			Assert.Equal(1, checkpoint.TimesLost);
 			LeaveThroughEndScreen<DefeatScreenPresenter>(view, screen => screen.OnContinueButtonClicked());
 			Assert.Equal("WorldMap", SceneManager.GetActiveScene().name);
-			Assert.Empty(_exceptions);
+			Assert.Empty(_exceptions.Messages);
 		}
 
 		// The player plays what its energy allows into free slots until the battle ends; the opponent's AI is off.
@@ -176,7 +169,7 @@ namespace Melroren.Tests
 			EngineHost.Frame(0.1f);
 			Assert.Equal("Main", SceneManager.GetActiveScene().name);
 			Assert.Equal(ViewController.ViewType.Campaign, ((EndOfBattleSceneData)Loader.CurrentSceneData).TargetView);
-			Assert.Empty(_exceptions);
+			Assert.Empty(_exceptions.Messages);
 		}
 
 		[Fact]
@@ -212,7 +205,7 @@ namespace Melroren.Tests
 				screen.OnStopButtonClicked();
 			});
 			Assert.Equal("Main", SceneManager.GetActiveScene().name);
-			Assert.Empty(_exceptions);
+			Assert.Empty(_exceptions.Messages);
 		}
 
 		[Fact]
@@ -234,7 +227,7 @@ namespace Melroren.Tests
 			Assert.Equal(1, RootController.Instance.Player.BattlesLost);
 			Assert.Equal(checkpoint, ((BattleSceneData)Loader.CurrentSceneData).Checkpoint);
 			Assert.Equal("BattleView", SceneManager.GetActiveScene().name);
-			Assert.Empty(_exceptions);
+			Assert.Empty(_exceptions.Messages);
 		}
 
 		[Fact]
@@ -283,7 +276,7 @@ namespace Melroren.Tests
 			Assert.Equal(CardPackType.Tutorial1, root.CardPackController.GetOccupiedSlots()[0].Type);
 			LeaveThroughEndScreen<DefeatScreenPresenter>(view, screen => screen.OnContinueButtonClicked());
 			Assert.Equal("Main", SceneManager.GetActiveScene().name);
-			Assert.Empty(_exceptions);
+			Assert.Empty(_exceptions.Messages);
 		}
 
 		[Fact]
@@ -309,7 +302,7 @@ namespace Melroren.Tests
 			EngineHost.ApplicationPause(true);
 			Assert.True(view.Checkpoint.IsPaused);
 			Assert.True(alert.gameObject.activeSelf);
-			Assert.Empty(_exceptions);
+			Assert.Empty(_exceptions.Messages);
 		}
 
 		[Fact]
@@ -326,7 +319,7 @@ namespace Melroren.Tests
 
 			alert.Hide();
 			Assert.False(view.Checkpoint.IsPaused);
-			Assert.Empty(_exceptions);
+			Assert.Empty(_exceptions.Messages);
 		}
 
 		[Fact]
@@ -340,7 +333,7 @@ namespace Melroren.Tests
 			BattleView.Run(2);
 
 			Assert.Equal(time + 1, view.Checkpoint.CurrentTime, 3);
-			Assert.Empty(_exceptions);
+			Assert.Empty(_exceptions.Messages);
 		}
 	}
 }
