@@ -1,5 +1,4 @@
 // Stands in for Unity's UnityEngine.Component, Behaviour and MonoBehaviour (coroutines run on EngineHost's frame loop).
-using System;
 using System.Collections;
 
 namespace UnityEngine
@@ -27,11 +26,6 @@ namespace UnityEngine
 		public T GetComponent<T>()
 		{
 			return m_GameObject.GetComponent<T>();
-		}
-
-		public Component GetComponent(Type type)
-		{
-			return m_GameObject.GetComponent(type);
 		}
 
 		public T GetComponentInChildren<T>(bool includeInactive = false)

@@ -42,11 +42,6 @@ namespace UnityEngine
 			Write(LogType.Warning, message);
 		}
 
-		public static void LogWarning(object message, Object context)
-		{
-			Write(LogType.Warning, message);
-		}
-
 		public static void LogWarningFormat(string format, params object[] args)
 		{
 			Write(LogType.Warning, string.Format(format, args));
@@ -77,11 +72,6 @@ namespace UnityEngine
 			string condition = exception.GetType().Name + ": " + exception.Message;
 			Console.Error.WriteLine(condition);
 			Application.Raise(condition, exception.StackTrace ?? "", LogType.Exception);
-		}
-
-		public static void LogException(Exception exception, Object context)
-		{
-			LogException(exception);
 		}
 	}
 }

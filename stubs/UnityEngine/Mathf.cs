@@ -15,11 +15,6 @@ namespace UnityEngine
 			return Math.Abs(f);
 		}
 
-		public static int Abs(int value)
-		{
-			return Math.Abs(value);
-		}
-
 		public static bool Approximately(float a, float b)
 		{
 			return Math.Abs(b - a) < Math.Max(1E-06f * Math.Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8f);
@@ -103,16 +98,6 @@ namespace UnityEngine
 		public static int Max(int a, int b)
 		{
 			return a > b ? a : b;
-		}
-
-		public static int Max(params int[] values)
-		{
-			int max = values[0];
-			foreach (int v in values)
-			{
-				max = v > max ? v : max;
-			}
-			return max;
 		}
 
 		public static float Min(float a, float b)

@@ -1,5 +1,4 @@
 // Stands in for Unity's UnityEngine.Object: names, fake null (a destroyed object == null), Instantiate, Destroy, Find.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -29,11 +28,6 @@ namespace UnityEngine
 		public static bool operator !=(Object a, Object b)
 		{
 			return !(a == b);
-		}
-
-		public static implicit operator bool(Object o)
-		{
-			return o != null;
 		}
 
 		public override bool Equals(object other)

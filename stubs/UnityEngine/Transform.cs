@@ -42,11 +42,6 @@ namespace UnityEngine
 			set { SetParent(value); }
 		}
 
-		public Transform root
-		{
-			get { return m_Parent == null ? this : m_Parent.root; }
-		}
-
 		public int childCount
 		{
 			get { return children.Count; }
@@ -128,11 +123,6 @@ namespace UnityEngine
 		public Vector3 InverseTransformVector(Vector3 vector)
 		{
 			return InverseTransformPoint(vector) - InverseTransformPoint(Vector3.zero);
-		}
-
-		public void Rotate(Vector3 eulers)
-		{
-			localRotation = localRotation * Quaternion.Euler(eulers);
 		}
 
 		public void Rotate(Vector3 axis, float angle)

@@ -26,11 +26,6 @@ namespace UnityEngine.UI
 
 		public bool raycastTarget { get; set; } = true;
 
-		public RectTransform rectTransform
-		{
-			get { return (RectTransform)transform; }
-		}
-
 		public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale)
 		{
 		}

@@ -36,21 +36,13 @@ namespace UnityEngine.UI
 		public ColorBlock colors { get; set; }
 	}
 
-	public class Button : Selectable, IPointerClickHandler
+	public class Button : Selectable
 	{
 		public class ButtonClickedEvent : UnityEvent
 		{
 		}
 
 		public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
-
-		public void OnPointerClick(PointerEventData eventData)
-		{
-			if (isActiveAndEnabled && interactable)
-			{
-				onClick.Invoke();
-			}
-		}
 	}
 
 	public class Toggle : Selectable, IPointerClickHandler
