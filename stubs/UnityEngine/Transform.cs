@@ -209,7 +209,6 @@ namespace UnityEngine
 	[System.Flags]
 	public enum DrivenTransformProperties
 	{
-		None = 0,
 		AnchoredPosition = 6,
 		AnchorMin = 0x300,
 		AnchorMax = 0xC00,

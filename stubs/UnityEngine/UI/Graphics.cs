@@ -44,8 +44,6 @@ namespace UnityEngine.UI
 		public enum Type
 		{
 			Simple,
-			Sliced,
-			Tiled,
 			Filled
 		}
 

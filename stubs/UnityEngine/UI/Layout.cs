@@ -112,10 +112,7 @@ namespace UnityEngine.UI
 		public enum AspectMode
 		{
 			None,
-			WidthControlsHeight,
-			HeightControlsWidth,
-			FitInParent,
-			EnvelopeParent
+			WidthControlsHeight
 		}
 
 		public AspectMode aspectMode { get; set; }

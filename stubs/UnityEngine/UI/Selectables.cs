@@ -21,10 +21,8 @@ namespace UnityEngine.UI
 	{
 		public enum Transition
 		{
-			None,
 			ColorTint,
-			SpriteSwap,
-			Animation
+			SpriteSwap
 		}
 
 		public bool interactable { get; set; } = true;
