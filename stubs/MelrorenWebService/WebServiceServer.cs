@@ -2,8 +2,8 @@
 // an in-process server at Url (this machine) that keeps what it is sent and answers from it. UnityEngine.WWW hands it the
 // requests for its address.
 //
-// Test switches: `WebServiceServer.Instance = new WebServiceServer()` starts from an empty server; `Online = false` fails every
-// request as without a network; UserProps (by user key) and TrophiesDeltaWin/TrophiesDeltaLost can be set.
+// Test switches: `WebServiceServer.Instance = new WebServiceServer()` starts from an empty server; UserProps (by user key) and
+// TrophiesDeltaWin/TrophiesDeltaLost can be set.
 //
 // Requests (form fields; every one carries `key`, the user key) and answers, which are this stand-in's choice:
 // - player_data: the other fields are the player's data (GameStats): stored under the key. Answer: SUCCESS.
@@ -25,7 +25,6 @@ namespace MelrorenWebService
 
 		public static WebServiceServer Instance = new WebServiceServer();
 
-		public bool Online = true;
 		public int TrophiesDeltaWin = 10;
 		public int TrophiesDeltaLost = 5;
 

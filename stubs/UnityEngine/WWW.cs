@@ -19,11 +19,10 @@ namespace UnityEngine
 	{
 		public WWW(string url, WWWForm form)
 		{
-			WebServiceServer server = WebServiceServer.Instance;
 			string answer = null;
-			if (server.Online && url.StartsWith(WebServiceServer.Url))
+			if (url.StartsWith(WebServiceServer.Url))
 			{
-				answer = server.Receive(url.Substring(WebServiceServer.Url.Length), form.fields);
+				answer = WebServiceServer.Instance.Receive(url.Substring(WebServiceServer.Url.Length), form.fields);
 				error = answer == null ? "404 Not Found" : null;
 			}
 			else
