@@ -16,13 +16,6 @@ namespace Melroren.Tests
 			EngineHost.Reset();
 		}
 
-		static GameObject Child(string name, Transform parent)
-		{
-			var child = new GameObject(name, typeof(RectTransform));
-			child.transform.SetParent(parent, false);
-			return child;
-		}
-
 		static void AddAnimation(GameObject gameObject, string key, CanvasGroup target)
 		{
 			var animation = gameObject.AddComponent<UIAnimation>();
@@ -39,9 +32,9 @@ namespace Melroren.Tests
 			root.SetActive(false);
 			var alert = root.AddComponent<GenericAlert>();
 			var canvasGroup = root.AddComponent<CanvasGroup>();
-			var button = Child("Button", root.transform).AddComponent<Button>();
-			Child("Label", button.transform).AddComponent<TextMeshProUGUI>();
-			var animations = Child("Animations", root.transform);
+			var button = BattleView.Child("Button", root.transform).AddComponent<Button>();
+			BattleView.Child("Label", button.transform).AddComponent<TextMeshProUGUI>();
+			var animations = BattleView.Child("Animations", root.transform);
 			AddAnimation(animations, "Alert.Show", canvasGroup);
 			AddAnimation(animations, "Alert.Hide", canvasGroup);
 
@@ -49,10 +42,10 @@ namespace Melroren.Tests
 			EngineHost.SetField(alert, "canvasGroup", canvasGroup);
 			EngineHost.SetField(alert, "windowRect", root.transform);
 			EngineHost.SetField(alert, "animationsObject", animations);
-			EngineHost.SetField(alert, "message", Child("Message", root.transform).AddComponent<TextMeshProUGUI>());
+			EngineHost.SetField(alert, "message", BattleView.Child("Message", root.transform).AddComponent<TextMeshProUGUI>());
 			EngineHost.SetField(alert, "buttonPrefab", button);
-			EngineHost.SetField(alert, "buttonContainer", Child("Buttons", root.transform).transform);
-			EngineHost.SetField(alert, "closeButton", Child("Close", root.transform).AddComponent<Button>());
+			EngineHost.SetField(alert, "buttonContainer", BattleView.Child("Buttons", root.transform).transform);
+			EngineHost.SetField(alert, "closeButton", BattleView.Child("Close", root.transform).AddComponent<Button>());
 			return alert;
 		}
 
@@ -61,7 +54,7 @@ namespace Melroren.Tests
 			var gameObject = new GameObject("Alerts");
 			gameObject.SetActive(false);
 			var controller = gameObject.AddComponent<AlertController>();
-			overlay = Child("Overlay", gameObject.transform);
+			overlay = BattleView.Child("Overlay", gameObject.transform);
 			overlay.SetActive(false);
 			overlay.AddComponent<Canvas>();
 			AddAnimation(overlay, "Fade", overlay.AddComponent<CanvasGroup>());
@@ -71,14 +64,6 @@ namespace Melroren.Tests
 			EngineHost.SetField(controller, "alertPrefabs", new[] { prefab });
 			gameObject.SetActive(true);
 			return controller;
-		}
-
-		static void Frames(int count)
-		{
-			for (int i = 0; i < count; i++)
-			{
-				EngineHost.Frame(0.1f);
-			}
 		}
 
 		static Button ShownButton(Alert alert)
@@ -95,21 +80,21 @@ namespace Melroren.Tests
 
 			controller.Show<GenericAlert>(a => a.LookLikeOkAlert("you_need_more_coins".Key()));
 			controller.Show<GenericAlert>(a => a.LookLikeOkAlert("you_need_more_diamonds".Key()));
-			Frames(3);
+			OnlineGame.Frames(3);
 
 			Assert.Equal(AlertStatus.Shown, alert.Status);
 			Assert.Equal("You need more coins.", message.text);
 			Assert.Equal("OK", ShownButton(alert).GetComponentInChildren<TextMeshProUGUI>().text);
 
 			ShownButton(alert).onClick.Invoke();
-			Frames(5);
+			OnlineGame.Frames(5);
 
 			Assert.Equal(AlertStatus.Shown, alert.Status);
 			Assert.Equal("You need more diamonds.", message.text);
 			Assert.Single(alert.transform.Find("Buttons").GetComponentsInChildren<Button>());
 
 			ShownButton(alert).onClick.Invoke();
-			Frames(5);
+			OnlineGame.Frames(5);
 
 			Assert.False(controller.IsAlertShowing());
 			Assert.False(alert.gameObject.activeSelf);

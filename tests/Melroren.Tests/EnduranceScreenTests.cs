@@ -63,9 +63,9 @@ namespace Melroren.Tests
 				EngineHost.SetField(tierPrefab, "flipDuration", 0.5f);
 				var cardPrefab = objects.Add<EnduranceCollectionCardPresenter>("Card", objects.PrefabRoot);
 
-				var navigation = New<NavigationController>("Navigation", root.transform);
-				scene.Tiers = New<EnduranceTierViewController>("Tiers", navigation.transform);
-				var tiersPresenter = New<EnduranceTiersPresenter>("TierList", scene.Tiers.transform);
+				var navigation = BattleView.New<NavigationController>("Navigation", root.transform);
+				scene.Tiers = BattleView.New<EnduranceTierViewController>("Tiers", navigation.transform);
+				var tiersPresenter = BattleView.New<EnduranceTiersPresenter>("TierList", scene.Tiers.transform);
 				EngineHost.SetField(tiersPresenter, "tierPrefab", tierPrefab);
 				EngineHost.SetField(scene.Tiers, "tiersPresenter", objects.Fill(tiersPresenter));
 				var scrollRect = tiersPresenter.transform.Find("scroller").GetComponent<ScrollRect>();
@@ -76,7 +76,7 @@ namespace Melroren.Tests
 				scrollRect.content.sizeDelta = new Vector2(300, 1000);
 				objects.Fill(scene.Tiers);
 
-				scene.Deck = New<EnduranceDeckViewController>("Deck", navigation.transform);
+				scene.Deck = BattleView.New<EnduranceDeckViewController>("Deck", navigation.transform);
 				EngineHost.SetField(scene.Deck, "cardPrefab", cardPrefab);
 				objects.Fill(scene.Deck);
 				scene.CollectionSection = scene.Deck.transform.Find("collectionSection");
@@ -96,13 +96,6 @@ namespace Melroren.Tests
 			public EnduranceTierPresenter Tier(int index)
 			{
 				return TierList.GetChild(TierList.childCount - 1 - index).GetComponent<EnduranceTierPresenter>();
-			}
-
-			private static T New<T>(string name, Transform parent) where T : Component
-			{
-				var gameObject = new GameObject(name, typeof(RectTransform));
-				gameObject.transform.SetParent(parent, false);
-				return gameObject.AddComponent<T>();
 			}
 		}
 

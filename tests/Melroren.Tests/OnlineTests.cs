@@ -378,15 +378,6 @@ namespace Melroren.Tests
 				&& (string) ((Dictionary<string, object>) entry["EntryData"])["RequestStatus"] == "Open"));
 		}
 
-		static void RunUntil(System.Func<bool> condition, float maxSeconds = 120)
-		{
-			for (float t = 0; !condition(); t += 0.1f)
-			{
-				Assert.True(t < maxSeconds, "timed out");
-				EngineHost.Frame(0.1f);
-			}
-		}
-
 		static void TournamentAlerts()
 		{
 			OnlineGame.Alerts(AlertTests.GenericAlertPrefab(), OnlineGame.Prefab<ALDEFENRegisterAlert>(), OnlineGame.Prefab<ALDEFENJoinAlert>(),
@@ -442,10 +433,10 @@ namespace Melroren.Tests
 			EngineHost.Frame(0.1f);
 			Assert.Equal("BattleView", SceneManager.GetActiveScene().name);
 			var battle = BattleView.Create();
-			RunUntil(() => battle.Tournament.IsStarted);
+			BattleView.RunUntil(() => battle.Tournament.IsStarted);
 			battle.Tournament.Opponent.CurrentHealth = 1;
 			Assert.True(battle.Tournament.PlayerPlaysCard(0, 1));
-			RunUntil(() => battle.Tournament.IsEnded);
+			BattleView.RunUntil(() => battle.Tournament.IsEnded);
 			OnlineGame.Frames(2);
 
 			Assert.Equal(100, GSServer.Instance.Players.Find(p => p.UserName == "ivan").Trophies);
@@ -455,7 +446,7 @@ namespace Melroren.Tests
 			long diamonds = Player.Diamonds;
 			TournamentAlerts();
 			view = ShowTournamentView();
-			RunUntil(() => GameController.TournamentController.RewardsController.HighestAwardedLeague == 1, 10);
+			BattleView.RunUntil(() => GameController.TournamentController.RewardsController.HighestAwardedLeague == 1, 10);
 
 			Assert.Equal(coins + 50, Player.Coins);
 			OnlineGame.Frames(15);

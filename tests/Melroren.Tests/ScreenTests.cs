@@ -40,22 +40,14 @@ namespace Melroren.Tests
 			RootController.Instance.ShopController.Init();
 			RootController.Instance.CardPackDiscountController.Init(RootController.Instance.ShopController);
 			_view = MainView.Create();
-			Frames(5);
+			OnlineGame.Frames(5);
 		}
 
 		private void OpenCollection()
 		{
 			OpenMain();
 			_view.TabBar.ShowView(ViewController.ViewType.CardCollection);
-			Frames(5);
-		}
-
-		private static void Frames(int count)
-		{
-			for (int i = 0; i < count; i++)
-			{
-				EngineHost.Frame(0.1f);
-			}
+			OnlineGame.Frames(5);
 		}
 
 		private static void Click(Component component, string child)
@@ -78,19 +70,19 @@ namespace Melroren.Tests
 		/// <summary>Clicks through the pack the pack view shows: each card, then continue on the summary.</summary>
 		private int ShowPackToTheEnd(CardPack pack)
 		{
-			Frames(15);
+			OnlineGame.Frames(15);
 			Assert.Same(_view.CardPack, _view.Navigation.TargetView);
 			for (int i = 0; i <= pack.Effects.Length; i++)
 			{
 				_view.CardPack.OnScreenClicked();
-				Frames(2);
+				OnlineGame.Frames(2);
 			}
-			Frames(15);
+			OnlineGame.Frames(15);
 
 			var summary = _view.CardPack.GetComponentInChildren<PackSummaryPresenter>();
 			int summaryCards = summary.GetComponentsInChildren<PackCardSummaryPresenter>().Length;
 			_view.CardPack.OnContinueClicked();
-			Frames(5);
+			OnlineGame.Frames(5);
 			Assert.False(summary.gameObject.activeSelf);
 			return summaryCards;
 		}
@@ -117,7 +109,7 @@ namespace Melroren.Tests
 			long cost = ((CardPackShopItem)gold.Item).DiamondsCost;
 
 			gold.GetComponentInChildren<Button>().onClick.Invoke();
-			Frames(3);
+			OnlineGame.Frames(3);
 			_view.ShownAlert<BuyCardPackAlert>().OnBuyClicked();
 
 			int diamondsInPack = 0;
@@ -140,7 +132,7 @@ namespace Melroren.Tests
 			}
 
 			_view.CollectionButton.GetComponentInChildren<Button>().onClick.Invoke();
-			Frames(5);
+			OnlineGame.Frames(5);
 			foreach (CardPackEffect effect in bought.Effects)
 			{
 				if (effect is CardEffect)
@@ -157,20 +149,20 @@ namespace Melroren.Tests
 			CardPack opened = null;
 			CardPacks.CardPackOpenedEvent += (slot, pack) => opened = pack;
 			CardPacks.AddCardPackPromise(CardPackType.Bronze);
-			Frames(1);
+			OnlineGame.Frames(1);
 			var slot = _view.Slots.GetSlotPresenter(0);
 			Assert.True(slot.transform.Find("packRoot").gameObject.activeSelf);
 			Assert.Equal("01:00:00", slot.transform.Find("timerText").GetComponent<TextMeshProUGUI>().text);
 
 			Click(slot, "button");
-			Frames(3);
+			OnlineGame.Frames(3);
 			_view.ShownAlert<OpenPackAlert>().OnActionButtonClicked();
-			Frames(3);
+			OnlineGame.Frames(3);
 			Assert.True(CardPacks.GetPromise(0).IsUnlocking);
 			int cost = CardPacks.GetPromise(0).UpSpeedCostDiamonds;
 
 			Click(slot, "button");
-			Frames(3);
+			OnlineGame.Frames(3);
 			_view.ShownAlert<OpenPackAlert>().OnActionButtonClicked();
 
 			Assert.Equal(50 - cost, Player.Diamonds);
@@ -189,11 +181,11 @@ namespace Melroren.Tests
 			long progress = Player.GetCardByName(item.CardName).Progress;
 
 			tile.GetComponentInChildren<Button>().onClick.Invoke();
-			Frames(3);
+			OnlineGame.Frames(3);
 			Click(_view.ShownAlert<PurchaseCardAlert>(), "buyOneButton");
-			Frames(3);
+			OnlineGame.Frames(3);
 			_view.ClickGenericAlertButton(0);
-			Frames(5);
+			OnlineGame.Frames(5);
 
 			Assert.Equal(250 - cost, Player.Coins);
 			Assert.Equal(progress + 1, Player.GetCardByName(item.CardName).Progress);
@@ -211,7 +203,7 @@ namespace Melroren.Tests
 				GoogleIAB.TestStore = null;
 
 				tile.GetComponentInChildren<Button>().onClick.Invoke();
-				Frames(5);
+				OnlineGame.Frames(5);
 
 				Assert.Equal(50, Player.Diamonds);
 				Assert.False(_view.Alerts.IsAlertShowing<BusyWaitingAlert>());
@@ -234,10 +226,10 @@ namespace Melroren.Tests
 			warrior.OnCardClicked();
 			Assert.True(warrior.transform.Find("upgradeButton").gameObject.activeSelf);
 			warrior.OnUpgradeClicked();
-			Frames(5);
+			OnlineGame.Frames(5);
 			Assert.Same(_view.CardInfo, _view.Navigation.TargetView);
 			_view.CardInfo.OnUpgradeClicked();
-			Frames(3);
+			OnlineGame.Frames(3);
 
 			Assert.Equal(2, Player.GetCardByName("warrior").Level);
 			Assert.Equal(250 - 80, Player.Coins);
@@ -273,7 +265,7 @@ namespace Melroren.Tests
 			_view.CollectionButton.GetComponentInChildren<Button>().onClick.Invoke();
 			Assert.Equal(ViewStatus.Showing, _view.Collection.ViewStatus);
 			Assert.Equal(ViewStatus.Hiding, _view.Shop.ViewStatus);
-			Frames(5);
+			OnlineGame.Frames(5);
 
 			Assert.Same(_view.Collection, _view.Navigation.MostVisibleView);
 			Assert.Equal(ViewStatus.Shown, _view.Collection.ViewStatus);
@@ -282,7 +274,7 @@ namespace Melroren.Tests
 			Assert.False(_view.ShopButton.transform.Find("activeHighlight").gameObject.activeSelf);
 
 			_view.ShopButton.GetComponentInChildren<Button>().onClick.Invoke();
-			Frames(5);
+			OnlineGame.Frames(5);
 			Assert.Equal(ViewStatus.Shown, _view.Shop.ViewStatus);
 		}
 
@@ -325,16 +317,16 @@ namespace Melroren.Tests
 			Player.SpendCoins(200);
 			OpenCollection();
 			CollectionCard("warrior").OnInfoClicked();
-			Frames(5);
+			OnlineGame.Frames(5);
 
 			_view.CardInfo.OnUpgradeClicked();
-			Frames(3);
+			OnlineGame.Frames(3);
 			Assert.Equal(1, Player.GetCardByName("warrior").Level);
 			Assert.Equal(50, Player.Coins);
 			Assert.NotNull(_view.ShownAlert<GenericAlert>());
 
 			_view.CardInfo.OnUseClicked();
-			Frames(5);
+			OnlineGame.Frames(5);
 			Assert.Same(_view.Collection, _view.Navigation.TargetView);
 			Assert.Equal("warrior", _view.Collection.transform.Find("previewCardPresenter").GetComponent<BaseCollectionCardPresenter>().Card.Name);
 			Assert.True(_view.Collection.GetComponentInChildren<PreviewCard>(true).gameObject.activeSelf);
@@ -365,7 +357,7 @@ namespace Melroren.Tests
 
 			packs.OnFreePackClicked();
 			packs.OnVictoryPackClicked();
-			Frames(3);
+			OnlineGame.Frames(3);
 			Assert.Empty(opened);
 			Assert.NotNull(_view.ShownAlert<GenericAlert>());
 
@@ -390,11 +382,11 @@ namespace Melroren.Tests
 			new GameObject("Initializers").AddComponent<CardPackTimedHandler>();
 
 			RootController.Instance.CardPackDiscountController.EnableTimedDiscounts(1f);
-			Frames(2);
+			OnlineGame.Frames(2);
 			Assert.Equal(30, gold.DiamondsCost);
 
 			RootController.Instance.CardPackDiscountController.EnableTimedDiscounts(0f);
-			Frames(20);
+			OnlineGame.Frames(20);
 			Assert.Equal(60, gold.DiamondsCost);
 		}
 
@@ -407,7 +399,7 @@ namespace Melroren.Tests
 			OpenMain();
 
 			Tile<CardPackShopItem>(item => item.CardPackType == CardPackType.Gold).GetComponentInChildren<Button>().onClick.Invoke();
-			Frames(3);
+			OnlineGame.Frames(3);
 
 			var preview = _view.ShownAlert<BuyCardPackAlert>();
 			Assert.Equal(5 * 3, preview.AmountForRarity[MELROREN.Properties.CardProperties.CardRarity.Rare]);
@@ -447,14 +439,14 @@ namespace Melroren.Tests
 				CardPacks.CardPackOpenedEvent += (slot, pack) => opened = pack;
 				CardPacks.AddCardPackPromise(CardPackType.Bronze);
 				CardPacks.StartOpeningSlot(0);
-				Frames(1);
+				OnlineGame.Frames(1);
 
 				Click(_view.Slots.GetSlotPresenter(0), "button");
-				Frames(3);
+				OnlineGame.Frames(3);
 				var alert = _view.ShownAlert<OpenPackAlert>();
 				Assert.True(alert.transform.Find("upspeedButton").gameObject.activeSelf);
 				alert.OnUpspeedButtonClicked();
-				Frames(25);
+				OnlineGame.Frames(25);
 
 				Assert.Equal(50, Player.Diamonds);
 				Assert.NotNull(opened);
@@ -464,7 +456,7 @@ namespace Melroren.Tests
 				CardPacks.AddCardPackPromise(CardPackType.Bronze);
 				CardPacks.StartOpeningSlot(0);
 				Click(_view.Slots.GetSlotPresenter(0), "button");
-				Frames(3);
+				OnlineGame.Frames(3);
 				Assert.False(_view.ShownAlert<OpenPackAlert>().transform.Find("upspeedButton").gameObject.activeSelf);
 			}
 			finally
@@ -480,7 +472,7 @@ namespace Melroren.Tests
 			var cardsBadge = _view.CollectionButton.transform.Find("badge").gameObject;
 			var shopBadge = _view.ShopButton.transform.Find("exclamationBadge").gameObject;
 			_view.TabBar.ShowView(ViewController.ViewType.CardCollection);
-			Frames(5);
+			OnlineGame.Frames(5);
 			Assert.False(cardsBadge.activeSelf);
 
 			Player.AddCard("assassin", CardFoundSource.Shop);
@@ -493,9 +485,9 @@ namespace Melroren.Tests
 			Assert.True(shopBadge.activeSelf);
 
 			_view.TabBar.ShowView(ViewController.ViewType.Shop);
-			Frames(5);
+			OnlineGame.Frames(5);
 			_view.CollectionButton.GetComponentInChildren<Button>().onClick.Invoke();
-			Frames(5);
+			OnlineGame.Frames(5);
 			Assert.False(cardsBadge.activeSelf);
 		}
 
