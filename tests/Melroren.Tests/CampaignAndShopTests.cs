@@ -22,14 +22,6 @@ namespace Melroren.Tests
 			get { return RootController.Instance.CampaignController; }
 		}
 
-		private static void BeatFirstTerritory()
-		{
-			foreach (CheckpointData checkpoint in Campaign.GetTerritory(0).Checkpoints)
-			{
-				checkpoint.BattleEnded(true);
-			}
-		}
-
 		[Fact]
 		public void CheckpointsAreBeatenInTurnAndTheBossUnlocksTheNextTerritory()
 		{
@@ -65,7 +57,7 @@ namespace Melroren.Tests
 			RootController.Instance.ShopController.PostProcessPurchase(titanium);
 			Assert.InRange(player.Coins - coins, 40, 79);
 
-			BeatFirstTerritory();
+			TestGame.BeatFirstTerritory();
 			coins = player.Coins;
 			CardPackRootController.CreateCardPackFromAllBattlegroundsUpTill(CardPackType.Bronze, 2, 2, CardFoundSource.Campaign).Apply();
 			Assert.InRange(player.Coins - coins, 40, 79);

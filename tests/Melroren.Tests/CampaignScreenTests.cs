@@ -64,10 +64,7 @@ namespace Melroren.Tests
 		[Fact]
 		public void BeatenBossUnlocksTheNextTerritoryWhichTheMapShowsWithItsTutorial()
 		{
-			foreach (CheckpointData checkpoint in Campaign.GetTerritory(0).Checkpoints)
-			{
-				checkpoint.BattleEnded(true);
-			}
+			TestGame.BeatFirstTerritory();
 			var scene = MainView.Create();
 			OnlineGame.Frames(2);
 			Assert.True(scene.Territory(1).CheckpointPresenters[0].gameObject.activeSelf);
@@ -207,10 +204,7 @@ namespace Melroren.Tests
 		[Fact]
 		public void FocusedTerritoryShowsItsNewCardsAllOfThemInTheAlertAndClosingItGoesBackToTheOverview()
 		{
-			foreach (CheckpointData checkpoint in Campaign.GetTerritory(0).Checkpoints)
-			{
-				checkpoint.BattleEnded(true);
-			}
+			TestGame.BeatFirstTerritory();
 			MainView view = OpenMain();
 			Transform territoryCards = view.Map.transform.Find("cardsParent");
 

@@ -409,10 +409,7 @@ namespace Melroren.Tests
 		[Fact]
 		public void TheCardsOfTheDayAreCardsThePlayerOwnsAndCanStillLevelUp()
 		{
-			foreach (CheckpointData checkpoint in RootController.Instance.CampaignController.GetTerritory(0).Checkpoints)
-			{
-				checkpoint.BattleEnded(true);
-			}
+			TestGame.BeatFirstTerritory();
 			Player.GetCardByName("healer").SetLevel(4);
 			Player.GetCardByName("knight").SetLevel(4);
 			OpenMain();

@@ -4,6 +4,7 @@ using System.IO;
 using IXBERO.Storage;
 using MELROREN;
 using MELROREN.Controller;
+using MELROREN.Model;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -38,6 +39,15 @@ namespace Melroren.Tests
 			EngineHost.Reset();
 			foreach (StorageLifecycle lifecycle in Enum.GetValues(typeof(StorageLifecycle))) {
 				Storage.Get(lifecycle).Load();
+			}
+		}
+
+		/// <summary>Wins every checkpoint of the first territory, its boss last.</summary>
+		public static void BeatFirstTerritory()
+		{
+			foreach (CheckpointData checkpoint in RootController.Instance.CampaignController.GetTerritory(0).Checkpoints)
+			{
+				checkpoint.BattleEnded(true);
 			}
 		}
 
