@@ -49,23 +49,6 @@ namespace Melroren.Tests
 			return alert;
 		}
 
-		static AlertController AlertControllerWith(Alert prefab, out GameObject overlay)
-		{
-			var gameObject = new GameObject("Alerts");
-			gameObject.SetActive(false);
-			var controller = gameObject.AddComponent<AlertController>();
-			overlay = BattleView.Child("Overlay", gameObject.transform);
-			overlay.SetActive(false);
-			overlay.AddComponent<Canvas>();
-			AddAnimation(overlay, "Fade", overlay.AddComponent<CanvasGroup>());
-
-			EngineHost.SetField(controller, "overlay", overlay);
-			EngineHost.SetField(controller, "alertCamera", new GameObject("AlertCamera").AddComponent<Camera>());
-			EngineHost.SetField(controller, "alertPrefabs", new[] { prefab });
-			gameObject.SetActive(true);
-			return controller;
-		}
-
 		static Button ShownButton(Alert alert)
 		{
 			return alert.transform.Find("Buttons").GetComponentInChildren<Button>();
@@ -74,7 +57,8 @@ namespace Melroren.Tests
 		[Fact]
 		public void SecondAlertWaitsForTheFirstAndBothHideInTurn()
 		{
-			AlertController controller = AlertControllerWith(GenericAlertPrefab(), out GameObject overlay);
+			AlertController controller = OnlineGame.Alerts(GenericAlertPrefab());
+			GameObject overlay = controller.transform.Find("Overlay").gameObject;
 			var alert = (GenericAlert)controller.GetAlert<GenericAlert>();
 			var message = alert.transform.Find("Message").GetComponent<TextMeshProUGUI>();
 

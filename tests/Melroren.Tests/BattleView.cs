@@ -137,7 +137,9 @@ namespace Melroren.Tests
 		// The scene's alert controller with its overlay and the alerts it shows.
 		internal static AlertController Alerts(SceneObjects objects, Transform parent, params Alert[] prefabs)
 		{
-			var alerts = New<AlertController>("Alerts", parent);
+			var gameObject = Child("Alerts", parent);
+			gameObject.SetActive(false);
+			var alerts = gameObject.AddComponent<AlertController>();
 			var overlay = Child("Overlay", alerts.transform);
 			overlay.SetActive(false);
 			overlay.AddComponent<Canvas>();
@@ -147,6 +149,7 @@ namespace Melroren.Tests
 			EngineHost.SetField(alerts, "overlay", overlay);
 			EngineHost.SetField(alerts, "alertPrefabs", prefabs);
 			objects.Fill(alerts);
+			gameObject.SetActive(true);
 			return alerts;
 		}
 

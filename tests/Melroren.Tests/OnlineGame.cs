@@ -95,21 +95,7 @@ namespace Melroren.Tests
 		/// <summary>The scene's AlertController with the given alert prefabs.</summary>
 		public static AlertController Alerts(params Alert[] prefabs)
 		{
-			var gameObject = new GameObject("Alerts");
-			gameObject.SetActive(false);
-			var controller = gameObject.AddComponent<AlertController>();
-			var overlay = new GameObject("Overlay");
-			overlay.transform.SetParent(gameObject.transform, false);
-			overlay.SetActive(false);
-			overlay.AddComponent<Canvas>();
-			var fade = overlay.AddComponent<UIAnimation>();
-			EngineHost.SetField(fade, "key", "Fade");
-			EngineHost.SetField(fade, "target", overlay.AddComponent<CanvasGroup>());
-			EngineHost.SetField(controller, "overlay", overlay);
-			EngineHost.SetField(controller, "alertCamera", new GameObject("AlertCamera").AddComponent<Camera>());
-			EngineHost.SetField(controller, "alertPrefabs", prefabs);
-			gameObject.SetActive(true);
-			return controller;
+			return BattleView.Alerts(new SceneObjects(), null, prefabs);
 		}
 
 		public static T Alert<T>() where T : Alert
