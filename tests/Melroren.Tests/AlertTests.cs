@@ -24,43 +24,29 @@ namespace Melroren.Tests
 			EngineHost.SetField(animation, "target", target);
 		}
 
-		// The generic alert prefab as the scene holds it: a canvas with a message, a button template, a close button and
-		// its show and hide animations.
-		internal static GenericAlert GenericAlertPrefab()
+		// The generic alert prefab with its show and hide animations.
+		static GenericAlert AnimatedGenericAlertPrefab()
 		{
-			var root = new GameObject("GenericAlert", typeof(RectTransform));
-			root.SetActive(false);
-			var alert = root.AddComponent<GenericAlert>();
-			var canvasGroup = root.AddComponent<CanvasGroup>();
-			var button = BattleView.Child("Button", root.transform).AddComponent<Button>();
-			BattleView.Child("Label", button.transform).AddComponent<TextMeshProUGUI>();
-			var animations = BattleView.Child("Animations", root.transform);
+			var alert = MainView.GenericAlertPrefab(new SceneObjects());
+			var canvasGroup = alert.transform.Find("canvasGroup").GetComponent<CanvasGroup>();
+			var animations = alert.transform.Find("animationsObject").gameObject;
 			AddAnimation(animations, "Alert.Show", canvasGroup);
 			AddAnimation(animations, "Alert.Hide", canvasGroup);
-
-			EngineHost.SetField(alert, "canvas", root.AddComponent<Canvas>());
-			EngineHost.SetField(alert, "canvasGroup", canvasGroup);
-			EngineHost.SetField(alert, "windowRect", root.transform);
-			EngineHost.SetField(alert, "animationsObject", animations);
-			EngineHost.SetField(alert, "message", BattleView.Child("Message", root.transform).AddComponent<TextMeshProUGUI>());
-			EngineHost.SetField(alert, "buttonPrefab", button);
-			EngineHost.SetField(alert, "buttonContainer", BattleView.Child("Buttons", root.transform).transform);
-			EngineHost.SetField(alert, "closeButton", BattleView.Child("Close", root.transform).AddComponent<Button>());
 			return alert;
 		}
 
 		static Button ShownButton(Alert alert)
 		{
-			return alert.transform.Find("Buttons").GetComponentInChildren<Button>();
+			return alert.transform.Find("buttonContainer").GetComponentInChildren<Button>();
 		}
 
 		[Fact]
 		public void SecondAlertWaitsForTheFirstAndBothHideInTurn()
 		{
-			AlertController controller = OnlineGame.Alerts(GenericAlertPrefab());
+			AlertController controller = OnlineGame.Alerts(AnimatedGenericAlertPrefab());
 			GameObject overlay = controller.transform.Find("Overlay").gameObject;
 			var alert = (GenericAlert)controller.GetAlert<GenericAlert>();
-			var message = alert.transform.Find("Message").GetComponent<TextMeshProUGUI>();
+			var message = alert.transform.Find("message").GetComponent<TextMeshProUGUI>();
 
 			controller.Show<GenericAlert>(a => a.LookLikeOkAlert("you_need_more_coins".Key()));
 			controller.Show<GenericAlert>(a => a.LookLikeOkAlert("you_need_more_diamonds".Key()));
@@ -75,7 +61,7 @@ namespace Melroren.Tests
 
 			Assert.Equal(AlertStatus.Shown, alert.Status);
 			Assert.Equal("You need more diamonds.", message.text);
-			Assert.Single(alert.transform.Find("Buttons").GetComponentsInChildren<Button>());
+			Assert.Single(alert.transform.Find("buttonContainer").GetComponentsInChildren<Button>());
 
 			ShownButton(alert).onClick.Invoke();
 			OnlineGame.Frames(5);

@@ -34,7 +34,7 @@ namespace Melroren.Tests
 
 		static void AccountAlerts()
 		{
-			OnlineGame.Alerts(AlertTests.GenericAlertPrefab(), OnlineGame.Prefab<ALDEFENLoginAlert>(), OnlineGame.Prefab<ALDEFENRegisterAlert>(),
+			OnlineGame.Alerts(MainView.GenericAlertPrefab(new SceneObjects()), OnlineGame.Prefab<ALDEFENLoginAlert>(), OnlineGame.Prefab<ALDEFENRegisterAlert>(),
 				OnlineGame.Prefab<ALDEFENJoinAlert>(), OnlineGame.Prefab<ALDEFENLogoutAlert>(), OnlineGame.Prefab<ALDEFENLoggedInAlert>());
 		}
 
@@ -46,7 +46,7 @@ namespace Melroren.Tests
 		static string GenericAlertMessage()
 		{
 			var alert = OnlineGame.Alert<GenericAlert>();
-			return alert.Status != AlertStatus.Hidden ? alert.transform.Find("Message").GetComponent<TextMeshProUGUI>().text : null;
+			return alert.Status != AlertStatus.Hidden ? alert.transform.Find("message").GetComponent<TextMeshProUGUI>().text : null;
 		}
 
 		// In the login alert, shown unless a screen has shown it.
@@ -192,7 +192,7 @@ namespace Melroren.Tests
 			OnlineGame.Frames(12, 1f);
 
 			Assert.StartsWith("There is a saved game from", GenericAlertMessage());
-			OnlineGame.Alert<GenericAlert>().transform.Find("Buttons").GetComponentsInChildren<Button>()[keepRemote ? 0 : 1].onClick.Invoke();
+			MainView.ClickGenericAlertButton(AlertController.Instance, keepRemote ? 0 : 1);
 			OnlineGame.Frames(2);
 
 			if (keepRemote)
@@ -292,7 +292,7 @@ namespace Melroren.Tests
 			var requestAlert = OnlineGame.Prefab<CardRequestAlert>((objects, alert) =>
 				EngineHost.SetField(alert, "cardPrefab", objects.Add<RequestCardPresenter>("cardPrefab", objects.PrefabRoot)));
 			requestAlert.transform.Find("scrollRect").GetComponent<ScrollRect>().content = (RectTransform) requestAlert.transform.Find("cardsParent");
-			OnlineGame.Alerts(AlertTests.GenericAlertPrefab(), OnlineGame.Prefab<ALDEFENRegisterAlert>(), OnlineGame.Prefab<ALDEFENJoinAlert>(),
+			OnlineGame.Alerts(MainView.GenericAlertPrefab(new SceneObjects()), OnlineGame.Prefab<ALDEFENRegisterAlert>(), OnlineGame.Prefab<ALDEFENJoinAlert>(),
 				OnlineGame.Prefab<ALDEFENAddFriendAlert>(), requestAlert, OnlineGame.Prefab<CardRequestFulfilledAlert>());
 			OnlineGame.Prefab<GlobalUIColors>().gameObject.SetActive(true);
 		}
@@ -380,7 +380,7 @@ namespace Melroren.Tests
 
 		static void TournamentAlerts()
 		{
-			OnlineGame.Alerts(AlertTests.GenericAlertPrefab(), OnlineGame.Prefab<ALDEFENRegisterAlert>(), OnlineGame.Prefab<ALDEFENJoinAlert>(),
+			OnlineGame.Alerts(MainView.GenericAlertPrefab(new SceneObjects()), OnlineGame.Prefab<ALDEFENRegisterAlert>(), OnlineGame.Prefab<ALDEFENJoinAlert>(),
 				OnlineGame.Prefab<JoinTournamentAlert>(), OnlineGame.Prefab<BuyMoreCoinsAlert>(), OnlineGame.Prefab<TournamentRewardsAlert>());
 		}
 
@@ -465,7 +465,7 @@ namespace Melroren.Tests
 		public void PlayerSubscribesToTheNewsletterFromTheCommunityTab()
 		{
 			OnlineGame.Start();
-			OnlineGame.Alerts(AlertTests.GenericAlertPrefab(), OnlineGame.Prefab<ALDEFENNewsletterRegisterAlert>());
+			OnlineGame.Alerts(MainView.GenericAlertPrefab(new SceneObjects()), OnlineGame.Prefab<ALDEFENNewsletterRegisterAlert>());
 			OnlineGame.Prefab<CommunityView>().OpenNewsletterSubscription();
 			OnlineGame.Frames(1);
 			var newsletter = OnlineGame.Alert<ALDEFENNewsletterRegisterAlert>();
@@ -526,7 +526,7 @@ namespace Melroren.Tests
 		public void ServerRefusalsAndALostConnectionAreShownAsTheAlertsShowThem()
 		{
 			OnlineGame.Start();
-			OnlineGame.Alerts(AlertTests.GenericAlertPrefab(), OnlineGame.Prefab<ALDEFENLoginAlert>(), OnlineGame.Prefab<ALDEFENRegisterAlert>(),
+			OnlineGame.Alerts(MainView.GenericAlertPrefab(new SceneObjects()), OnlineGame.Prefab<ALDEFENLoginAlert>(), OnlineGame.Prefab<ALDEFENRegisterAlert>(),
 				OnlineGame.Prefab<ALDEFENJoinAlert>(), OnlineGame.Prefab<ALDEFENAddFriendAlert>());
 			Register("kim", "secret1");
 			OnlineGame.Alert<ALDEFENJoinAlert>().Hide();
