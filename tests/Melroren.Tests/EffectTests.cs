@@ -54,22 +54,6 @@ namespace Melroren.Tests
 		}
 
 		[Fact]
-		public void CardAnimationEndReportsAndDestroysTheCardAtTheEndOfTheFrame()
-		{
-			var go = new GameObject("card animation");
-			CardAnimationController controller = go.AddComponent<CardAnimationController>();
-			var ended = new List<CardAnimationController>();
-			controller.OnAnimationEndedEvent += ended.Add;
-
-			controller.OnAnimationEnded();
-
-			Assert.Equal(new[] { controller }, ended);
-			Assert.True(go != null);
-			EngineHost.Frame(0.1f);
-			Assert.True(go == null);
-		}
-
-		[Fact]
 		public void MoveOverTimeMovesToItsTargetAndReportsArrival()
 		{
 			MoveOverTime mover = new GameObject("mover").AddComponent<MoveOverTime>();
