@@ -41,15 +41,6 @@ namespace Melroren.Tests
 		}
 
 		[Fact]
-		public void GameIsLockedOnceTheVersionLockDateHasPassed()
-		{
-			string balance = TestGame.BalanceText.Replace("game.versionLockDates=", "game.versionLockDates=1.4.12,01/01/2020 0:00");
-
-			Assert.Equal("LockedGameView", TestGame.StartFirstScene(balance));
-			Assert.Equal(LockReason.BetaEnded, ((LockedGameSceneData) Loader.CurrentSceneData).Reason);
-		}
-
-		[Fact]
 		public void GameAsksForAnUpdateWhenTheSaveComesFromANewerVersion()
 		{
 			TestGame.Start();

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using MELROREN;
 using MELROREN.CardPacks;
 using MELROREN.Controller;
+using MELROREN.SceneLoading;
 using MELROREN.UI;
 using Prime31;
 using TMPro;
@@ -50,6 +51,7 @@ namespace Melroren.Tests
 		{
 			string balance = TestGame.BalanceText.Replace("game.versionLockDates=", "game.versionLockDates=1.4.12,01/01/2020 0:00");
 			Assert.Equal("LockedGameView", TestGame.StartFirstScene(balance));
+			Assert.Equal(LockReason.BetaEnded, ((LockedGameSceneData) Loader.CurrentSceneData).Reason);
 
 			var view = OnlineGame.Prefab<LockedGameViewController>();
 			view.gameObject.SetActive(true);
