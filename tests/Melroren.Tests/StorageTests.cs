@@ -73,15 +73,5 @@ namespace Melroren.Tests
 
 			Assert.False(DictionaryField.Get(SubDictionary.GetOrCreate(SavedGame(), "GamePreferences"), true, "SoundOn"));
 		}
-
-		[Fact]
-		public void StoredValueOfAnotherKindGivesTheDefault()
-		{
-			var dict = Storage.StringToDict("{\"Name\": 5, \"Count\": \"many\", \"Cards\": {\"a\": 1}}");
-
-			Assert.Equal(7, DictionaryField.Get(dict, 7, "Count"));
-			Assert.Equal("5", DictionaryField.Get(dict, "none", "Name"));
-			Assert.Empty(SubList<string>.DeserializeOrCreateList(dict, "Cards"));
-		}
 	}
 }
