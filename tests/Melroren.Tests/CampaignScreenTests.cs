@@ -101,12 +101,8 @@ namespace Melroren.Tests
 			tutorials.IsTutorialCardPack2Given = true;
 			CardPackRootController cardPacks = RootController.Instance.CardPackController;
 			cardPacks.AddCardPackPromise(CardPackType.Tutorial2, 1);
-			RootController.Instance.ShopController.Init();
-			RootController.Instance.CardPackDiscountController.Init(RootController.Instance.ShopController);
 			var exceptions = new LoggedExceptions();
-			var view = MainView.Create();
-			view.TabBar.ShowView(ViewController.ViewType.Campaign);
-			OnlineGame.Frames(5);
+			var view = OpenMain();
 
 			Assert.Equal("CardPacksTutorial", tutorials.CurrentTutorial);
 			Transform pointer = view.Tutorial.transform.Find("pointer");
@@ -150,9 +146,7 @@ namespace Melroren.Tests
 		{
 			var tutorials = RootController.Instance.TutorialController;
 			RootController.Instance.WebController.LastUserPropsResponse["adjust_tokens"] = "battle_won,pack_opened";
-			RootController.Instance.ShopController.Init();
-			RootController.Instance.CardPackDiscountController.Init(RootController.Instance.ShopController);
-			var view = MainView.Create();
+			var view = MainView.Open();
 			System.Action showCampaign = () =>
 			{
 				view.TabBar.ShowView(ViewController.ViewType.Shop);
@@ -186,9 +180,7 @@ namespace Melroren.Tests
 
 		private static MainView OpenMain()
 		{
-			RootController.Instance.ShopController.Init();
-			RootController.Instance.CardPackDiscountController.Init(RootController.Instance.ShopController);
-			var view = MainView.Create();
+			var view = MainView.Open();
 			view.TabBar.ShowView(ViewController.ViewType.Campaign);
 			OnlineGame.Frames(5);
 			return view;

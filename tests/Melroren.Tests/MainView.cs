@@ -35,6 +35,14 @@ namespace Melroren.Tests
 		public DeckSelectionController Decks;
 		public AlertController Alerts;
 
+		/// <summary>Does what First does for the shop (its items and their discounts), then creates the scene's objects.</summary>
+		public static MainView Open()
+		{
+			RootController.Instance.ShopController.Init();
+			RootController.Instance.CardPackDiscountController.Init(RootController.Instance.ShopController);
+			return Create();
+		}
+
 		public static MainView Create()
 		{
 			var view = new MainView();

@@ -34,12 +34,10 @@ namespace Melroren.Tests
 			get { return RootController.Instance.CardPackController; }
 		}
 
-		/// <summary>Does what First does for the shop, then loads the Main scene's objects and lets the shop show.</summary>
+		/// <summary>Opens the Main scene and lets the shop show.</summary>
 		private void OpenMain()
 		{
-			RootController.Instance.ShopController.Init();
-			RootController.Instance.CardPackDiscountController.Init(RootController.Instance.ShopController);
-			_view = MainView.Create();
+			_view = MainView.Open();
 			OnlineGame.Frames(5);
 		}
 
