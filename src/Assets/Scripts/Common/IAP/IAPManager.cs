@@ -17,18 +17,16 @@ namespace MELROREN.IAP
         /// </summary>
         public class PurchaseResult
         {
-            public PurchaseResult(bool success, string orderId, StoreProduct product, string error)
+            public PurchaseResult(bool success, string orderId, StoreProduct product)
             {
                 Success = success;
                 OrderId = orderId;
                 Product = product;
-                Error = error;
             }
 
             public bool Success { get; private set; }
             public string OrderId { get; private set; }
             public StoreProduct Product { get; private set; }
-            public string Error { get; private set; }
         }
 
         private IIAP _iap;
@@ -66,7 +64,7 @@ namespace MELROREN.IAP
         public void PurchaseProduct(StoreProduct product, Action<PurchaseResult> callback)
         {
             _iap.purchaseConsumableProduct(product.Identifier,
-                (success, error, orderId) => callback(new PurchaseResult(success, orderId, product, error)));
+                (success, error, orderId) => callback(new PurchaseResult(success, orderId, product)));
         }
 
         private StoreProduct ToStoreProduct(IAPProduct product)
