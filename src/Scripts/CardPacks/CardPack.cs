@@ -6,6 +6,7 @@ namespace MELROREN.CardPacks
     using System.Collections.Generic;
     using Controller;
     using Model;
+    using static Model.Player;
     using Properties;
     using IXBERO.Core.Utilities;
     using static ExtensionMethods.ExtensionMethods;
@@ -134,7 +135,7 @@ namespace MELROREN.CardPacks
 
         public void Apply()
         {
-            var batch = new Player.ResourceBatch();
+            var batch = new ResourceBatch();
             foreach (var effect in Effects)
             {
                 if (effect != null)
