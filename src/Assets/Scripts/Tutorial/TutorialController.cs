@@ -14,9 +14,6 @@ namespace MELROREN.Tutorial
         private const string StoreBadgeShownKey = "StoreBadgeShown";
         private const string CardCollectionBadgeShownKey = "CardCollectionBadgeShown";
 
-        /// <summary>The battle tutorials a new player plays first, in order.</summary>
-        private static readonly string[] BattleTutorials = { "BattleTutorial_03" };
-
         private List<string> _finishedTutorials;
 
         public TutorialController(Dictionary<string, object> storage)
@@ -37,16 +34,10 @@ namespace MELROREN.Tutorial
 
         public bool CardCollectionBadgeShown { get; private set; }
 
+        /// <summary>Whether a new player still has the welcome tutorial's battle to play.</summary>
         public bool ShouldStartBattleTutorial()
         {
-            foreach (string tutorial in BattleTutorials)
-            {
-                if (!HasFinishedTutorial(tutorial))
-                {
-                    return true;
-                }
-            }
-            return false;
+            return !HasFinishedTutorial(typeof(BattleTutorial_03).Name);
         }
 
         public bool HasFinishedTutorial(string tutorialName)
