@@ -13,8 +13,7 @@ namespace MELROREN.UI
     [RequireComponent(typeof(CanvasGroup))]
     public class NavigationController : UIBehaviourSingleton<NavigationController>
     {
-        public delegate void PagerPositionChangedEventHandler(float oldPosition, float newPosition);
-        public event PagerPositionChangedEventHandler PagerPositionChangedEvent;
+        public event Action<float, float> PagerPositionChangedEvent;
 
         public event Action<ViewController> ViewShowingEvent;
         public event Action<ViewController> ViewShownEvent;
@@ -141,9 +140,9 @@ namespace MELROREN.UI
                 pages.anchoredPosition = new Vector2(-position * ((RectTransform)transform).rect.width, pages.anchoredPosition.y);
             }
 
-            if (oldPosition != position && PagerPositionChangedEvent != null)
+            if (oldPosition != position)
             {
-                PagerPositionChangedEvent(oldPosition, position);
+                PagerPositionChangedEvent.Fire(oldPosition, position);
             }
         }
     }
