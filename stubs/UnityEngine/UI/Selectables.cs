@@ -1,4 +1,4 @@
-// Stands in for Unity's UnityEngine.UI controls (Selectable, Button, Toggle, InputField): they hold their state and run their listeners when clicked.
+// Stands in for Unity's UnityEngine.UI controls (Selectable, Button, Toggle, InputField): they hold their state; a Toggle's click and isOn run its listeners.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
