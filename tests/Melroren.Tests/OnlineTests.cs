@@ -354,11 +354,11 @@ namespace Melroren.Tests
 			var requestCell = feed.GetComponentInChildren<CardRequestCellView>();
 			var upgradeCell = feed.GetComponentInChildren<FeedCardUpgradeCellView>();
 			Assert.Equal("gina has found a new card:", Text(unlockCell, "unlockText"));
-			Assert.Contains("\"berserker\"", Text(unlockCell, "cardName"));
+			Assert.Contains("\"Berserker\"", Text(unlockCell, "cardName"));
 			Assert.Equal("gina has raised a card to level 2:", Text(upgradeCell, "upgradeText"));
-			Assert.Contains("\"warrior\"", Text(upgradeCell, "cardName"));
+			Assert.Contains("\"Warrior\"", Text(upgradeCell, "cardName"));
 			Assert.Equal("gina asks for a card", Text(requestCell, "title"));
-			Assert.Contains("\"shaman\"", Text(requestCell, "cardName"));
+			Assert.Contains("\"Shaman\"", Text(requestCell, "cardName"));
 			Assert.True(requestCell.transform.Find("donateButton").GetComponent<Button>().interactable);
 			long coins = Player.Coins;
 			requestCell.OnDonateClicked();

@@ -205,7 +205,7 @@ namespace Melroren.Tests
 
 				Assert.Equal(50, Player.Diamonds);
 				Assert.False(_view.Alerts.IsAlertShowing<BusyWaitingAlert>());
-				Assert.Equal("purchase.failed_title", _view.ShownAlert<GenericAlert>().transform.Find("message").GetComponent<TextMeshProUGUI>().text);
+				Assert.Equal("The purchase failed.", _view.ShownAlert<GenericAlert>().transform.Find("message").GetComponent<TextMeshProUGUI>().text);
 			}
 			finally
 			{
