@@ -411,6 +411,7 @@ namespace Melroren.Tests
 		public void PlayerEntersTheTournamentWinsAMatchAndIsGivenTheLeagueAndTournamentRewards()
 		{
 			GSServer.Instance.TrophiesGainedOnWin = 100;
+			GSServer.Instance.TournamentDuration = System.TimeSpan.FromHours(36.5);
 			OnlineGame.Start();
 			Player.AddLevel();
 			Player.AddLevel();
@@ -427,6 +428,8 @@ namespace Melroren.Tests
 
 			Assert.Equal(coins - GSServer.Instance.TournamentEntryCostCoins, Player.Coins);
 			Assert.True(Active(view, "battleButton"));
+			Assert.Equal("League 3", Text(view, "leagues/leagueText"));
+			Assert.Equal("Ends in 1 day 12 hours", Text(view, "timeLeft"));
 
 			// The battle: the match's opponent from the server, worn down, loses to the first card played.
 			view.OnBattleClicked();
