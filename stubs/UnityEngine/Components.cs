@@ -1,4 +1,4 @@
-// Stands in for Unity's built-in components (animation, audio, particles, cameras, canvases, renderers, colliders): they keep what is set on them and do nothing else; an Animator goes to the state its trigger names; a polygon collider gives the world bounds of its path.
+// Stands in for Unity's built-in components (animation, audio, particles, cameras, canvases, renderers, colliders): they keep what is set on them and do nothing else; an Animator goes to the state its trigger names; a polygon collider gives the world bounds of its path; Physics finds the box colliders a box overlaps.
 using System.Collections.Generic;
 using UnityEngine.Audio;
 
@@ -236,6 +236,14 @@ namespace UnityEngine
 
 	public class Collider : Component
 	{
+		public bool enabled { get; set; } = true;
+	}
+
+	public class BoxCollider : Collider
+	{
+		public Vector3 center { get; set; }
+
+		public Vector3 size { get; set; } = Vector3.one;
 	}
 
 	public class Collider2D : Behaviour
@@ -274,9 +282,23 @@ namespace UnityEngine
 
 	public static class Physics
 	{
+		// The active, enabled box colliders on a layer of the mask whose world box overlaps the asked one (both taken axis-aligned).
 		public static int OverlapBoxNonAlloc(Vector3 center, Vector3 halfExtents, Collider[] results, Quaternion orientation, int mask)
 		{
-			return 0;
+			int count = 0;
+			foreach (BoxCollider box in Object.FindObjectsOfType<BoxCollider>())
+			{
+				Vector3 boxCenter = box.transform.TransformPoint(box.center);
+				Vector3 boxHalfExtents = Vector3.Scale(box.size, box.transform.lossyScale) / 2f;
+				if (count < results.Length && box.enabled && (mask & 1 << box.gameObject.layer) != 0
+					&& Mathf.Abs(boxCenter.x - center.x) <= boxHalfExtents.x + halfExtents.x
+					&& Mathf.Abs(boxCenter.y - center.y) <= boxHalfExtents.y + halfExtents.y
+					&& Mathf.Abs(boxCenter.z - center.z) <= boxHalfExtents.z + halfExtents.z)
+				{
+					results[count++] = box;
+				}
+			}
+			return count;
 		}
 	}
 }

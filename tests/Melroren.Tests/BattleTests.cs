@@ -62,7 +62,8 @@ namespace Melroren.Tests
 			var view = BattleView.Load(CheckpointBattle(checkpoint, OpponentWithoutCards(30)));
 
 			Assert.Same(view.Checkpoint, view.Controller);
-			Assert.True(view.Checkpoint.PlayerPlaysCard(0, 1));
+			view.DragCard(0, 1);
+			Assert.NotNull(view.Checkpoint.Player.Table[1]);
 			BattleView.RunUntil(() => view.Checkpoint.IsEnded);
 
 			Assert.True(view.Checkpoint.Opponent.IsDead);
@@ -129,9 +130,10 @@ namespace Melroren.Tests
 			Assert.Empty(_exceptions.Messages);
 		}
 
-		// The player plays what its energy allows into free slots until the battle ends; the opponent's AI is off.
-		private static void PlayerPlaysUntilTheEnd(BattleControllerBase battle, List<PlayerCard> played)
+		// The player drags what its energy allows into free slots until the battle ends; the opponent's AI is off.
+		private static void PlayerPlaysUntilTheEnd(BattleView view, List<PlayerCard> played)
 		{
+			var battle = view.Controller;
 			battle.AiController.SetEnabled(false);
 			BattleView.RunUntil(() =>
 			{
@@ -140,7 +142,7 @@ namespace Melroren.Tests
 				if (!battle.IsEnded && hand >= 0 && slot >= 0)
 				{
 					played.Add(battle.Player.Hand[hand]);
-					battle.PlayerPlaysCard(hand, slot);
+					view.DragCard(hand, slot);
 				}
 				return battle.IsEnded;
 			}, 170);
@@ -158,7 +160,7 @@ namespace Melroren.Tests
 				BattlePlayer.CreateFromDeck(endurance.EnduranceBattleDeck, root.Player.MaxHealth, true), endurance.StartBattle()));
 			var played = new List<PlayerCard>();
 
-			PlayerPlaysUntilTheEnd(view.Endurance, played);
+			PlayerPlaysUntilTheEnd(view, played);
 
 			Assert.True(view.Endurance.Opponent.IsDead);
 			Assert.All(played, card => Assert.True(endurance.CardIsUsed(card)));
@@ -190,7 +192,7 @@ namespace Melroren.Tests
 			var view = BattleView.Create();
 			BattleView.RunUntil(() => view.Tournament.IsStarted);
 
-			PlayerPlaysUntilTheEnd(view.Tournament, new List<PlayerCard>());
+			PlayerPlaysUntilTheEnd(view, new List<PlayerCard>());
 			OnlineGame.Frames(2);
 
 			Assert.True(view.Tournament.Opponent.IsDead);
@@ -256,7 +258,8 @@ namespace Melroren.Tests
 			traitAlert.Hide();
 			click();
 			Assert.True(view.Tutorial.IsPaused);
-			Assert.True(view.Tutorial.PlayerPlaysCard(0, 1));
+			view.DragCard(0, 1);
+			Assert.NotNull(view.Tutorial.Player.Table[1]);
 			// then the drain card, the energy, and the ambush card
 			click();
 			click();

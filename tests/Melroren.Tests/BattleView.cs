@@ -12,6 +12,7 @@ using MELROREN.SceneLoading;
 using MELROREN.Tutorial;
 using MELROREN.UI;
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 namespace Melroren.Tests
 {
@@ -43,6 +44,16 @@ namespace Melroren.Tests
 			var view = Create();
 			RunUntil(() => view.Controller != null && view.Controller.IsStarted);
 			return view;
+		}
+
+		/// <summary>The player drags the hand card onto the table slot: down on the card, moved over the slot, up.</summary>
+		public void DragCard(int handIndex, int slot)
+		{
+			var card = Presenter.GetHandCardPresenter(Controller.Player.Hand[handIndex]);
+			var pointer = new PointerEventData(null) { pointerCurrentRaycast = new RaycastResult { worldPosition = PlayerSlots[slot].transform.position } };
+			card.OnPointerDown(pointer);
+			card.OnDrag(pointer);
+			card.OnPointerUp(pointer);
 		}
 
 		public static void RunUntil(Func<bool> condition, float maxSeconds = 120)
@@ -84,6 +95,13 @@ namespace Melroren.Tests
 			var opponentTable = Child("OpponentTableCards", battleRoot.transform);
 			var presenter = New<BattlePresenter>("BattlePresenter", root.transform);
 			view.PlayerSlots = Slots<BattleCardSlot>(objects, "PlayerSlot", table.transform, 3);
+			// side by side, each with the box collider of its prefab on the layer a dragged hand card looks for
+			for (int i = 0; i < 3; i++)
+			{
+				view.PlayerSlots[i].transform.localPosition = new Vector3(3 * (i - 1), 0, 0);
+				view.PlayerSlots[i].gameObject.layer = LayerMask.NameToLayer("Player Battle Cards Slots");
+				view.PlayerSlots[i].gameObject.AddComponent<BoxCollider>().size = new Vector3(2, 3, 0.1f);
+			}
 			EngineHost.SetField(presenter, "battleRoot", battleRoot);
 			// the "time's up" animation ends in its Done state
 			var timesUp = Child("TimesUp", presenter.transform);
