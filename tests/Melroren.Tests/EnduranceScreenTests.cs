@@ -156,7 +156,19 @@ namespace Melroren.Tests
 			// The battle is won as the endurance battle controller applies it: the played card is used, the tier won.
 			Endurance.SetCardUsed(deck[0]);
 			Endurance.BattleWon();
-			Assert.Contains(RootController.Instance.CardPackController.GetOccupiedSlots()[0].Type, Endurance.CardPackRewards[0]);
+			var cardPacks = RootController.Instance.CardPackController;
+			Assert.Contains(cardPacks.GetOccupiedSlots()[0].Type, Endurance.CardPackRewards[0]);
+			// the odd tier's pack waits in its slot: it, and a pack of each type the tier gives, is unlocked and opened there
+			foreach (CardPackType type in Endurance.CardPackRewards[0])
+			{
+				cardPacks.AddCardPackPromise(type);
+			}
+			foreach (CardPackPromise promise in cardPacks.GetOccupiedSlots())
+			{
+				cardPacks.StartOpeningSlot(promise.OccupiedSlotIndex);
+				cardPacks.OpenPack(promise.OccupiedSlotIndex);
+			}
+			Assert.Null(cardPacks.GetOccupiedSlots());
 
 			RegularLoader.LoadScene("EnduranceMode");
 			OnlineGame.Frames(1);
