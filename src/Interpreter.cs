@@ -237,6 +237,10 @@ namespace MELROREN.Interpreter
                         if (argumentCount > 1)
                             throw new ExpressionCompilationException("Unexpected function argument separator");
                     }
+
+                    // Increase the number of arguments for the current level
+                    if (argumentCountStack.Count > 0 && argumentCountStack.Peek() == 0)
+                        argumentCountStack.Push(argumentCountStack.Pop() + 1);
                 }
                 else
                 {

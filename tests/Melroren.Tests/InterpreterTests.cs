@@ -13,6 +13,7 @@ namespace Melroren.Tests
 
 			Assert.Equal(26.0, Interpreter.EvaluateDouble(expression, new Dictionary<string, object> { { "level", 3 } }));
 			Assert.Equal(16L, Interpreter.EvaluateLong(expression, new Dictionary<string, object> { { "level", 1 } }));
+			Assert.Equal(5.0, Interpreter.EvaluateDouble(Interpreter.Compile("round(sqrt(atk*atk+24))"), new Dictionary<string, object> { { "atk", 1 } }));
 		}
 
 		[Fact]
