@@ -80,6 +80,17 @@ namespace Melroren.Tests
 			EngineHost.ApplicationPause(false);
 			Assert.Empty(EtceteraAndroid.ScheduledNotifications);
 
+			// Started again after a pause: the ids read back from the save cancel the old notifications.
+			EngineHost.ApplicationPause(true);
+			using (var logged = new LoggedExceptions())
+			{
+				TestGame.Restart();
+				TestGame.Start();
+				new GameObject("Notifications").AddComponent<LocalNotificationScheduler>();
+				Assert.Empty(logged.Messages);
+			}
+			Assert.Empty(EtceteraAndroid.ScheduledNotifications);
+
 			RootController.Instance.GamePreferences.NotificationsOn = false;
 			EngineHost.ApplicationPause(true);
 			Assert.Empty(EtceteraAndroid.ScheduledNotifications);

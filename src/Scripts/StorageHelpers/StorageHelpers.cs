@@ -5,7 +5,7 @@ using System.Globalization;
 namespace StorageHelpers
 {
 	/// <summary>
-	/// Typed access to a field of a storage dictionary. Values read back from a saved file come as long, double,
+	/// Typed access to a field of a storage dictionary. Values read back from a saved file come as int, long, double,
 	/// string, bool, List&lt;object&gt; or Dictionary&lt;string, object&gt;; they are converted to the type asked for.
 	/// </summary>
 	public static class DictionaryField

@@ -9,7 +9,7 @@ namespace IXBERO.Storage
 	/// <summary>
 	/// The game's persistent data: one root dictionary per <see cref="StorageLifecycle"/>, saved as JSON to a file
 	/// under Application.persistentDataPath (the Session lifecycle lives in memory only). Values are null, strings,
-	/// bools, numbers, enums, List&lt;object&gt; and Dictionary&lt;string, object&gt;; numbers come back as long or double.
+	/// bools, numbers, enums, List&lt;object&gt; and Dictionary&lt;string, object&gt;; numbers come back as int (if they fit), long or double.
 	/// </summary>
 	public sealed class Storage
 	{
@@ -123,8 +123,10 @@ namespace IXBERO.Storage
 				case JsonValueKind.String:
 					return element.GetString();
 				case JsonValueKind.Number:
+					int integer;
 					long number;
-					return element.TryGetInt64(out number) ? (object) number : element.GetDouble();
+					return element.TryGetInt32(out integer) ? (object) integer
+						: element.TryGetInt64(out number) ? (object) number : element.GetDouble();
 				case JsonValueKind.True:
 					return true;
 				case JsonValueKind.False:
