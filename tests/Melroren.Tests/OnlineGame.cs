@@ -41,13 +41,12 @@ namespace Melroren.Tests
 		}
 
 		/// <summary>
-		/// The app ends on this device (it is not used again: its GameSparks session goes) and starts again on the device of
-		/// the given data folder, which reads its saves from disk.
+		/// The app ends and starts again on the device of the given data folder (this one or another), which reads its saves
+		/// from disk and, as the SDK does, signs in again with the GameSparks session it kept there.
 		/// </summary>
 		public static void Resume(string dataFolder)
 		{
-			GS.Reset();
-			EngineHost.Reset();
+			NewDevice(); // GameSparks disconnects, in a new folder: the devices' sessions stay
 			Environment.SetEnvironmentVariable("MELROREN_DATA_PATH", dataFolder);
 			foreach (StorageLifecycle lifecycle in Enum.GetValues(typeof(StorageLifecycle)))
 			{

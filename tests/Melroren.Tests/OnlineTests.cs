@@ -173,6 +173,14 @@ namespace Melroren.Tests
 			RootController.Instance.SaveAll();
 			string deviceA = OnlineGame.DataFolder;
 
+			// Started again on A, whose own push is the cloud's latest: no conflict.
+			OnlineGame.Resume(deviceA);
+			OnlineGame.Start();
+			AccountAlerts();
+			EngineHost.ApplicationPause(false);
+			OnlineGame.Frames(12, 1f);
+			Assert.Null(GenericAlertMessage());
+
 			// Device B: logging in pulls the save and restarts the game with it; then B plays on and pushes.
 			OnlineGame.NewDevice();
 			OnlineGame.Start();

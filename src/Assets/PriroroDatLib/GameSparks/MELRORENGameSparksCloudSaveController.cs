@@ -118,7 +118,8 @@ namespace MELROREN.GameSparks
 					return;
 				}
 
-				_cloudSaveDeviceIndices = meta.DeviceSyncIndices; // pull in latest device indices
+				if (meta.Success)
+					_cloudSaveDeviceIndices = meta.DeviceSyncIndices; // pull in latest device indices
 
 				switch (conflict)
 				{
