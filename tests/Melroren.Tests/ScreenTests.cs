@@ -274,6 +274,18 @@ namespace Melroren.Tests
 			_view.ShopButton.GetComponentInChildren<Button>().onClick.Invoke();
 			OnlineGame.Frames(5);
 			Assert.Equal(ViewStatus.Shown, _view.Shop.ViewStatus);
+
+			// a horizontal drag over the pages moves the pager (the tab bar follows), its end shows the page nearest
+			var swipe = _view.Navigation.GetComponent<MELROREN.Swiping.ViewSwipeHandler>();
+			var drag = new UnityEngine.EventSystems.PointerEventData(null) { pressPosition = Vector2.zero, position = new Vector2(-20, 0) };
+			swipe.OnDrag(drag);
+			drag.position = new Vector2(-60, 5);
+			swipe.OnDrag(drag);
+			Assert.True(_view.CollectionButton.transform.Find("activeHighlight").gameObject.activeSelf);
+			swipe.OnEndDrag(drag);
+			OnlineGame.Frames(5);
+			Assert.Equal(ViewStatus.Shown, _view.Collection.ViewStatus);
+			Assert.Equal(ViewStatus.Hidden, _view.Shop.ViewStatus);
 		}
 
 		// The rules the screens rest on.

@@ -7,7 +7,7 @@ namespace  MELROREN.Swiping
 {
     /// <summary>
     /// Resolves whether a drag over the views goes horizontally or vertically: it reports when a drag starts to be resolved,
-    /// the direction once the drag has moved far enough, and a drag that ended before that.
+    /// the direction once the drag has moved far enough, and a drag that ended before that. It passes on each drag and its end.
     /// </summary>
     public class ViewSwipeHandler : UIBehaviour, IDragHandler, IEndDragHandler
     {
@@ -20,6 +20,8 @@ namespace  MELROREN.Swiping
         public event Action<DragDirection> OnDragDirectionChangedEvent;
         public event Action OnDirectionResolutionStartedEvent;
         public event Action OnDirectionResolutionCancelledEvent;
+        public event Action<PointerEventData> OnDragEvent;
+        public event Action OnDragEndedEvent;
 
         [SerializeField]
         private float resolutionDistance = 10f;
@@ -29,6 +31,7 @@ namespace  MELROREN.Swiping
 
         public void OnDrag(PointerEventData eventData)
         {
+            OnDragEvent.Fire(eventData);
             if (_isResolved)
             {
                 return;
@@ -58,6 +61,7 @@ namespace  MELROREN.Swiping
 
             _isResolving = false;
             _isResolved = false;
+            OnDragEndedEvent.Fire();
         }
     }
 }

@@ -1,16 +1,21 @@
 using System;
 using System.Collections.Generic;
 using IXBERO.UI;
+using MELROREN.Audio;
+using MELROREN.Swiping;
 using MELROREN.Utilities;
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 namespace MELROREN.UI
 {
     /// <summary>
     /// A horizontal pager of the scene's views, one page each in the order given. Show slides the pager to a view:
     /// the view leaving is Hiding, then Hidden; the view coming is Showing, then, after its open transition, Shown.
+    /// A horizontal drag moves the pager with the finger; when it ends, the page nearest to where it stopped is shown.
     /// </summary>
     [RequireComponent(typeof(CanvasGroup))]
+    [RequireComponent(typeof(ViewSwipeHandler))]
     public class NavigationController : UIBehaviourSingleton<NavigationController>
     {
         public event Action<float, float> PagerPositionChangedEvent;
@@ -30,6 +35,8 @@ namespace MELROREN.UI
         private RectTransform pages;
 
         private CanvasGroup _canvasGroup;
+        private ViewSwipeHandler _swipeHandler;
+        private float _swipeStart = -1f;
         private float _position;
         private float _fromPosition;
         private float _pageTime = -1f;
@@ -48,6 +55,7 @@ namespace MELROREN.UI
         {
             base.Awake();
             _canvasGroup = GetComponent<CanvasGroup>();
+            _swipeHandler = GetComponent<ViewSwipeHandler>();
             foreach (var view in views)
             {
                 view.Initialize();
@@ -63,6 +71,22 @@ namespace MELROREN.UI
                 _fromPosition = views.IndexOf(TargetView);
                 _pageTime = PageDuration;
             }
+        }
+
+        protected override void OnEnable()
+        {
+            base.OnEnable();
+            _swipeHandler.OnDragDirectionChangedEvent += OnDragDirectionChangedHandler;
+            _swipeHandler.OnDragEvent += OnDragHandler;
+            _swipeHandler.OnDragEndedEvent += OnDragEndedHandler;
+        }
+
+        protected override void OnDisable()
+        {
+            base.OnDisable();
+            _swipeHandler.OnDragDirectionChangedEvent -= OnDragDirectionChangedHandler;
+            _swipeHandler.OnDragEvent -= OnDragHandler;
+            _swipeHandler.OnDragEndedEvent -= OnDragEndedHandler;
         }
 
         public ViewController Show(ViewController.ViewType type)
@@ -120,6 +144,11 @@ namespace MELROREN.UI
                 }
 
                 var shown = TargetView;
+                if (shown.ViewStatus == ViewStatus.Shown)
+                {
+                    return;
+                }
+
                 shown.ShowOpenTransition(animation =>
                 {
                     if (shown == TargetView)
@@ -128,6 +157,33 @@ namespace MELROREN.UI
                         ViewShownEvent.Fire(shown);
                     }
                 });
+            }
+        }
+
+        private void OnDragDirectionChangedHandler(ViewSwipeHandler.DragDirection direction)
+        {
+            _swipeStart = direction == ViewSwipeHandler.DragDirection.Horizontal ? _position : -1f;
+        }
+
+        private void OnDragHandler(PointerEventData eventData)
+        {
+            if (_swipeStart >= 0f)
+            {
+                _pageTime = -1f;
+                float moved = (eventData.position.x - eventData.pressPosition.x) / ((RectTransform)transform).rect.width;
+                SetPosition(Mathf.Clamp(_swipeStart - moved, 0f, views.Count - 1));
+            }
+        }
+
+        private void OnDragEndedHandler()
+        {
+            if (_swipeStart >= 0f)
+            {
+                _swipeStart = -1f;
+                AudioPlayer.PlayIfAvailable(AudioPlayer.Clip.ViewSwipe);
+                Show(MostVisibleView.Type);
+                _fromPosition = _position;
+                _pageTime = 0f;
             }
         }
 
