@@ -168,7 +168,9 @@ namespace Melroren.Tests
 			UnityEngine.Object.FindObjectOfType<EnduranceUsedCardsScreenPresenter>().OnContinueClicked();
 			EngineHost.Frame(0.1f);
 			Assert.Equal("Main", SceneManager.GetActiveScene().name);
-			Assert.Equal(ViewController.ViewType.Campaign, ((EndOfBattleSceneData)Loader.CurrentSceneData).TargetView);
+			var main = MainView.Open();
+			OnlineGame.Frames(5);
+			Assert.Equal(ViewStatus.Shown, main.Campaign.ViewStatus);
 			Assert.Empty(_exceptions.Messages);
 		}
 

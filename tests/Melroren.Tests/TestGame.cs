@@ -5,6 +5,7 @@ using IXBERO.Storage;
 using MELROREN;
 using MELROREN.Controller;
 using MELROREN.Model;
+using MELROREN.SceneLoading;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -21,10 +22,11 @@ namespace Melroren.Tests
 		// Inside the Engine collection's data folder, which is deleted after the tests.
 		private static readonly string Devices = Path.Combine(Application.persistentDataPath, "devices");
 
-		/// <summary>Resets the engine and points the data folder at a new empty folder.</summary>
+		/// <summary>Resets the engine and the scene data and points the data folder at a new empty folder.</summary>
 		public static void NewDevice()
 		{
 			EngineHost.Reset();
+			typeof(Loader).GetProperty("CurrentSceneData").SetValue(null, null);
 			Environment.SetEnvironmentVariable("MELROREN_DATA_PATH", Path.Combine(Devices, Guid.NewGuid().ToString("N")));
 		}
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using IXBERO.UI;
 using MELROREN.Audio;
+using MELROREN.SceneLoading;
 using MELROREN.Swiping;
 using MELROREN.Utilities;
 using UnityEngine;
@@ -12,6 +13,7 @@ namespace MELROREN.UI
     /// <summary>
     /// A horizontal pager of the scene's views, one page each in the order given. Show slides the pager to a view:
     /// the view leaving is Hiding, then Hidden; the view coming is Showing, then, after its open transition, Shown.
+    /// The scene opens on the view its end-of-battle scene data asks for, or else on the initial view.
     /// A horizontal drag moves the pager with the finger; when it ends, the page nearest to where it stopped is shown.
     /// </summary>
     [RequireComponent(typeof(CanvasGroup))]
@@ -67,7 +69,8 @@ namespace MELROREN.UI
             base.Start();
             if (TargetView == null)
             {
-                Show(initialView);
+                var sceneData = Loader.CurrentSceneData as EndOfBattleSceneData;
+                Show(sceneData != null ? sceneData.TargetView : initialView);
                 _fromPosition = views.IndexOf(TargetView);
                 _pageTime = PageDuration;
             }
