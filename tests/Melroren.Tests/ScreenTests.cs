@@ -376,16 +376,20 @@ namespace Melroren.Tests
 		public void ATimedDiscountHalvesThePackPricesUntilTheTimedHandlerSeesItEnd()
 		{
 			OpenMain();
-			var gold = (CardPackShopItem)Tile<CardPackShopItem>(item => item.CardPackType == CardPackType.Gold).Item;
+			var tile = Tile<CardPackShopItem>(item => item.CardPackType == CardPackType.Gold);
+			var gold = (CardPackShopItem)tile.Item;
+			var price = tile.transform.Find("priceText").GetComponent<TextMeshProUGUI>();
 			new GameObject("Initializers").AddComponent<CardPackTimedHandler>();
 
 			RootController.Instance.CardPackDiscountController.EnableTimedDiscounts(1f);
 			OnlineGame.Frames(2);
 			Assert.Equal(30, gold.DiamondsCost);
+			Assert.Equal("30", price.text);
 
 			RootController.Instance.CardPackDiscountController.EnableTimedDiscounts(0f);
 			OnlineGame.Frames(20);
 			Assert.Equal(60, gold.DiamondsCost);
+			Assert.Equal("60", price.text);
 		}
 
 		[Fact]

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using IXBERO.UI;
 
 using MELROREN.Audio;
+using MELROREN.CardPacks;
 using MELROREN.UI.Shop;
 using MELROREN.Properties;
 using MELROREN.IAP;
@@ -37,10 +38,9 @@ namespace MELROREN.UI
 
             controller.ProductBoughtEvent += OnProductBought;
             controller.CardShopItemsChangedEvent += OnShopCardsChanged;
+            RootController.Instance.CardPackDiscountController.PackDiscountChangedEvent += OnPackDiscountChanged;
             
-            var sortedPacks = new List<CardPackShopItem>(controller.CardPackItems);
-            sortedPacks.Sort((lhs, rhs) => rhs.OriginalDiamondsCost.CompareTo(lhs.OriginalDiamondsCost));
-            cardPackList.SetData(sortedPacks.ToArray(), OnItemClicked);
+            FillCardPacksList();
             controller.UpdateCardsIfNecessary();
             FillCardsList();
             
@@ -68,6 +68,7 @@ namespace MELROREN.UI
             controller.CardShopItemsChangedEvent -= OnShopCardsChanged;
             controller.ProductBoughtEvent -= OnProductBought;
             controller.IAPProductsAvailableEvent -= OnProductsAvailable;
+            RootController.Instance.CardPackDiscountController.PackDiscountChangedEvent -= OnPackDiscountChanged;
         }
 
         protected void Update() {
@@ -155,6 +156,13 @@ namespace MELROREN.UI
             RootController.Instance.ShopController.TryPurchaseShopItem(item);
         }
 
+        private void FillCardPacksList()
+        {
+            var sortedPacks = new List<CardPackShopItem>(RootController.Instance.ShopController.CardPackItems);
+            sortedPacks.Sort((lhs, rhs) => rhs.OriginalDiamondsCost.CompareTo(lhs.OriginalDiamondsCost));
+            cardPackList.SetData(sortedPacks.ToArray(), OnItemClicked);
+        }
+
         private void FillCardsList()
         {
             var controller = RootController.Instance.ShopController;
@@ -184,6 +192,11 @@ namespace MELROREN.UI
                     AudioPlayer.PlayIfAvailable(AudioPlayer.Clip.DiamondsAdded);
                 }
             }
+        }
+
+        private void OnPackDiscountChanged(CardPackType packType)
+        {
+            FillCardPacksList();
         }
 
         private void OnShopCardsChanged()
