@@ -205,11 +205,14 @@ namespace Melroren.Tests
 			return icon;
 		}
 
-		internal static T AlertPrefab<T>(SceneObjects objects) where T : Alert
+		// An alert prefab as the scene holds it; before sets fields first.
+		internal static T AlertPrefab<T>(SceneObjects objects, System.Action<T> before = null) where T : Alert
 		{
 			var gameObject = Child(typeof(T).Name, null);
 			gameObject.SetActive(false);
 			var prefab = gameObject.AddComponent<T>();
+			if (before != null)
+				before(prefab);
 			objects.Fill(prefab);
 			// a button prefab's label
 			foreach (var button in prefab.GetComponentsInChildren<UnityEngine.UI.Button>(true))

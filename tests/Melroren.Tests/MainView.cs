@@ -110,7 +110,7 @@ namespace Melroren.Tests
 			view.Decks = objects.Add<DeckSelectionController>("DeckSelection", root.transform);
 
 			view.Alerts = BattleView.Alerts(objects, root.transform, GenericAlertPrefab(objects),
-				BattleView.AlertPrefab<BuyCardPackAlert>(objects), BattleView.AlertPrefab<BusyWaitingAlert>(objects),
+				BuyCardPackAlertPrefab(objects), BattleView.AlertPrefab<BusyWaitingAlert>(objects),
 				BattleView.AlertPrefab<PurchaseCardAlert>(objects), BattleView.AlertPrefab<OpenPackAlert>(objects),
 				BattleView.AlertPrefab<LevelupAlert>(objects), BattleView.AlertPrefab<CheckpointAlert>(objects),
 				CardsInBattlegroundAlertPrefab(objects), BattleView.AlertPrefab<RatingRequestAlert>(objects),
@@ -203,6 +203,17 @@ namespace Melroren.Tests
 			BattleView.Child("Label", button.transform).AddComponent<TextMeshProUGUI>();
 			EngineHost.SetField(genericAlert, "buttonPrefab", button);
 			return (GenericAlert)objects.Fill(genericAlert);
+		}
+
+		// The pack preview with the prefab of the cards it shows.
+		private static BuyCardPackAlert BuyCardPackAlertPrefab(SceneObjects objects)
+		{
+			return BattleView.AlertPrefab<BuyCardPackAlert>(objects, alert =>
+			{
+				var card = objects.Add<CardAtLevelPresenter>("PreviewCard", objects.PrefabRoot);
+				card.gameObject.AddComponent<RectTransform>();
+				EngineHost.SetField(alert, "cardPresenterPrefab", card);
+			});
 		}
 
 		// The battleground's cards scroll in the alert's view.

@@ -98,6 +98,13 @@ namespace Melroren.Tests
 		[Fact]
 		public void ACardPackBoughtInTheShopForDiamondsIsShownAndItsCardsJoinTheCollection()
 		{
+			// the gold pack of the second battleground, whose cards the player has
+			RootController.Instance.PropertiesManager.GetOverriddenProperties("gamesparks")
+				.SetProperties(new Dictionary<string, string> { { "gold.shopBattlegroundOffset", "1" } });
+			foreach (var name in new[] { "assassin", "berserker", "alchemist", "phoenix" })
+			{
+				Player.AddCard(name, CardFoundSource.Campaign);
+			}
 			Player.AddDiamonds(100);
 			OpenMain();
 			CardPack bought = null;
@@ -108,7 +115,11 @@ namespace Melroren.Tests
 
 			gold.GetComponentInChildren<Button>().onClick.Invoke();
 			OnlineGame.Frames(3);
-			_view.ShownAlert<BuyCardPackAlert>().OnBuyClicked();
+			var preview = _view.ShownAlert<BuyCardPackAlert>();
+			Assert.Equal(4, preview.transform.Find("cardRoot").GetComponentsInChildren<CardAtLevelPresenter>().Length);
+			Assert.Contains("rarity.rare: 8 (20%)", preview.transform.Find("raritiesText").GetComponent<TextMeshProUGUI>().text);
+			Assert.Equal(cost.ToString(), preview.transform.Find("priceText").GetComponent<TextMeshProUGUI>().text);
+			preview.OnBuyClicked();
 
 			int diamondsInPack = 0;
 			foreach (CardPackEffect effect in bought.Effects)
