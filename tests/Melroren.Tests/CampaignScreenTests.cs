@@ -159,9 +159,12 @@ namespace Melroren.Tests
 			Assert.Null(tutorials.CurrentTutorial);
 			Assert.Null(view.ShownAlert<RatingRequestAlert>());
 
-			// The tutorial pack was won and opened in the card-packs tutorial.
+			// The tutorial pack was won and opened in the card-packs tutorial, whose badge steps run on the campaign tab.
 			tutorials.IsTutorialCardPack2Given = true;
 			tutorials.StartTutorial("CardPacksTutorial");
+			tutorials.MarkCurrentTutorialAsFinished();
+			showCampaign();
+			Assert.Null(view.ShownAlert<RatingRequestAlert>());
 			tutorials.EndCurrentTutorial(true);
 			showCampaign();
 			Assert.Equal("CardPackDiscountTutorial", tutorials.CurrentTutorial);

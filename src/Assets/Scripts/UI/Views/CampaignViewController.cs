@@ -7,7 +7,7 @@ namespace MELROREN.UI
 {
     /// <summary>
     /// The campaign tab of the main scene: the world map, the card pack slots and the way into the endurance mode. Once it
-    /// is shown, the screen tutorials that are due run; when none does, the rating request may show.
+    /// is shown, the screen tutorials that are due run; when no tutorial runs, the rating request may show.
     /// </summary>
     public class CampaignViewController : ViewController
     {
@@ -33,7 +33,8 @@ namespace MELROREN.UI
         protected override void OnShown()
         {
             base.OnShown();
-            if (!RootController.Instance.TutorialController.StartCampaignTutorials())
+            if (!RootController.Instance.TutorialController.StartCampaignTutorials() &&
+                RootController.Instance.TutorialController.CurrentTutorial == null)
             {
                 RatingRequestAlert.AttemptToShowPopup();
             }
