@@ -341,7 +341,10 @@ namespace Melroren.Tests
 			FeedScene();
 			Register("hank", "secret1");
 			Player.AddCard("shaman", CardFoundSource.Shop);
-			var addFriend = OnlineGame.Show<ALDEFENAddFriendAlert>();
+			OnlineGame.Prefab<CommunityView>().OnAddFriendClicked();
+			OnlineGame.Frames(1);
+			var addFriend = OnlineGame.Alert<ALDEFENAddFriendAlert>();
+			Assert.NotEqual(AlertStatus.Hidden, addFriend.Status);
 			Type(addFriend, "friendCode", inviteCode);
 			addFriend.OnFriendCodeChanged();
 			addFriend.OnAddButtonClicked();

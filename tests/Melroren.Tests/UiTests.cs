@@ -30,7 +30,9 @@ namespace Melroren.Tests
 			preferences.SoundOn = false;
 			OnlineGame.Alerts(OnlineGame.Prefab<SettingsAlert>());
 
-			Transform alert = OnlineGame.Show<SettingsAlert>().transform;
+			OnlineGame.Prefab<CommunityView>().OnSettingsClicked();
+			OnlineGame.Frames(1);
+			Transform alert = OnlineGame.Alert<SettingsAlert>().transform;
 			Toggle music = alert.Find("musicToggle").GetComponent<Toggle>();
 			Toggle sound = alert.Find("soundfxToggle").GetComponent<Toggle>();
 			Toggle notifications = alert.Find("notificationsToggle").GetComponent<Toggle>();

@@ -122,6 +122,16 @@ namespace MELROREN.UI
 			AlertController.Instance.Show<ALDEFENLoginAlert>(null, null);
 		}
 
+		public void OnSettingsClicked()
+		{
+			AlertController.Instance.Show<SettingsAlert>(null, null);
+		}
+
+		public void OnAddFriendClicked()
+		{
+			AlertController.Instance.Show<ALDEFENAddFriendAlert>(null, null);
+		}
+
 		public void OpenObneVexWebsite()
 		{
 			Application.OpenURL("https://www.studio.example/");
