@@ -389,22 +389,6 @@ namespace Melroren.Tests
 		}
 
 		[Fact]
-		public void APacksPreviewCountsARarityWithoutACostByItsMaximumsAlone()
-		{
-			RootController.Instance.PropertiesManager.GetOverriddenProperties("gamesparks")
-				.SetProperties(new Dictionary<string, string> { { "gold.rareCost", "0" } });
-			Player.AddDiamonds(100);
-			OpenMain();
-
-			Tile<CardPackShopItem>(item => item.CardPackType == CardPackType.Gold).GetComponentInChildren<Button>().onClick.Invoke();
-			OnlineGame.Frames(3);
-
-			var preview = _view.ShownAlert<BuyCardPackAlert>();
-			Assert.Equal(5 * 3, preview.AmountForRarity[MELROREN.Properties.CardProperties.CardRarity.Rare]);
-			Assert.Equal(24, preview.AmountForRarity[MELROREN.Properties.CardProperties.CardRarity.Common]);
-		}
-
-		[Fact]
 		public void TheCardsOfTheDayAreCardsThePlayerOwnsAndCanStillLevelUp()
 		{
 			TestGame.BeatFirstTerritory();

@@ -383,8 +383,7 @@ namespace MELROREN.IAP
                 return 0;
             var maxBattleForRarity = properties.GetUniqueCardMaxAt(battlegroundIndex + 1);
             var maxAmountForRarity = properties.MaxAmount(rarity);
-            var cost = properties.Cost(rarity);
-            var amount = Math.Min(cost > 0 ? properties.GetPointsAt(battlegroundIndex + 1) / cost : int.MaxValue,
+            var amount = Math.Min(properties.GetPointsAt(battlegroundIndex + 1) / properties.Cost(rarity),
                 maxAmountForRarity * maxBattleForRarity);
             return amount;
         }

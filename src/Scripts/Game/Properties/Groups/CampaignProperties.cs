@@ -1,7 +1,6 @@
 namespace MELROREN.Properties
 {
     using System.Collections.Generic;
-    using UnityEngine;
 
     [BalancePropertyClass("campaign", true)]
     public class CampaignProperties : BaseProperties
@@ -38,26 +37,14 @@ namespace MELROREN.Properties
         [BalanceProperty("checkpointCounts", ParseType = typeof(List<int>))]
         public int GetCheckpointCountInTerritory(int territoryIndex)
         {
-            return GetAt(CheckpointCountsKey, territoryIndex, 0);
+            return GetProperty(CheckpointCountsKey, new List<int>())[territoryIndex];
         }
 
         /// <summary>The card that the opponents of the territory play first.</summary>
         [BalanceProperty("signatureCards", ParseType = typeof(List<string>))]
         public string GetSignatureCardInTerritory(int territoryIndex)
         {
-            return GetAt(SignatureCardsKey, territoryIndex, string.Empty);
-        }
-
-        private T GetAt<T>(string key, int territoryIndex, T defaultValue)
-        {
-            List<T> values = GetProperty(key, new List<T>());
-            if (territoryIndex < 0 || territoryIndex >= values.Count)
-            {
-                Debug.LogErrorFormat("Can't get {0}.{1} of territory {2}: only {3} are defined.", BaseKey, key, territoryIndex, values.Count);
-                return defaultValue;
-            }
-
-            return values[territoryIndex];
+            return GetProperty(SignatureCardsKey, new List<string>())[territoryIndex];
         }
     }
 }
