@@ -6,18 +6,18 @@ using UnityEngine;
 
 namespace MELROREN.UI
 {
-	/// <summary>
-	/// Explains one trait: its name and what it does.
-	/// </summary>
-	public class TraitExplanationAlert : Alert
-	{
-		[SerializeField] private TextMeshProUGUI title;
-		[SerializeField] private TextMeshProUGUI explanation;
+    /// <summary>
+    /// Explains one trait: its name and what it does.
+    /// </summary>
+    public class TraitExplanationAlert : Alert
+    {
+        [SerializeField] private TextMeshProUGUI title;
+        [SerializeField] private TextMeshProUGUI explanation;
 
-		public void ShowExplanation(CardProperties.Trait trait)
-		{
-			title.SetOriginalText(CalrofenLocalizations.GetTraitName(trait));
-			explanation.SetOriginalText(CalrofenLocalizations.GetTraitExplanation(trait));
-		}
-	}
+        public void ShowExplanation(CardProperties.Trait trait)
+        {
+            title.SetOriginalText(CalrofenLocalizations.GetTraitName(trait));
+            explanation.SetOriginalText(CalrofenLocalizations.GetTraitExplanation(trait));
+        }
+    }
 }
