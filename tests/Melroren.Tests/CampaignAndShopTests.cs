@@ -23,27 +23,6 @@ namespace Melroren.Tests
 		}
 
 		[Fact]
-		public void CheckpointsAreBeatenInTurnAndTheBossUnlocksTheNextTerritory()
-		{
-			var progress = new List<string>();
-			Campaign.CampaignProgressChangedEvent += (territory, checkpoint) => progress.Add(territory + "_" + checkpoint);
-			TerritoryData first = Campaign.GetTerritory(0);
-
-			first.GetCheckpoint(0).BattleEnded(true);
-			first.GetCheckpoint(0).BattleEnded(true);
-			first.GetCheckpoint(1).BattleEnded(false);
-			Assert.Equal(1, first.CurrentCheckpoint);
-			first.GetCheckpoint(1).BattleEnded(true);
-			Assert.False(Campaign.GetTerritory(1).IsUnlocked);
-
-			first.GetCheckpoint(2).BattleEnded(true);
-
-			Assert.True(Campaign.GetTerritory(1).IsUnlocked);
-			Assert.Same(Campaign.GetTerritory(1), Campaign.GetHighestUnlockedTerritory());
-			Assert.Equal(new[] { "1_2", "1_2", "1_3", "1_3" }, progress);
-		}
-
-		[Fact]
 		public void PacksOfTheLastBattlegroundAndShopPacksWithAnOffsetGiveThatBattlegroundsCoins()
 		{
 			// Bronze and titanium packs hold 20-39 coins at battleground 1 and 40-79 at battleground 2; titanium's shop

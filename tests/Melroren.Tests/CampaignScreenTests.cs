@@ -64,7 +64,14 @@ namespace Melroren.Tests
 		[Fact]
 		public void BeatenBossUnlocksTheNextTerritoryWhichTheMapShowsWithItsTutorial()
 		{
-			TestGame.BeatFirstTerritory();
+			var first = Campaign.GetTerritory(0);
+			first.GetCheckpoint(0).BattleEnded(true);
+			first.GetCheckpoint(0).BattleEnded(true);
+			first.GetCheckpoint(1).BattleEnded(false);
+			Assert.Equal(1, first.CurrentCheckpoint);
+			first.GetCheckpoint(1).BattleEnded(true);
+			Assert.False(Campaign.GetTerritory(1).IsUnlocked);
+			first.GetCheckpoint(2).BattleEnded(true);
 			var scene = MainView.Create();
 			OnlineGame.Frames(2);
 			Assert.True(scene.Territory(1).CheckpointPresenters[0].gameObject.activeSelf);

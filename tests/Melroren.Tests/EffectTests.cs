@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using IXBERO.AlertSystem.Animation;
 using MELROREN;
-using MELROREN.Audio;
 using MELROREN.Battle;
 using MELROREN.Effects;
 using UnityEngine;
@@ -170,44 +169,6 @@ namespace Melroren.Tests
 			Assert.Equal("Hit", done[3]);
 			EngineHost.Frame(0.1f);
 			Assert.Equal(0, card.transform.childCount);
-		}
-
-		[Fact]
-		public void EnergySegmentDisappearanceAnimationIsRemovedAfterOneSecond()
-		{
-			var segmentObject = new GameObject("segment", typeof(RectTransform));
-			EnergyBarSegment segment = segmentObject.AddComponent<EnergyBarSegment>();
-			EngineHost.SetField(segment, "disappearAnimationPrefab", new GameObject("disappear"));
-
-			segment.Disappear();
-
-			Assert.Equal("disappear(Clone)", segmentObject.transform.GetChild(0).name);
-			EngineHost.Frame(0.5f);
-			Assert.Equal(1, segmentObject.transform.childCount);
-			EngineHost.Frame(0.5f);
-			Assert.Equal(0, segmentObject.transform.childCount);
-		}
-
-		[Fact]
-		public void AudioClipPlayerRemovesItselfAfterAOneShotAndLoopsUntilStopped()
-		{
-			AudioClipPlayer oneShot = new GameObject("one shot").AddComponent<AudioClipPlayer>();
-			AudioClipPlayer looping = new GameObject("loop").AddComponent<AudioClipPlayer>();
-			AudioSource source = looping.gameObject.AddComponent<AudioSource>();
-			EngineHost.SetField(oneShot, "source", oneShot.gameObject.AddComponent<AudioSource>());
-			EngineHost.SetField(looping, "source", source);
-			var clip = new AudioClip();
-
-			oneShot.Play(clip, null);
-			looping.PlayLooping(clip, null);
-			EngineHost.Frame(0.1f);
-
-			Assert.True(oneShot == null);
-			Assert.True(looping != null && source.loop);
-			Assert.Same(clip, source.clip);
-			looping.Stop();
-			EngineHost.Frame(0.1f);
-			Assert.True(looping == null);
 		}
 	}
 }

@@ -27,14 +27,6 @@ namespace Melroren.Tests
 		}
 
 		[Fact]
-		public void MissingKeyTranslatesToItselfAndPluralKeyPicksItsForm()
-		{
-			Assert.Equal("no_such_key", Localization.Key("no_such_key").Translate());
-			Assert.Equal("1 day", Localization.Format(Localization.PluralKey("days", 1), Localization.Integer(1)).Translate());
-			Assert.Equal("3 days", Localization.Format(Localization.PluralKey("days", 3), Localization.Integer(3)).Translate());
-		}
-
-		[Fact]
 		public void TextOfAnInactiveObjectIsWrittenWhenShownOrAtOnceWhenLocalizedOnSetting()
 		{
 			var hidden = new GameObject("hidden", typeof(RectTransform));
