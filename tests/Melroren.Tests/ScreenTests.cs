@@ -191,9 +191,10 @@ namespace Melroren.Tests
 		}
 
 		[Fact]
-		public void ADiamondTileIsRefusedByTheUnpaidStore()
+		public void ADiamondTileIsRefusedByTheUnpaidStoreAndGrantedOnceWhenPaid()
 		{
-			GoogleIAB.TestStore = new List<IAPProduct> { new IAPProduct { productId = "com.melroren.diamonds.100", title = "100 diamonds", price = "0.99" } };
+			var store = new List<IAPProduct> { new IAPProduct { productId = "com.melroren.diamonds.100", title = "100 diamonds", price = "0.99" } };
+			GoogleIAB.TestStore = store;
 			try
 			{
 				OpenMain();
@@ -206,6 +207,14 @@ namespace Melroren.Tests
 				Assert.Equal(50, Player.Diamonds);
 				Assert.False(_view.Alerts.IsAlertShowing<BusyWaitingAlert>());
 				Assert.Equal("purchase.failed_title", _view.ShownAlert<GenericAlert>().transform.Find("message").GetComponent<TextMeshProUGUI>().text);
+
+				_view.ClickGenericAlertButton(0);
+				GoogleIAB.TestStore = store;
+				tile.GetComponentInChildren<Button>().onClick.Invoke();
+				OnlineGame.Frames(5);
+
+				Assert.Equal(150, Player.Diamonds);
+				Assert.Empty((Dictionary<string, object>)IXBERO.Storage.Storage.Get(IXBERO.Storage.StorageLifecycle.Purchases).Root["UnconsumedOrders"]);
 			}
 			finally
 			{
