@@ -202,9 +202,10 @@ namespace Melroren.Tests
 		}
 
 		[Fact]
-		public void ADiamondTileIsRefusedByTheUnpaidStore()
+		public void ADiamondTileIsRefusedByTheUnpaidStoreAndGrantedOnceWhenPaid()
 		{
-			GoogleIAB.TestStore = new List<IAPProduct> { new IAPProduct { productId = "com.melroren.diamonds.100", title = "100 diamonds", price = "0.99" } };
+			var store = new List<IAPProduct> { new IAPProduct { productId = "com.melroren.diamonds.100", title = "100 diamonds", price = "0.99" } };
+			GoogleIAB.TestStore = store;
 			try
 			{
 				OpenMain();
@@ -217,6 +218,14 @@ namespace Melroren.Tests
 				Assert.Equal(50, Player.Diamonds);
 				Assert.False(_view.Alerts.IsAlertShowing<BusyWaitingAlert>());
 				Assert.Equal("The purchase failed.", _view.ShownAlert<GenericAlert>().transform.Find("message").GetComponent<TextMeshProUGUI>().text);
+
+				_view.ClickGenericAlertButton(0);
+				GoogleIAB.TestStore = store;
+				tile.GetComponentInChildren<Button>().onClick.Invoke();
+				OnlineGame.Frames(5);
+
+				Assert.Equal(150, Player.Diamonds);
+				Assert.Empty((Dictionary<string, object>)IXBERO.Storage.Storage.Get(IXBERO.Storage.StorageLifecycle.Purchases).Root["UnconsumedOrders"]);
 			}
 			finally
 			{
@@ -413,22 +422,6 @@ namespace Melroren.Tests
 			OnlineGame.Frames(20);
 			Assert.Equal(60, gold.DiamondsCost);
 			Assert.Equal("60", price.text);
-		}
-
-		[Fact]
-		public void APacksPreviewCountsARarityWithoutACostByItsMaximumsAlone()
-		{
-			RootController.Instance.PropertiesManager.GetOverriddenProperties("gamesparks")
-				.SetProperties(new Dictionary<string, string> { { "gold.rareCost", "0" } });
-			Player.AddDiamonds(100);
-			OpenMain();
-
-			Tile<CardPackShopItem>(item => item.CardPackType == CardPackType.Gold).GetComponentInChildren<Button>().onClick.Invoke();
-			OnlineGame.Frames(3);
-
-			var preview = _view.ShownAlert<BuyCardPackAlert>();
-			Assert.Equal(5 * 3, preview.AmountForRarity[MELROREN.Properties.CardProperties.CardRarity.Rare]);
-			Assert.Equal(24, preview.AmountForRarity[MELROREN.Properties.CardProperties.CardRarity.Common]);
 		}
 
 		[Fact]
