@@ -117,7 +117,7 @@ namespace Melroren.Tests
 			OnlineGame.Frames(3);
 			var preview = _view.ShownAlert<BuyCardPackAlert>();
 			Assert.Equal(4, preview.transform.Find("cardRoot").GetComponentsInChildren<CardAtLevelPresenter>().Length);
-			Assert.Contains("rarity.rare: 8 (20%)", preview.transform.Find("raritiesText").GetComponent<TextMeshProUGUI>().text);
+			Assert.Contains("Rare: 8 (20%)", preview.transform.Find("raritiesText").GetComponent<TextMeshProUGUI>().text);
 			Assert.Equal(cost.ToString(), preview.transform.Find("priceText").GetComponent<TextMeshProUGUI>().text);
 			preview.OnBuyClicked();
 

@@ -23,18 +23,9 @@ namespace MELROREN.UI
         private readonly List<CardAtLevelPresenter> _cardPresenters = new List<CardAtLevelPresenter>();
         private Action _buy;
 
-        public Dictionary<PlayerCard, int> PossibleCards { get; private set; }
-        public Dictionary<CardProperties.CardRarity, int> ChanceForRarity { get; private set; }
-        public Dictionary<CardProperties.CardRarity, int> AmountForRarity { get; private set; }
-        public long DiamondCost { get; private set; }
-
         public void SetData(Dictionary<PlayerCard, int> possibleCards, Dictionary<CardProperties.CardRarity, int> chanceForRarity,
             Dictionary<CardProperties.CardRarity, int> amountForRarity, long diamondCost, Action buy)
         {
-            PossibleCards = possibleCards;
-            ChanceForRarity = chanceForRarity;
-            AmountForRarity = amountForRarity;
-            DiamondCost = diamondCost;
             _buy = buy;
 
             foreach (var presenter in _cardPresenters)
