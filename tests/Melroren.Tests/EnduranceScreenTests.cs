@@ -158,11 +158,7 @@ namespace Melroren.Tests
 			Endurance.BattleWon();
 			var cardPacks = RootController.Instance.CardPackController;
 			Assert.Contains(cardPacks.GetOccupiedSlots()[0].Type, Endurance.CardPackRewards[0]);
-			// the odd tier's pack waits in its slot: it, and a pack of each type the tier gives, is unlocked and opened there
-			foreach (CardPackType type in Endurance.CardPackRewards[0])
-			{
-				cardPacks.AddCardPackPromise(type);
-			}
+			// the odd tier's pack waits in its slot: it is unlocked and opened there
 			foreach (CardPackPromise promise in cardPacks.GetOccupiedSlots())
 			{
 				cardPacks.StartOpeningSlot(promise.OccupiedSlotIndex);
@@ -180,6 +176,8 @@ namespace Melroren.Tests
 			Assert.False(scene.Tier(1).transform.Find("tierLock").gameObject.activeSelf);
 
 			Endurance.BattleWon();
+			// the even tier's pack is given at once, and its victory screen shows cards only
+			Assert.All(Endurance.EvenPackReward.Effects, effect => Assert.Equal(EffectTypes.Card, effect.Type));
 			CardPackType won = Endurance.EvenPackReward.Properties.PackType;
 			long diamonds = RootController.Instance.Player.Diamonds;
 			Endurance.RerollReward();
