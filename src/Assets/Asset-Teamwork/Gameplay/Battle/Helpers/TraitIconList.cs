@@ -52,7 +52,7 @@ namespace MELROREN.Battle
             
             if (aimDown)
             {
-                activePresenter.transform.Rotate(Vector3.forward, 180);
+                activePresenter.transform.localRotation = Quaternion.Euler(0f, 0f, 180f);
             }
 
             return activePresenter;
