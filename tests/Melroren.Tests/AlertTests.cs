@@ -70,5 +70,24 @@ namespace Melroren.Tests
 			Assert.False(alert.gameObject.activeSelf);
 			Assert.False(overlay.activeSelf);
 		}
+
+		[Fact]
+		public void AlertShownWhileTheOverlayFadesOutKeepsTheOverlay()
+		{
+			AlertController controller = OnlineGame.Alerts(AnimatedGenericAlertPrefab());
+			GameObject overlay = controller.transform.Find("Overlay").gameObject;
+			EngineHost.SetField(overlay.GetComponent<UIAnimation>(), "duration", 0.5f);
+			var alert = (GenericAlert)controller.GetAlert<GenericAlert>();
+			controller.Show<GenericAlert>(a => a.LookLikeOkAlert("you_need_more_coins".Key()));
+			OnlineGame.Frames(3);
+
+			ShownButton(alert).onClick.Invoke();
+			OnlineGame.Frames(3);
+			controller.Show<GenericAlert>(a => a.LookLikeOkAlert("you_need_more_diamonds".Key()));
+			OnlineGame.Frames(8);
+
+			Assert.Equal(AlertStatus.Shown, alert.Status);
+			Assert.True(overlay.activeSelf);
+		}
 	}
 }

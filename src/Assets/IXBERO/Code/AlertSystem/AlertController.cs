@@ -27,6 +27,9 @@ namespace IXBERO.AlertSystem
 		/** This is an internal reference to the overlay Canvas component. */
 		private Canvas _overlayCanvas;
 
+		/** True while the overlay's fade-out animation is running. */
+		private bool _overlayHiding = false;
+
 		/** Dictionary housing the type --> Alert mapping, for faster lookup times. */
 		private Dictionary<Type, Alert> _typedAlertDict = new Dictionary<Type, Alert>();
 
@@ -335,11 +338,12 @@ namespace IXBERO.AlertSystem
 		/** Animates the overlay in or out, based on the current alert visibility. */
 		private void SetOverlayVisibility(bool visible)
 		{
-			// if the overlay is actually hidden, and we need to show it, then show it
-			if (overlay.activeSelf != visible)
+			// if the overlay is actually hidden or fading out, and we need to show it, then show it
+			if (overlay.activeSelf != visible || (visible && _overlayHiding))
 			{
 				if (visible)
 				{
+					_overlayHiding = false;
 					overlay.SetActive(true);
 
 					UIAnimation showAnimation = UIAnimation.GetAnimation(overlay, "Fade");
@@ -355,6 +359,7 @@ namespace IXBERO.AlertSystem
 					hideAnimation.enabled = true;
 					hideAnimation.Reverse = true;
 					hideAnimation.AnimationCompletedEvent += OnAnimationCompleted;
+					_overlayHiding = true;
 					hideAnimation.ResetToBegin();
 				}
 			}
@@ -363,6 +368,7 @@ namespace IXBERO.AlertSystem
 		/** Called when the overlay's animation completes. This should be the animation that hides it after it has become transparent. */
 		private void OnAnimationCompleted(UIAnimation animation)
 		{
+			_overlayHiding = false;
 			overlay.SetActive(false);
 		}
 		
