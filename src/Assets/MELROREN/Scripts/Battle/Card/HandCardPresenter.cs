@@ -224,6 +224,12 @@ namespace MELROREN.Battle.Card
             {
                 CoSnapBackAnimation(gameObject.transform.position, gameObject.transform.localScale);
                 _isDragging = false;
+
+                if (_hoveringSlot != null)
+                {
+                    _hoveringSlot.SetGlow(false);
+                    _hoveringSlot = null;
+                }
             }
         }
 
