@@ -476,6 +476,21 @@ namespace Melroren.Tests
 		}
 
 		[Fact]
+		public void MatchCardRewardsEndWhenTheLowerRaritiesHaveNoChance()
+		{
+			OnlineGame.Start();
+			var legendaryOnly = new Dictionary<string, object>
+			{
+				{ "MinimumCoinReward", 10L }, { "MaximumCoinReward", 30L },
+				{ "Chances", new Dictionary<string, object> { { "Legendary", 100L } } },
+			};
+
+			List<CardProperties> cards = new BattleRewardProperties(new GSData(legendaryOnly)).GetRandomCardRewards(3);
+
+			Assert.Equal(new[] { "dragon" }, cards.Select(card => card.BaseKey));
+		}
+
+		[Fact]
 		public void PlayerSubscribesToTheNewsletterFromTheCommunityTab()
 		{
 			OnlineGame.Start();

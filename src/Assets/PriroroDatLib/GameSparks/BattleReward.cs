@@ -133,6 +133,9 @@ namespace MELROREN.GameSparks
 
 			for (int i = 0; i < count; i++)
 			{
+				if (!cardCountPerRarity.ContainsKey(rarityChoice) || cardCountPerRarity[rarityChoice].Count <= 0)
+					break;
+
 				CardProperties card = cardCountPerRarity[rarityChoice].PickRandom();
 
 				// Remove to avoid adding duplicates
@@ -141,7 +144,7 @@ namespace MELROREN.GameSparks
 				result.Add(card);
 
 				// If there are no more cards of this rarity, jump to the next one. If it's common, stop
-				while (cardCountPerRarity[rarityChoice].Count <= 0 && rarityChoice > CardProperties.CardRarity.Common)
+				while ((!cardCountPerRarity.ContainsKey(rarityChoice) || cardCountPerRarity[rarityChoice].Count <= 0) && rarityChoice > CardProperties.CardRarity.Common)
 				{
 					rarityOrder.Remove(rarityChoice);
 					rarityChoice = rarityChoice - 1;
