@@ -203,6 +203,8 @@ namespace MELROREN.IAP
                 return;
             }
 
+            _diamondItems.Clear();
+
             for (int i = 0; i < iaps.Length; ++i)
             {
                 var melrorenProduct = new MELRORENStoreProduct(iaps[i]);
