@@ -148,6 +148,33 @@ namespace Melroren.Tests
 			Assert.Empty(exceptions.Messages);
 		}
 
+		// Its own pack or another already unlocking, the tutorial goes on to the speed-up, which opens the tutorial pack.
+		[Theory]
+		[InlineData(false)]
+		[InlineData(true)]
+		public void CardPacksTutorialGoesOnToTheSpeedUpWhenAPackIsAlreadyUnlocking(bool anotherPack)
+		{
+			var tutorials = RootController.Instance.TutorialController;
+			tutorials.IsTutorialCardPack2Given = true;
+			CardPackRootController cardPacks = RootController.Instance.CardPackController;
+			cardPacks.AddCardPackPromise(CardPackType.Tutorial2, 1);
+			if (anotherPack)
+			{
+				cardPacks.AddCardPackPromise(CardPackType.Platinum, 1);
+			}
+			cardPacks.StartOpeningSlot(anotherPack ? 1 : 0);
+			var view = OpenMain();
+
+			view.Tutorial.OnScreenClicked();
+			view.Tutorial.OnScreenClicked();
+			view.Slots.GetSlotPresenter(0).transform.Find("button").GetComponent<Button>().onClick.Invoke();
+			OnlineGame.Frames(3);
+			view.ShownAlert<OpenPackAlert>().OnActionButtonClicked();
+			OnlineGame.Frames(15);
+
+			Assert.True(tutorials.HasFinishedTutorial("CardPacksTutorial"));
+		}
+
 		[Fact]
 		public void AfterTheCardPacksTutorialTheCampaignTabRunsThePackDiscountTutorialThenAsksForARating()
 		{

@@ -261,7 +261,7 @@ namespace MELROREN.Tutorial
         void GoToNextStepWhenCardPackStartsUnlocking()
         {
             var unlockingPromise = _cardPackController.CurrentlyUnlockingSlot;
-            if (unlockingPromise != null && unlockingPromise.OccupiedSlotIndex != _usedCardPackSlot)
+            if (unlockingPromise != null)
             {
                 GoToNextStep();
             }
