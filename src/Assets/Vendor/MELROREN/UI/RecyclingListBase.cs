@@ -272,6 +272,19 @@ namespace MELROREN.UI
                 this.actualOffScreenRowCount = 0;
             }
 
+            if (this.layoutDataChanged)
+            {
+                foreach (var oldRow in this._rows)
+                {
+                    foreach (var oldItem in oldRow.Items)
+                    {
+                        UnityEngine.Object.Destroy(oldItem.GameObject);
+                    }
+                }
+
+                this._rows.Clear();
+            }
+
             if (this._rows.Count < initializeRowCount)
             {
                 for (var i = this._rows.Count; i < initializeRowCount; i++)
