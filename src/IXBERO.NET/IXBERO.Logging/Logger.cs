@@ -53,7 +53,7 @@ namespace MELROREN {
 		/// <param name="theObjects">Optional params</param>
 		public static void Info(string message, params object[] theObjects) {
 			if(_logToUnity && (_alwaysLogToUnity || _registeredLoggers.Count == 0)) {
-				UnityEngine.Debug.Log(message as string);
+				UnityEngine.Debug.Log(FormatForUnity(message, theObjects));
 			}
 
 			foreach(var logger in _registeredLoggers) {
@@ -83,7 +83,7 @@ namespace MELROREN {
         public static void Fatal(string message, params object[] theObjects)
         {
 			if(_logToUnity && (_alwaysLogToUnity || _registeredLoggers.Count == 0)) {
-				UnityEngine.Debug.LogError(message as string);
+				UnityEngine.Debug.LogError(FormatForUnity(message, theObjects));
 			}
 
             foreach(var logger in _registeredLoggers)
@@ -116,7 +116,7 @@ namespace MELROREN {
         public static void Error(string message, params object[] theObjects)
         {
 			if(_logToUnity && (_alwaysLogToUnity || _registeredLoggers.Count == 0)) {
-				UnityEngine.Debug.LogError(message as string);
+				UnityEngine.Debug.LogError(FormatForUnity(message, theObjects));
 			}
 
             foreach(var logger in _registeredLoggers)
@@ -149,7 +149,7 @@ namespace MELROREN {
         public static void Warning(string message, params object[] theObjects)
         {
 			if(_logToUnity && (_alwaysLogToUnity || _registeredLoggers.Count == 0)) {
-				UnityEngine.Debug.LogWarning(message as string);
+				UnityEngine.Debug.LogWarning(FormatForUnity(message, theObjects));
 			}
 
             foreach(var logger in _registeredLoggers)
@@ -182,7 +182,7 @@ namespace MELROREN {
         public static void Debug(string message, params object[] theObjects)
         {
 			if(_logToUnity && (_alwaysLogToUnity || _registeredLoggers.Count == 0)) {
-				UnityEngine.Debug.Log(message as string);
+				UnityEngine.Debug.Log(FormatForUnity(message, theObjects));
 			}
 
             foreach(var logger in _registeredLoggers)
@@ -215,7 +215,7 @@ namespace MELROREN {
         public static void Trace(string message, params object[] theObjects)
         {
 			if(_logToUnity && (_alwaysLogToUnity || _registeredLoggers.Count == 0)) {
-				UnityEngine.Debug.Log(message as string);
+				UnityEngine.Debug.Log(FormatForUnity(message, theObjects));
 			}
 
             foreach(var logger in _registeredLoggers)
@@ -241,6 +241,13 @@ namespace MELROREN {
         }
 
         #endregion
+
+        private static string FormatForUnity(string message, object[] theObjects) {
+            if(message == null || theObjects == null || theObjects.Length == 0) {
+                return message;
+            }
+            return string.Format(message, theObjects);
+        }
 
     }
 
