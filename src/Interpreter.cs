@@ -601,7 +601,15 @@ namespace MELROREN.Interpreter
 
                 if (firstCharacter == '-' || firstCharacter == '.')
                 {
-                    if (tokenStart + 1 < state.length &&
+                    int previous = tokenStart - 1;
+                    while (previous >= 0 && ClassForCharacter(state.characters[previous]) == CharacterClass.Whitespace)
+                        previous--;
+                    bool followsOperand = previous >= 0 &&
+                        (ClassForCharacter(state.characters[previous]) == CharacterClass.AlphaNumeric ||
+                         state.characters[previous] == ')');
+
+                    if ((firstCharacter != '-' || !followsOperand) &&
+                        tokenStart + 1 < state.length &&
                         state.characters[tokenStart + 1] >= '0' &&
                         state.characters[tokenStart + 1] <= '9')
                     {
