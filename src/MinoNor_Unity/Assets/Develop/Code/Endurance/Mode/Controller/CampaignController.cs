@@ -125,7 +125,10 @@ public class CampaignController : IController
             var territory = TerritoryData.Create(campaignProperties, i);
             Territories.Add(territory);
         }
-        Territories[0].Unlock();
+        if (Territories.Count > 0)
+        {
+            Territories[0].Unlock();
+        }
     }
 
 
