@@ -84,12 +84,16 @@ namespace MELROREN
             switch (type)
             {
                 case CardPackType.Bronze:
+                case CardPackType.EnduranceBronze:
                     return bronzeLarge;
                 case CardPackType.Silver:
+                case CardPackType.EnduranceSilver:
                     return silverLarge;
                 case CardPackType.Gold:
+                case CardPackType.EnduranceGold:
                     return goldLarge;
                 case CardPackType.Platinum:
+                case CardPackType.EndurancePlatinum:
                     return platinumLarge;
                 case CardPackType.Titanium:
                     return titaniumLarge;
@@ -125,12 +129,16 @@ namespace MELROREN
             switch (type)
             {
                 case CardPackType.Bronze:
+                case CardPackType.EnduranceBronze:
                     return bronzeTexture;
                 case CardPackType.Silver:
+                case CardPackType.EnduranceSilver:
                     return silverTexture;
                 case CardPackType.Gold:
+                case CardPackType.EnduranceGold:
                     return goldTexture;
                 case CardPackType.Platinum:
+                case CardPackType.EndurancePlatinum:
                     return platinumTexture;
                 case CardPackType.Titanium:
                     return titaniumTexture;
