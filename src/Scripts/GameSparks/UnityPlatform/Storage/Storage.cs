@@ -74,7 +74,14 @@ namespace IXBERO.Storage
 			}
 			try {
 				Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
-				File.WriteAllText(FilePath, DictToString(Root));
+				string tempPath = FilePath + ".tmp";
+				File.WriteAllText(tempPath, DictToString(Root));
+				if (File.Exists(FilePath)) {
+					File.Replace(tempPath, FilePath, null);
+				}
+				else {
+					File.Move(tempPath, FilePath);
+				}
 			}
 			catch (UnauthorizedAccessException e) {
 				Debug.LogWarningFormat("[Storage] Can't save {0}: {1}", _lifecycle, e.Message);
