@@ -23,7 +23,7 @@ namespace MELROREN.Model
 
 		public List<string> ToCardNames()
 		{
-			return ConvertAll(card => card.Name);
+			return FindAll(card => card != null).ConvertAll(card => card.Name);
 		}
 	}
 }
