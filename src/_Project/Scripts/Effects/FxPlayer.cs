@@ -23,6 +23,8 @@ namespace MELROREN.Effects
 			{
 				Destroy(instance);
 			}
+			_fxInstances.Clear();
+			_fxDurations.Clear();
 		}
 		
 		protected void Play(GameObject effectPrefab, bool noParent = false)
