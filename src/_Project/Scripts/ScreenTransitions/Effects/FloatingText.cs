@@ -90,7 +90,7 @@ namespace MELROREN.Effects
 			}
 
 			RectTransform transform = this.transform as RectTransform;
-			transform.anchoredPosition += _floatingVelocity * minSpeed * Time.deltaTime;
+			transform.anchoredPosition += _floatingVelocity * Time.deltaTime;
 		}
 
 		/// <summary>
