@@ -208,6 +208,7 @@ namespace MELROREN.Battle.Card {
 			vfx.ReceiveImpactEffect(CardProperties.Trait.Heal, _isOpponentCard);
 			StopReceiveHealRoutineIfNecessary();
 			healReceivedPresenter.OnDamageTaken((int)healAmount, true);
+			ResetHealthBar();
 			StartCoroutine(_receiveHealAnimationCoroutine = ReceiveHealAnimation());
 		}
 
