@@ -9,14 +9,14 @@
 //
 // Shapes that are this stand-in's choice:
 // - Feed entry: {EntryId, UserId, DisplayName, TimeCreatedUtc (ms since 1970), Type, EntryData}; Type is CardUnlock, CardUpgrade,
-//   CardRequest, TournamentLeague or BossBattleWon; EntryData as listed in survey/online.md §2c.
+//   CardRequest, TournamentLeague or BossBattleWon; EntryData holds the fields that the game sends for that type.
 // - GetFriendsFeed, GetGlobalFeed, GetCardRequests answer {data: [entry, ...]}, newest first. Friends feed: the player's own and
 //   their friends' entries created before UntilTimeUtc (absent or 0: now), at most 50. Global feed: everyone's entries before
 //   untilTimeUtc, at most maxEntryCount (absent or 0: 50). Card requests: the player's own requests that are still Open.
 // - State.PendingRewards: [rewards, ...], one for each finished tournament the player had entered: the Rewards of the league they
 //   finished in (the keys of a league's Rewards: Diamonds, Coins, Pack, Cards). TournamentClaimRewards clears them and answers
 //   {Claimed: [the same list]}. TournamentGetOpponents answers {Opponents: [opponent, ...]} (the other entrants).
-// - Errors beyond survey §2b: {"authentication":"NOTAUTHORIZED"} (event before signing in), {"ShortCode":"INVALID"},
+// - Errors of the stand-in's own: {"authentication":"NOTAUTHORIZED"} (event before signing in), {"ShortCode":"INVALID"},
 //   {"LeaderboardShortCode":"INVALID"}, {"RequestId":"INVALID"|"CLOSED"}, {"Tournament":"UNAVAILABLE"|"ENTERED"|"NOT_ENTERED"},
 //   {"MatchId":"INVALID"}; the client maps them all to Other.
 //
