@@ -330,7 +330,7 @@ namespace MELROREN.Battle.Card {
 		}
 
 		private IEnumerator KillCardAnimation() {
-			yield return new WaitForSeconds(1.93f);
+			yield return new WaitForSeconds(Constants.BattleCardDeathAnimationTimeInSeconds);
 			EndOfKillCardRoutine();
 		}
 

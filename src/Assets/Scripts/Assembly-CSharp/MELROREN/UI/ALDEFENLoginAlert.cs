@@ -59,7 +59,7 @@ namespace MELROREN.UI
 
 		public void OnInputChanged()
 		{
-			loginButton.interactable = usernameField.text.Length >= 3 && passwordField.text.Length >= 5;
+			loginButton.interactable = usernameField.text.Length >= Constants.MinimalUsernameLength && passwordField.text.Length >= Constants.MinimalPasswordLength;
 		}
 
 		private void ActivateInput()

@@ -66,8 +66,8 @@ namespace MELROREN.UI
 
 		public void OnInputChanged()
 		{
-			registerButton.interactable = usernameField.text.Length >= 3 
-				&& passwordField.text.Length >= 5 
+			registerButton.interactable = usernameField.text.Length >= Constants.MinimalUsernameLength 
+				&& passwordField.text.Length >= Constants.MinimalPasswordLength 
 				&& toggleTermsOfService.isOn;
 		}
 
