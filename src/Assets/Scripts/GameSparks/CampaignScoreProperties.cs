@@ -44,9 +44,9 @@ namespace MELROREN.GameSparks
                 return false;
             }
             CampaignController campaignController = RootController.Instance.CampaignController;
-            int battlegroundData = campaignController.Territories.Count;
+            int battlegroundCount = campaignController.Territories.Count;
             List<Tuple<int, int>> tuples = new List<Tuple<int, int>>();
-            for(int i = 0; i < battlegroundData; i++)
+            for(int i = 0; i < battlegroundCount; i++)
             {
                 GSData battleground = campaignData[i];
                 int? campaignVictoryPointsPerArena;
