@@ -301,10 +301,10 @@ namespace MELROREN.GameSparks
 
         protected override Entry CreateEntryFromType(string entryType, GSData scriptData)
         {
-            string entryTypeLower = entryType.Trim();
+            string trimmedEntryType = entryType.Trim();
             try
             {
-                switch(entryTypeLower)
+                switch(trimmedEntryType)
                 {
                     case CardUpgradeType: return new CardUpgradeEntry(scriptData);
                     case CardUnlockType: return new CardUnlockEntry(scriptData);
