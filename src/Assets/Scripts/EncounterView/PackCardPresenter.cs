@@ -82,10 +82,10 @@ namespace MELROREN.UI
 			else if (effect.Type == EffectTypes.Card)
 			{
 				CardEffect cardEffect = (CardEffect)effect;
-				var cardPlayer = RootController.Instance.Player.GetCardByName(cardEffect.Name);
-				CardProperties cardProperties = cardPlayer.Properties;
+				var playerCard = RootController.Instance.Player.GetCardByName(cardEffect.Name);
+				CardProperties cardProperties = playerCard.Properties;
 				cardPresenter.SetCard(cardProperties, RootController.Instance.CardSpriteLoadingController.GetCardFullSprite(cardProperties.SpriteIdentifier).texture);
-				traitIcons.Initialize(cardProperties, cardPlayer.Level, false, -1);
+				traitIcons.Initialize(cardProperties, playerCard.Level, false, -1);
 
 				coinSparkleEffect.SetActive(false);
 				diamondSparkleEffect.SetActive(false);
