@@ -29,9 +29,8 @@ namespace MELROREN.UI
 		{
 			AudioPlayer.PlayIfAvailable(AudioPlayer.Clip.CardMoved);
 			
-			var cardProperties = properties;
-			cardPresenter.SetCard(cardProperties, RootController.Instance.CardSpriteLoadingController.GetCardFullSprite(cardProperties.SpriteIdentifier).texture);
-			traitIcons.Initialize(cardProperties, level, false, -1);
+			cardPresenter.SetCard(properties, RootController.Instance.CardSpriteLoadingController.GetCardFullSprite(properties.SpriteIdentifier).texture);
+			traitIcons.Initialize(properties, level, false, -1);
 			TextLocalizer.SetOriginalText(levelText, Localization.Integer(level));
 			TextLocalizer.SetOriginalText(attackText, Localization.Integer(properties.GetAttackAtLevel(level)));
 			TextLocalizer.SetOriginalText(healthText, Localization.Integer(properties.GetHealthAtLevel(level)));
