@@ -115,7 +115,7 @@ namespace MELROREN.Model
             foreach (var dir in OriginalCard.AttackDirections)
             {
                 int targetIndex = isPlayer ? tableIndex + (int)dir : tableIndex - (int)dir;
-                if (targetIndex >= 0 && targetIndex < 3)
+                if (targetIndex >= 0 && targetIndex < Constants.TableDeckSize)
                     return true;
             }
             return false;
