@@ -43,7 +43,7 @@ namespace MELROREN.Model
         public BattleCard[] Table { get; private set; }
 
         public float MaxHealth { get; private set; }
-        public float MaxEnergy { get { return 10; } }
+        public float MaxEnergy { get { return Constants.BattleMaxEnergy; } }
         public float EnergyGainPerSecond { get; set; }
         public float PrePlayTimeInSeconds { get; set; }
         public bool IsDead { get { return CurrentHealth <= 0; } }
@@ -75,7 +75,7 @@ namespace MELROREN.Model
         {
             List<string> allNames = CardProperties.AllCardNames;
             List<PlayerCard> battleDeck = new List<PlayerCard>();
-            for(int i = 0; i < 8; i ++)
+            for(int i = 0; i < Constants.BattleDeckSize; i ++)
             {
                 PlayerCard card = new PlayerCard(allNames[UnityEngine.Random.Range(0, allNames.Count)]);
                 card.SetLevel(UnityEngine.Random.Range(1, 10));
@@ -137,9 +137,9 @@ namespace MELROREN.Model
         private BattlePlayer(List<PlayerCard> battleDeck, float health, bool isPlayer)
         {
             Stack = new List<PlayerCard>(battleDeck);
-            int handSize = isPlayer ? 4 : 2;
+            int handSize = isPlayer ? Constants.PlayerHandSize : Constants.AiHandSize;
             Hand = new PlayerCard[handSize];
-            Table = new BattleCard[3];
+            Table = new BattleCard[Constants.TableDeckSize];
 
             MaxHealth = health;
             CurrentHealth = health;
