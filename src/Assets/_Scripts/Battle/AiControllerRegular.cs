@@ -462,7 +462,7 @@ namespace MELROREN.Battle
 		#region Helper
 		protected T randomListItem<T>(IList<T> list)
 		{
-			return list[UnityEngine.Random.Range(0, (list as ICollection<T>).Count)];
+			return list[UnityEngine.Random.Range(0, list.Count)];
 		}
 
 		protected List<int> findMinItems<TItem, TProp>(IList<int> indices, IList<TItem> items, Func<TItem, TProp> valueOf, TProp maxValue) where TProp : IComparable
@@ -494,7 +494,7 @@ namespace MELROREN.Battle
 			foreach (var direction in directions)
 			{
 				int effectiveIndex = tableIndex - (int)direction;
-				if (effectiveIndex < 0 || effectiveIndex >= 3)
+				if (effectiveIndex < 0 || effectiveIndex >= Constants.TableDeckSize)
 				{
 					return false;
 				}
