@@ -54,7 +54,7 @@ namespace MELROREN {
 
 			// Notify us as soon as the next free pack is available
 			int waitUntil = (int) (cardPackController.FreePackAvailableTimeStamp - DateTime.UtcNow).TotalSeconds;
-			int freePackWaitTime = Math.Max(waitUntil, 180);
+			int freePackWaitTime = Math.Max(waitUntil, Constants.MinNotificationWaitTimeSeconds);
 			AddNotification(notifications, freePackWaitTime, Localization.Key("pack_timer_notification"));
 
 			// Notify us as soon as an active slot is done unlocking
@@ -62,13 +62,13 @@ namespace MELROREN {
 			int activeSlotMinWaitTime = -1;
 			if(cardPackController.IsUnlockingSomeSlot) {
 				activeSlotWaitTime = (int)cardPackController.CurrentlyUnlockingSlot.TimeLeft.TotalSeconds;
-				activeSlotMinWaitTime = Math.Max(activeSlotWaitTime, 180);
+				activeSlotMinWaitTime = Math.Max(activeSlotWaitTime, Constants.MinNotificationWaitTimeSeconds);
 				AddNotification(notifications, activeSlotMinWaitTime, Localization.Key("pack_timer_notification"));
 			}
 
 		if (cardPackController.VictoriesPackAvailable)
           {
-              AddNotification(notifications, 180, Localization.Key("pack_timer_notification"));
+              AddNotification(notifications, Constants.MinNotificationWaitTimeSeconds, Localization.Key("pack_timer_notification"));
           }
 
 			if(RootController.Instance.ShopController.CanGetLegendaryDay) {
