@@ -208,30 +208,19 @@ namespace MELROREN.Battle
 
 			background.material.SetFloat (BackgroundMaterialProgressName, 1f);
 
-			//for every opponent table card slot
-
-			for (var iteratorIndex = 0; iteratorIndex < opponentTableCardSlots.Length; //start iteration
-				iteratorIndex++) {
-				//create a variable that stores the iteratorIndex offset of opponentTableCardSlots array
-				var battleCardSlot = opponentTableCardSlots [iteratorIndex];
+			for (var i = 0; i < opponentTableCardSlots.Length; i++) {
+				var battleCardSlot = opponentTableCardSlots [i];
 				battleCardSlot.Card.LookLikeOpponentCard ();
 				battleCardSlot.Card.PlayAnimationFinishedEvent += FireOpponentPlayAnimationFinishedEvent;
 			}
 
-			//for every player table card slot
-
-			for (var iteratorIndex = 0; iteratorIndex < playerTableCardSlots.Length; //start iteration
-				iteratorIndex++) {
-				//create a variable that stores the iteratorIndex offset of playerTableCardSlots array
-				var battleCardSlot = playerTableCardSlots [iteratorIndex];
+			for (var i = 0; i < playerTableCardSlots.Length; i++) {
+				var battleCardSlot = playerTableCardSlots [i];
 				battleCardSlot.Card.PlayAnimationFinishedEvent += FirePlayerPlayAnimationFinishedEvent;
 			}
 
-			//for every hand card slot
-
-			for (var iteratorIndex = 0; iteratorIndex < handCardSlots.Length; //start iteration
-				iteratorIndex++) {
-				handCardSlots [iteratorIndex].Card.DrawAnimationFinishedEvent +=
+			for (var i = 0; i < handCardSlots.Length; i++) {
+				handCardSlots [i].Card.DrawAnimationFinishedEvent +=
 					FireHandCardDrawAnimationFinishedEvent;
 			}
 		}
@@ -252,30 +241,19 @@ namespace MELROREN.Battle
 		protected void OnDestroy ()
 		{
 			// Unsubscribe hand card events
-			//for every hand card slot
-
-			for (var iteratorIndex = 0; iteratorIndex < handCardSlots.Length; //start iteration
-				iteratorIndex++) {
-				handCardSlots [iteratorIndex].Card.DrawAnimationFinishedEvent -=
+			for (var i = 0; i < handCardSlots.Length; i++) {
+				handCardSlots [i].Card.DrawAnimationFinishedEvent -=
 					FireHandCardDrawAnimationFinishedEvent;
 			}
 
 			// Unsubscribe table card events
-			//for every opponent table card slot
-
-			for (var iteratorIndex = 0; iteratorIndex < opponentTableCardSlots.Length; //start iteration
-				iteratorIndex++) {
-				//create a variable that stores the iteratorIndex offset of opponentTableCardSlots array
-				var battleCardSlot = opponentTableCardSlots [iteratorIndex];
+			for (var i = 0; i < opponentTableCardSlots.Length; i++) {
+				var battleCardSlot = opponentTableCardSlots [i];
 				battleCardSlot.Card.PlayAnimationFinishedEvent -= FireOpponentPlayAnimationFinishedEvent;
 			}
 
-			//for every player table card slot
-
-			for (var iteratorIndex = 0; iteratorIndex < playerTableCardSlots.Length; //start iteration
-				iteratorIndex++) {
-				//create a variable that stores the iteratorIndex offset of playerTableCardSlots array
-				var battleCardSlot = playerTableCardSlots [iteratorIndex];
+			for (var i = 0; i < playerTableCardSlots.Length; i++) {
+				var battleCardSlot = playerTableCardSlots [i];
 				battleCardSlot.Card.PlayAnimationFinishedEvent -= FirePlayerPlayAnimationFinishedEvent;
 			}
 		}
@@ -287,21 +265,13 @@ namespace MELROREN.Battle
 			pauseButton.SetBattleController (_battleController);
 			speedButton.SetBattleController (_battleController);
 
-			//for every opponent table card slot
-
-			for (var iteratorIndex = 0; iteratorIndex < opponentTableCardSlots.Length; //start iteration
-				iteratorIndex++) {
-				//create a variable that stores the iteratorIndex offset of opponentTableCardSlots array
-				var battleCardSlot = opponentTableCardSlots [iteratorIndex];
+			for (var i = 0; i < opponentTableCardSlots.Length; i++) {
+				var battleCardSlot = opponentTableCardSlots [i];
 				battleCardSlot.Card.Init (this, _battleController);
 			}
 
-			//for every player table card slot
-
-			for (var iteratorIndex = 0; iteratorIndex < playerTableCardSlots.Length; //start iteration
-				iteratorIndex++) {
-				//create a variable that stores the iteratorIndex offset of playerTableCardSlots array
-				var battleCardSlot = playerTableCardSlots [iteratorIndex];
+			for (var i = 0; i < playerTableCardSlots.Length; i++) {
+				var battleCardSlot = playerTableCardSlots [i];
 				battleCardSlot.Card.Init (this, _battleController);
 			}
 		}
@@ -334,20 +304,15 @@ namespace MELROREN.Battle
 
 			playerEnergy.Initialize (_battleController.Player);
 
-			//for every hand card slot
-
-			for (var iteratorIndex = 0; iteratorIndex < handCardSlots.Length; //start iteration
-				iteratorIndex++) {
-				handCardSlots [iteratorIndex].Card.Initialize (_battleController.Player, this);
+			for (var i = 0; i < handCardSlots.Length; i++) {
+				handCardSlots [i].Card.Initialize (_battleController.Player, this);
 			}
 
 			LoadLargeTextures (_battleController.Player.Stack);
 
 			var stackEntries = new StackPresenter.StackEntry[_battleController.Player.Stack.Count];
 
-			//for every player's card index
-			for (var playerCardIndex = 0; playerCardIndex < stackEntries.Length; //start iteration
-				playerCardIndex++) {
+			for (var playerCardIndex = 0; playerCardIndex < stackEntries.Length; playerCardIndex++) {
 				var playerCard = _battleController.Player.Stack [playerCardIndex];
 				var stackEntry = new StackPresenter.StackEntry {
 					card = playerCard,
@@ -405,9 +370,7 @@ namespace MELROREN.Battle
 				battleCardSlot => PlayerPlaysCard(handIndex, battleCardSlot));
 
 			var stackEntries = new StackPresenter.StackEntry[stack.Length];
-			//for every player's card index
-			for (var playerCardIndex = 0; playerCardIndex < stackEntries.Length; //start iteration
-				playerCardIndex++) {
+			for (var playerCardIndex = 0; playerCardIndex < stackEntries.Length; playerCardIndex++) {
 				var stackEntry = new StackPresenter.StackEntry {
 					card = stack [playerCardIndex],
 					frontTexture = GetLargeTexture (stack [playerCardIndex])
@@ -461,23 +424,15 @@ namespace MELROREN.Battle
 
 		public BattleCardPresenter GetTableCardPresenter (PlayerCard card)
 		{
-			//for every player table card slot
-
-			for (var iteratorIndex = 0; iteratorIndex < playerTableCardSlots.Length; //start iteration
-				iteratorIndex++) {
-				//create a variable that stores the iteratorIndex offset of playerTableCardSlots array
-				var battleCardSlot = playerTableCardSlots [iteratorIndex];
+			for (var i = 0; i < playerTableCardSlots.Length; i++) {
+				var battleCardSlot = playerTableCardSlots [i];
 				if (battleCardSlot.Card.Card != null && ReferenceEquals (battleCardSlot.Card.Card.OriginalCard, card)) {
 					return battleCardSlot.Card;
 				}
 			}
 
-			//for every opponent table card slot
-
-			for (var iteratorIndex = 0; iteratorIndex < opponentTableCardSlots.Length; //start iteration
-				iteratorIndex++) {
-				//create a variable that stores the iteratorIndex offset of opponentTableCardSlots array
-				var battleCardSlot = opponentTableCardSlots [iteratorIndex];
+			for (var i = 0; i < opponentTableCardSlots.Length; i++) {
+				var battleCardSlot = opponentTableCardSlots [i];
 				if (battleCardSlot.Card.Card != null && ReferenceEquals (battleCardSlot.Card.Card.OriginalCard, card)) {
 					return battleCardSlot.Card;
 				}
@@ -498,11 +453,8 @@ namespace MELROREN.Battle
 
 		public HandCardPresenter GetHandCardPresenter (PlayerCard card)
 		{
-			//for every hand card slot
-
-			for (var iteratorIndex = 0; iteratorIndex < handCardSlots.Length; //start iteration
-				iteratorIndex++) {
-				var battleCardSlot = handCardSlots [iteratorIndex];
+			for (var i = 0; i < handCardSlots.Length; i++) {
+				var battleCardSlot = handCardSlots [i];
 				if (battleCardSlot.Card.Card != null && ReferenceEquals (battleCardSlot.Card.Card, card)) {
 					return battleCardSlot.Card;
 				}
@@ -704,11 +656,8 @@ namespace MELROREN.Battle
 		{
 			physicsRaycaster.enabled = enabled;
 			if (!enabled) {
-				//for every hand card slot
-
-				for (var iteratorIndex = 0; iteratorIndex < handCardSlots.Length; //start iteration
-					iteratorIndex++) {
-					handCardSlots [iteratorIndex].Card.AbortDrag ();
+				for (var i = 0; i < handCardSlots.Length; i++) {
+					handCardSlots [i].Card.AbortDrag ();
 				}
 			}
 		}
