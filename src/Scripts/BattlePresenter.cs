@@ -215,8 +215,7 @@ namespace MELROREN.Battle
 			}
 
 			for (var i = 0; i < playerTableCardSlots.Length; i++) {
-				var battleCardSlot = playerTableCardSlots [i];
-				battleCardSlot.Card.PlayAnimationFinishedEvent += FirePlayerPlayAnimationFinishedEvent;
+				playerTableCardSlots [i].Card.PlayAnimationFinishedEvent += FirePlayerPlayAnimationFinishedEvent;
 			}
 
 			for (var i = 0; i < handCardSlots.Length; i++) {
@@ -248,13 +247,11 @@ namespace MELROREN.Battle
 
 			// Unsubscribe table card events
 			for (var i = 0; i < opponentTableCardSlots.Length; i++) {
-				var battleCardSlot = opponentTableCardSlots [i];
-				battleCardSlot.Card.PlayAnimationFinishedEvent -= FireOpponentPlayAnimationFinishedEvent;
+				opponentTableCardSlots [i].Card.PlayAnimationFinishedEvent -= FireOpponentPlayAnimationFinishedEvent;
 			}
 
 			for (var i = 0; i < playerTableCardSlots.Length; i++) {
-				var battleCardSlot = playerTableCardSlots [i];
-				battleCardSlot.Card.PlayAnimationFinishedEvent -= FirePlayerPlayAnimationFinishedEvent;
+				playerTableCardSlots [i].Card.PlayAnimationFinishedEvent -= FirePlayerPlayAnimationFinishedEvent;
 			}
 		}
 
@@ -266,13 +263,11 @@ namespace MELROREN.Battle
 			speedButton.SetBattleController (_battleController);
 
 			for (var i = 0; i < opponentTableCardSlots.Length; i++) {
-				var battleCardSlot = opponentTableCardSlots [i];
-				battleCardSlot.Card.Init (this, _battleController);
+				opponentTableCardSlots [i].Card.Init (this, _battleController);
 			}
 
 			for (var i = 0; i < playerTableCardSlots.Length; i++) {
-				var battleCardSlot = playerTableCardSlots [i];
-				battleCardSlot.Card.Init (this, _battleController);
+				playerTableCardSlots [i].Card.Init (this, _battleController);
 			}
 		}
 
