@@ -449,9 +449,9 @@ namespace MELROREN.Battle
 		public HandCardPresenter GetHandCardPresenter (PlayerCard card)
 		{
 			for (var i = 0; i < handCardSlots.Length; i++) {
-				var battleCardSlot = handCardSlots [i];
-				if (battleCardSlot.Card.Card != null && ReferenceEquals (battleCardSlot.Card.Card, card)) {
-					return battleCardSlot.Card;
+				var handCardSlot = handCardSlots [i];
+				if (handCardSlot.Card.Card != null && ReferenceEquals (handCardSlot.Card.Card, card)) {
+					return handCardSlot.Card;
 				}
 			}
 
@@ -498,8 +498,8 @@ namespace MELROREN.Battle
 
 		public void RemovePlayerEnergy (BattlePlayer player)
 		{
-			var healthbar = (player.IsPlayer) ? playerEnergy : opponentEnergy;
-			healthbar.OnEnergyDecreased ();
+			var energyBar = (player.IsPlayer) ? playerEnergy : opponentEnergy;
+			energyBar.OnEnergyDecreased ();
 
 			AudioPlayer.PlayIfAvailable(AudioPlayer.Clip.Drain);
 		}
@@ -748,11 +748,11 @@ namespace MELROREN.Battle
 
 		public void DoAttack (Vector3 origin, Vector3 target, Color swooshColor)
 		{
-			var v = Instantiate (attackEffectPrefab);
-			var effectPresenter = v.GetComponent<AttackEffectPresenter> ();
+			var attackEffect = Instantiate (attackEffectPrefab);
+			var effectPresenter = attackEffect.GetComponent<AttackEffectPresenter> ();
 			if (effectPresenter == null) {
 				Debug.LogErrorFormat ("The prefab doesn't have a component of type {0}, so I can't play the attack effect.", typeof(MELROREN.Effects.AttackEffectPresenter));
-				Destroy (v);
+				Destroy (attackEffect);
 				return;
 			}
 
