@@ -248,8 +248,8 @@ namespace MELROREN.CardPacks
             AddDiamondsEffect(effectList);
             foreach (var card in tutorialProperties.Content)
             {
-                bool hadCardAlready = !RootController.Instance.Player.OwnsCard(card);
-                effectList.Add(new CardEffect(card, 1, hadCardAlready));
+                bool isNew = !RootController.Instance.Player.OwnsCard(card);
+                effectList.Add(new CardEffect(card, 1, isNew));
             }
 
             Effects = effectList.ToArray();
@@ -271,8 +271,8 @@ namespace MELROREN.CardPacks
                     continue;
                 }
 
-                bool hadCardAlready = !RootController.Instance.Player.OwnsCard(cardName);
-                effectList.Add(new CardEffect(cardName, cardAmountAtBattleground, hadCardAlready));
+                bool isNew = !RootController.Instance.Player.OwnsCard(cardName);
+                effectList.Add(new CardEffect(cardName, cardAmountAtBattleground, isNew));
             }
 
             Effects = effectList.ToArray();
@@ -305,8 +305,8 @@ namespace MELROREN.CardPacks
 
             foreach (var pickedCard in pickedCards)
             {
-                bool hadCardAlready = !RootController.Instance.Player.OwnsCard(pickedCard.Key);
-                effectList.Add(new CardEffect(pickedCard.Key, pickedCard.Value, hadCardAlready));
+                bool isNew = !RootController.Instance.Player.OwnsCard(pickedCard.Key);
+                effectList.Add(new CardEffect(pickedCard.Key, pickedCard.Value, isNew));
             }
 
             Effects = effectList.ToArray();
