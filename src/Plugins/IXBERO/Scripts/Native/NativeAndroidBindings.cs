@@ -150,8 +150,8 @@ namespace IXBERO.Native2
 				string bundleIdentifier)
 		{
 			bundleIdentifier = bundleIdentifier.ToLowerInvariant();
-		    using (var ucp = new AndroidJavaClass("com.unity3d.player.UnityPlayer")) {
-				using (var activity = ucp.GetStatic<AndroidJavaObject>("currentActivity")) {
+		    using (var unityClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer")) {
+				using (var activity = unityClass.GetStatic<AndroidJavaObject>("currentActivity")) {
 					using (var packageManager = activity.Call<AndroidJavaObject>("getPackageManager")) {
 						try {
 							var info = packageManager.Call<AndroidJavaObject>("getPackageInfo", bundleIdentifier, 0);
@@ -298,8 +298,8 @@ namespace IXBERO.Native2
 		public override void GoogleAnalyticsInitialize (string trackingId)
 		{
 			try {
-				using (var plusOneClass = new AndroidJavaClass("com.telvano.GoogleAnalyticsHelper")) {
-					plusOneClass.CallStatic("initialize", trackingId);
+				using (var helperClass = new AndroidJavaClass("com.telvano.GoogleAnalyticsHelper")) {
+					helperClass.CallStatic("initialize", trackingId);
 				}
 			} catch {
 			}
@@ -308,8 +308,8 @@ namespace IXBERO.Native2
 		public override void GoogleAnalyticsSendEvent (string category, string action, string label, long value)
 		{
 			try {
-				using (var plusOneClass = new AndroidJavaClass("com.telvano.GoogleAnalyticsHelper")) {
-					plusOneClass.CallStatic("sendEvent", category, action, label, value);
+				using (var helperClass = new AndroidJavaClass("com.telvano.GoogleAnalyticsHelper")) {
+					helperClass.CallStatic("sendEvent", category, action, label, value);
 				}
 			}
 			catch {
@@ -319,8 +319,8 @@ namespace IXBERO.Native2
 		public override void GoogleAnalyticsSendView (string screen)
 		{
 			try {
-				using (var plusOneClass = new AndroidJavaClass("com.telvano.GoogleAnalyticsHelper")) {
-					plusOneClass.CallStatic("sendView", screen);
+				using (var helperClass = new AndroidJavaClass("com.telvano.GoogleAnalyticsHelper")) {
+					helperClass.CallStatic("sendView", screen);
 				}
 			}
 			catch {
@@ -330,8 +330,8 @@ namespace IXBERO.Native2
 		public override void GoogleAnalyticsSendPurchase (string orderId, string productId, string name, string category, double euroPrice)
 		{
 			try {
-				using (var plusOneClass = new AndroidJavaClass("com.telvano.GoogleAnalyticsHelper")) {
-					plusOneClass.CallStatic("sendPurchase", orderId, productId, name, category, euroPrice);
+				using (var helperClass = new AndroidJavaClass("com.telvano.GoogleAnalyticsHelper")) {
+					helperClass.CallStatic("sendPurchase", orderId, productId, name, category, euroPrice);
 				}
 			}
 			catch {
