@@ -726,7 +726,7 @@ namespace MELROREN.Controller
 			// Heal check up, down, left and right of this card.
 			foreach (CardProperties.Direction dir in System.Enum.GetValues (typeof (CardProperties.Direction))) {
 				var adjacentTableIndex = defendingTableIndex + (int)dir;
-				if (adjacentTableIndex < 0 || adjacentTableIndex >= 3)
+				if (adjacentTableIndex < 0 || adjacentTableIndex >= Constants.TableDeckSize)
 					continue;
 
 				var adjacentCard = battlePlayer.Table [adjacentTableIndex];
@@ -765,7 +765,7 @@ namespace MELROREN.Controller
 			var energyAmount = player.EnergyGainPerSecond * DeltaTime;
 
 			if (IsEnergized(player))
-				energyAmount *= 2;
+				energyAmount *= Constants.EnergizeRegenerationFactor;
 
 			player.CurrentEnergy += energyAmount;
 		}
@@ -827,7 +827,7 @@ namespace MELROREN.Controller
 				foreach( var dir in card.OriginalCard.AttackDirections )
 				{
 					int adjacentIndex = (player == Player) ? index + (int)dir : index - (int)dir;
-					if( adjacentIndex < 0 || adjacentIndex >= 3 )
+					if( adjacentIndex < 0 || adjacentIndex >= Constants.TableDeckSize )
 						continue;
 					AddAttack( player, card, index, adjacentIndex );
 				}
