@@ -39,7 +39,7 @@ public class BattleControllerTournament : BattleControllerRegular
 		BattleRewardProperties rewardProperties = _sceneData.Opponent.RewardProperties; 
 
 		// Card rewards
-		List<CardProperties> possibleRewards = rewardProperties.GetRandomCardRewards (3);
+		List<CardProperties> possibleRewards = rewardProperties.GetRandomCardRewards (Constants.TournamentCardRewardCount);
 		int count = possibleRewards.Count; 
 		for (int i = 0; i < count; ++i)
 		{
@@ -49,8 +49,7 @@ public class BattleControllerTournament : BattleControllerRegular
 		}
 
 		// Coin rewards
-		int numCoinRewards = 1; 
-		for (int i = 0; i < numCoinRewards; ++i)
+		for (int i = 0; i < Constants.TournamentCoinRewardCount; ++i)
 		{
 			int amount = rewardProperties.GetRandomCoinsReward (); 
 			CoinReward coinReward = new CoinReward (amount); 
