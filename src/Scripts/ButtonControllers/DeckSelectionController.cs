@@ -28,8 +28,8 @@ namespace MELROREN.UI
 
 #pragma warning restore 0649 // Disabled as warning because linter can't tell that things get assigned to this in the editor
 
-        Button[] _indexToButton = new Button[3];
-        Image[] _indexToImage = new Image[3];
+        Button[] _indexToButton = new Button[Constants.DeckCount];
+        Image[] _indexToImage = new Image[Constants.DeckCount];
         int _currentlySelectedIndex = -1;
         public int CurrentlySelectedIndex
         {
@@ -83,7 +83,7 @@ namespace MELROREN.UI
 
         void SetCheckedButton()
         {
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < Constants.DeckCount; i++)
             {
                 Color indexColor = i == CurrentlySelectedIndex ? checkedColor : uncheckedColor;
                 _indexToImage[i].color = indexColor;
