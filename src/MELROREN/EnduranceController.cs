@@ -222,7 +222,7 @@ namespace MELROREN.Controller
             
             int rewardTypeInt = (int) CardPack.GetWeightedRandomPackType(availableRewards);
             
-            rewardTypeInt = Mathf.Clamp(rewardTypeInt, previousTypeInt, 15);
+            rewardTypeInt = Mathf.Clamp(rewardTypeInt, previousTypeInt, (int) CardPackType.EndurancePlatinum);
             
             EvenPackReward = new CardPack((CardPackType) rewardTypeInt, EvenPackReward.AssociatedBattlegroundNumber, true,
                                           EvenPackReward.HighestUnlockedBattlegroundNumber, EvenPackReward.FoundIn);
@@ -240,7 +240,7 @@ namespace MELROREN.Controller
 
         public bool DeckIsValid()
         {
-            if (EnduranceBattleDeck.Count < 8)
+            if (EnduranceBattleDeck.Count < Constants.BattleDeckSize)
             {
                 return false;
             }
