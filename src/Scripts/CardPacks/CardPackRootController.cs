@@ -104,7 +104,7 @@ namespace MELROREN.CardPacks
 			Deserialize( storage );
 		}
 
-		public bool AllSlotsFull { get { return _promises.Count >= 4; } }
+		public bool AllSlotsFull { get { return _promises.Count >= Constants.CardPackSlots; } }
 
 		public bool AllSlotsEmpty { get { return _promises.Count == 0; } }
 
@@ -362,7 +362,7 @@ namespace MELROREN.CardPacks
 
 			List<int> availableSlots = new List<int>();
 
-			for( int i = 0; i < 4; i++ )
+			for( int i = 0; i < Constants.CardPackSlots; i++ )
 			{
 				availableSlots.Add( i );
 			}
