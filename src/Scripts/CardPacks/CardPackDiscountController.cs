@@ -149,7 +149,7 @@ namespace MELROREN.CardPacks
         {
             if (HasDiscount(packType))
             {
-                return 0.5f;
+                return Constants.CardPackDiscount;
             }
             else
             {
