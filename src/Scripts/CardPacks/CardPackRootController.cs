@@ -325,7 +325,7 @@ namespace MELROREN.CardPacks
 				this.FireCardPackSpedUpEvent(slotNumber, promise);
 				
 				var properties = promise.Properties;
-				Tracking.Instance.TrackValueEvent( EventIDs.CardpackUpspeed, (long)diamondsSpent, properties.BaseKey );
+				Tracking.Instance.TrackValueEvent( EventIDs.CardpackUpspeed, diamondsSpent, properties.BaseKey );
 				this.OpenPack( promise );
 
 				return true;
