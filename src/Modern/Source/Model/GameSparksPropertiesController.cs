@@ -42,7 +42,7 @@ namespace MELROREN.GameSparks
         var propertyDefinition = _propertyDefinitions[key];
         _lookup[propertyDefinition] = key;
 
-        _retryDelays[key] = 1.0f;
+        _retryDelays[key] = Constants.FetchPropertiesMinDelay;
         _isFetchScheduled[key] = false;
         _propertyDefinitions[key].Deserialize(StorageHelpers.SubDictionary.GetOrCreate(storage, key));
       }
@@ -70,7 +70,7 @@ namespace MELROREN.GameSparks
         return;
       }
 
-      _retryDelays[key] = 1.0f;
+      _retryDelays[key] = Constants.FetchPropertiesMinDelay;
       FetchInternal(key);
     }
 
@@ -91,7 +91,7 @@ namespace MELROREN.GameSparks
         _isFetchScheduled[key] = false;
       });
 
-      _retryDelays[key] = Mathf.Min(300.0f, _retryDelays[key] * 1.5f);
+      _retryDelays[key] = Mathf.Min(Constants.FetchPropertiesMaxDelay, _retryDelays[key] * 1.5f);
     }
 
     void OnGSAuthenticated(string name)
