@@ -269,7 +269,7 @@ namespace MELROREN.GameSparks
                     }
 
                     var rewardProperties = new BattleRewardProperties(battleRewardPropertiesData);
-                    var opponent         = CreateOpponent(opponentData, (int)trophiesGained, (int)trophiesLost, rewardProperties);
+                    var opponent         = CreateOpponent(opponentData, trophiesGained, trophiesLost, rewardProperties);
 
                     if(opponent == null)
                     {
@@ -412,9 +412,9 @@ namespace MELROREN.GameSparks
                         return;
                     }
 
-                    var argTournamentData = response.ScriptData.GetGSData(StateJsonKey);
+                    var tournamentData = response.ScriptData.GetGSData(StateJsonKey);
 
-                    if(argTournamentData == null)
+                    if(tournamentData == null)
                     {
                         Debug.LogErrorFormat("[GS] Received 'null' while sending battle won notification at key {0} in the scriptData.", StateJsonKey);
 
@@ -422,7 +422,7 @@ namespace MELROREN.GameSparks
                         return;
                     }
 
-                    bool tournamentSuccess = GetTournament(argTournamentData, callback);
+                    bool tournamentSuccess = GetTournament(tournamentData, callback);
 
                     if (tournamentSuccess)
                     {
@@ -498,9 +498,9 @@ namespace MELROREN.GameSparks
                         return;
                     }
 
-                    var argTournamentData = response.ScriptData.GetGSData(StateJsonKey);
+                    var tournamentData = response.ScriptData.GetGSData(StateJsonKey);
 
-                    if(argTournamentData == null)
+                    if(tournamentData == null)
                     {
                         Debug.LogErrorFormat("[GS] Received 'null' while sending battle lost notification at key {0} in the scriptData.", StateJsonKey);
 
@@ -508,7 +508,7 @@ namespace MELROREN.GameSparks
                         return;
                     }
 
-                    bool tournamentSuccess = GetTournament(argTournamentData, callback);
+                    bool tournamentSuccess = GetTournament(tournamentData, callback);
 
                     if (tournamentSuccess)
                     {
