@@ -279,7 +279,7 @@ namespace MELROREN.UI
 
         protected virtual void EnsureBattleDeckPresenters()
         {
-            while (_battleDeckPresenters.Count < 8)
+            while (_battleDeckPresenters.Count < Constants.BattleDeckSize)
             {
                 var cardPresenter = Instantiate(cardPrefab);
                 cardPresenter.transform.SetParent(_battleDeckPresenters.Count < 4 ? topBattleDeckRow : bottomBattleDeckRow, false);

@@ -80,7 +80,7 @@ namespace MELROREN.UI
         {
             bool isVertical = orientation == Orientation.Vertical;
             float rectTransformSize = rectTransform.rect.size[axis];
-            bool alongOtherAxis = (isVertical ^ (axis == 1));
+            bool alongOtherAxis = (isVertical ^ (axis == YAxis));
 
             if (alongOtherAxis)
             {
