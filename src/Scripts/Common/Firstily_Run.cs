@@ -85,7 +85,7 @@ namespace MELROREN
             //Then instantiate controllers that depend on remote properties
             RootController.Instance.CardPackDiscountController.Init(RootController.Instance.ShopController);
 
-            TutorialController t = RootController.Instance.TutorialController;
+            TutorialController tutorialController = RootController.Instance.TutorialController;
 
             if (RootController.Instance.GameLockController.IsInstallLocked())
             {
@@ -95,7 +95,7 @@ namespace MELROREN
             {
                 CalrofenSplashLoader.LoadScene("LockedGameView", LockedGameSceneData.UpdateRequired());
             }
-            else if( t.ShouldStartBattleTutorial() )
+            else if( tutorialController.ShouldStartBattleTutorial() )
             {
                 WelcomeTutorialLoader.LoadScene( "BattleView", null );
             }

@@ -121,15 +121,15 @@ namespace MELROREN.Properties
 
         public int RewardForRarity(CardProperties.CardRarity rarity)
         {
-            var maxForRarities = RewardForRarities;
+            var rewardForRarities = RewardForRarities;
             int rarityInt = (int)rarity;
-            if (rarityInt < 0 || rarityInt >= maxForRarities.Count)
+            if (rarityInt < 0 || rarityInt >= rewardForRarities.Count)
             {
                 Debug.LogErrorFormat("Can't get maxDonateForRarity for rarity {0} of {1}", rarity, BaseKey);
                 return -1;
             }
 
-            return maxForRarities[rarityInt];
+            return rewardForRarities[rarityInt];
         }
     }
 }
