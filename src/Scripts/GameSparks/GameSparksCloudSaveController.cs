@@ -139,8 +139,7 @@ namespace GameSparks
 					Dictionary<string, string> dict = LastSyncMetaData;
 					if (dict.ContainsKey(MigrationVersionKey))
 					{
-						int parsedInt = int.Parse(dict[MigrationVersionKey]);
-						return parsedInt;
+						return int.Parse(dict[MigrationVersionKey]);
 					}
 
 					return -1;

@@ -65,8 +65,7 @@ namespace MELROREN.Model
 		{
 			var battlegroundIndex = CardPack.DetermineFromBattleground(PackType, 2);
 
-			var newPack = CardPackRootController.CreateCardPackFromAllBattlegroundsUpTill(PackType, battlegroundIndex, -1, FoundIn);
-			return newPack;
+			return CardPackRootController.CreateCardPackFromAllBattlegroundsUpTill(PackType, battlegroundIndex, -1, FoundIn);
 		}
 	}
 }

@@ -13,9 +13,8 @@ namespace MELROREN.Model
 			//RewardRarity rarity, select a random card of this rarity
 			var validCards = CardProperties.AllCardProperties.FindAll(x => x.Rarity == rarity);
 			var card = validCards.PickRandom();
-			var cardName = card.BaseKey;
 
-			Name = cardName;
+			Name = card.BaseKey;
 			Rarity = rarity;
 			Amount = amount;
 			FoundIn = foundIn;

@@ -35,8 +35,7 @@ namespace MELROREN.UI
 
         public void SetProgressBar()
         {
-            bool showProgress = ShouldShowProgressBar();
-            SetProgressBar(showProgress);
+            SetProgressBar(ShouldShowProgressBar());
         }
 
         public void SetProgressBar(bool showProgress)
