@@ -217,7 +217,7 @@ namespace MELROREN.Model
             // Add the card to each of the Battle decks that isn't fully stocked yet
             foreach (BattleDeck deck in new[] {BattleDeckA, BattleDeckB, BattleDeckC})
             {
-                if (deck.Count < 8)
+                if (deck.Count < Constants.BattleDeckSize)
                 {
                     deck.Add(card);
 
@@ -332,9 +332,9 @@ namespace MELROREN.Model
 
         public void SelectDeck(int index)
         {
-            if (index >= 3)
+            if (index >= Constants.DeckCount)
             {
-                Debug.LogFormat("[Player] Not able to select a deck with index equal or larger than Constants.DeckCount ({0}).", 3);
+                Debug.LogFormat("[Player] Not able to select a deck with index equal or larger than Constants.DeckCount ({0}).", Constants.DeckCount);
                 return;
             }
 
@@ -342,7 +342,7 @@ namespace MELROREN.Model
             _activeDeckIndex = index;
 
             // Ensure that the deck is filled with cards
-            if (ActiveBattleDeck.Count != 8 && _activeDeckIndex != 0)
+            if (ActiveBattleDeck.Count != Constants.BattleDeckSize && _activeDeckIndex != 0)
             {
                 ActiveBattleDeck.Clear();
                 foreach (PlayerCard card in BattleDeckA)
@@ -427,7 +427,7 @@ namespace MELROREN.Model
                 return;
             }
 
-            bool needsIncompleteFiring = ActiveBattleDeck.Count < 8;
+            bool needsIncompleteFiring = ActiveBattleDeck.Count < Constants.BattleDeckSize;
 
             card = DiscoverCard(cardName, source, progress - 1);
 
@@ -630,19 +630,19 @@ namespace MELROREN.Model
         {
             deck.RemoveAll(card => card == null);
 
-            if (deck.Count == 8)
+            if (deck.Count == Constants.BattleDeckSize)
             {
                 return;
             }
 
-            if (deck.Count > 8)
+            if (deck.Count > Constants.BattleDeckSize)
             {
-                Debug.LogErrorFormat("The player's battle deck has too many cards ({0}/{1}). I'll remove the excess. Deck:\n{2}", deck.Count, 8, string.Join("\n", deck.ConvertAll(card => card.Name).ToArray()));
-                deck.RemoveRange(8, deck.Count - 8);
+                Debug.LogErrorFormat("The player's battle deck has too many cards ({0}/{1}). I'll remove the excess. Deck:\n{2}", deck.Count, Constants.BattleDeckSize, string.Join("\n", deck.ConvertAll(card => card.Name).ToArray()));
+                deck.RemoveRange(Constants.BattleDeckSize, deck.Count - Constants.BattleDeckSize);
                 return;
             }
 
-            int num = 8 - deck.Count;
+            int num = Constants.BattleDeckSize - deck.Count;
 
             List<PlayerCard> candidates = FoundCardCollection.Except(deck);
 
@@ -671,7 +671,7 @@ namespace MELROREN.Model
             deck.RemoveAll(card => card == null); // for safety's sake, one more time
 
             candidates = FoundCardCollection.Except(deck); // Again, for safety's sake
-            num = 8 - deck.Count;
+            num = Constants.BattleDeckSize - deck.Count;
             for (int i = 0; i < num; i++)
             {
                 PlayerCard chosenCard = candidates.PickRandom();

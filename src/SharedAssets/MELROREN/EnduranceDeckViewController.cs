@@ -100,7 +100,7 @@ namespace MELROREN.UI
         {
             if (_battleDeckPresenters.Count == 0)
             {
-                for (var index = 0; index < 8; index++)
+                for (var index = 0; index < Constants.BattleDeckSize; index++)
                 {
                     var cardPresenter = Instantiate(cardPrefab) as BaseCollectionCardPresenter;
                     cardPresenter.transform.SetParent(index < 4 ? topBattleDeckRow : bottomBattleDeckRow, false);
