@@ -499,7 +499,7 @@ namespace MELROREN.UI
             seconds -= days * DayInSeconds;
 
             int hours = seconds / HourInSeconds;
-            seconds -= hours * 3600;
+            seconds -= hours * HourInSeconds;
 
             int minutes = seconds / MinuteInSeconds;
             seconds -= minutes * MinuteInSeconds;
