@@ -102,7 +102,7 @@ namespace MELROREN.UI
             {
                 for (var index = 0; index < Constants.BattleDeckSize; index++)
                 {
-                    var cardPresenter = Instantiate(cardPrefab) as BaseCollectionCardPresenter;
+                    var cardPresenter = Instantiate(cardPrefab);
                     cardPresenter.transform.SetParent(index < 4 ? topBattleDeckRow : bottomBattleDeckRow, false);
                     cardPresenter.Init(this);
 					((EnduranceCollectionCardPresenter)cardPresenter).SetAvailable();

@@ -70,7 +70,7 @@ namespace MELROREN.Effects
 
 		protected GameObject PlayInternal(GameObject effect, bool noParent, bool looping)
 		{
-			var instance = Instantiate(effect) as GameObject;
+			var instance = Instantiate(effect);
 			instance.name = effect.name;
 			instance.transform.SetParent(transform, false);
 

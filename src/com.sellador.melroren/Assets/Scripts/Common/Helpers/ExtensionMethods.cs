@@ -275,7 +275,7 @@ namespace MELROREN.ExtensionMethods
 
         public static T AddComponent<T>(this GameObject go, T toAdd) where T : Component
         {
-            return go.AddComponent<T>().GetCopyOf(toAdd) as T;
+            return go.AddComponent<T>().GetCopyOf(toAdd);
         }
 
         public static T GetCopyOf <T> (this Component comp, T other) where T : Component
