@@ -145,7 +145,7 @@ namespace MELROREN.Model
 			var deck = new List<CardProperties>();
 			var cardSelectors = new Func<CardProperties, bool>[]
 			{
-				card => card.UnlockTerritory == 1 && !deck.Contains(existingCard => existingCard.BaseKey == card.BaseKey),
+				card => card.UnlockTerritory == Constants.NewPlayerCardUnlockTerritory && !deck.Contains(existingCard => existingCard.BaseKey == card.BaseKey),
 				card => card.Rarity == CardProperties.CardRarity.Common && !deck.Contains(existingCard => existingCard.BaseKey == card.BaseKey),
 				card => !deck.Contains(existingCard => existingCard.BaseKey == card.BaseKey),
 				card => {
@@ -153,8 +153,7 @@ namespace MELROREN.Model
 					return true;
 				},
 			};
-			const int CardCount = 8;
-			for (var i = 0; i < CardCount; i++)
+			for (var i = 0; i < Constants.NewPlayerCardCount; i++)
 			{
 				var newCard = GetFirstMatchingRandomCard(cardSelectors);
 				if (newCard == null) {
