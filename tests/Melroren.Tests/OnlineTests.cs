@@ -442,12 +442,13 @@ namespace Melroren.Tests
 			Assert.Equal("League 3", Text(view, "leagues/leagueText"));
 			Assert.Equal("Ends in 1 day 12 hours", Text(view, "timeLeft"));
 
-			// The battle: the match's opponent from the server, worn down, loses to the first card played.
+			// The battle: the match's opponent from the server, worn down and its AI off, loses to the first card played.
 			view.OnBattleClicked();
 			EngineHost.Frame(0.1f);
 			Assert.Equal("BattleView", SceneManager.GetActiveScene().name);
 			var battle = BattleView.Create();
 			BattleView.RunUntil(() => battle.Tournament.IsStarted);
+			battle.Tournament.AiController.SetEnabled(false);
 			battle.Tournament.Opponent.CurrentHealth = 1;
 			Assert.True(battle.Tournament.PlayerPlaysCard(0, 1));
 			BattleView.RunUntil(() => battle.Tournament.IsEnded);
