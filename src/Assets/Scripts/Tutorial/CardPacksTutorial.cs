@@ -260,8 +260,7 @@ namespace MELROREN.Tutorial
 
         void GoToNextStepWhenCardPackStartsUnlocking()
         {
-            var unlockingPromise = _cardPackController.CurrentlyUnlockingSlot;
-            if (unlockingPromise != null)
+            if (_cardPackController.IsUnlockingSomeSlot)
             {
                 GoToNextStep();
             }
