@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using IXBERO.Storage;
 using MELROREN.Controller;
 using MELROREN.Model;
@@ -47,6 +48,19 @@ namespace Melroren.Tests
 			TestGame.Start(Storage.StringToDict(cloudSave));
 
 			Assert.Equal(75, Player.Diamonds);
+		}
+
+		[Fact]
+		public void SavedCardNoLongerInTheCardListLeavesTheOtherOwnedCardsOutOfTheNotFoundCollection()
+		{
+			var save = Storage.StringToDict(RootController.Instance.GetPlayerStorageString());
+			var found = (List<object>)((Dictionary<string, object>)save["PlayerData"])["FoundCollection"];
+			found.Add(new Dictionary<string, object> { { "Name", "a" }, { "Level", 1 }, { "Progress", 1 } });
+
+			TestGame.NewDevice();
+			TestGame.Start(save);
+
+			Assert.DoesNotContain(Player.NotFoundCardCollection, card => Player.OwnsCard(card.Name));
 		}
 
 		[Fact]

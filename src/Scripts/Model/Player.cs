@@ -693,6 +693,10 @@ namespace MELROREN.Model
             int i = 0, j = 0;
             while (i < allCardNames.Count)
             {
+                while (j < foundCards.Count && foundCards[j].Name.CompareTo(allCardNames[i]) < 0)
+                {
+                    ++j;
+                }
                 if (j < foundCards.Count && allCardNames[i] == foundCards[j].Name)
                 {
                     ++j;
